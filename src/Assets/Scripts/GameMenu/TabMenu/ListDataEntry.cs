@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public abstract class ListDataEntry : MonoBehaviour
+{
+    [Header("List Data Entry")]
+    public Text _dataNameText = null;
+    public int _dataID = 0;
+    public bool _isHighlighted = false;
+}

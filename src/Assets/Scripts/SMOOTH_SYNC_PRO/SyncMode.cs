@@ -1,0 +1,4 @@
+namespace Smooth
+{
+	public enum SyncMode {XYZ,XY,XZ,YZ,X,Y,Z,NONE };
+}

@@ -1,0 +1,6 @@
+public enum BlendMode : byte
+{
+    Multiply,
+    Overlay,
+    Screen
+}

@@ -1,0 +1,6 @@
+public enum CreepCondition : byte
+{
+    Active,
+    Dead,
+    Spawning
+}

@@ -1,0 +1,6 @@
+public enum CreepHostilityCondition : byte
+{
+    Neutral,
+    Hostile,
+    Pack
+}

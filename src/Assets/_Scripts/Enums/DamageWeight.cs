@@ -1,0 +1,6 @@
+public enum DamageWeight : byte
+{
+    Light,
+    Medium,
+    Heavy
+}

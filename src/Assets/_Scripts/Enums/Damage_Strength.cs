@@ -1,0 +1,6 @@
+public enum Damage_Strength : byte
+{
+    Weak,
+    Normal,
+    Strong
+}

@@ -1,0 +1,6 @@
+public enum DungeonKey_Type
+{
+    Ruby,
+    Sapphire,
+    Emerald
+}

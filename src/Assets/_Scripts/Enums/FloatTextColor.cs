@@ -1,0 +1,9 @@
+public enum FloatTextColor
+{
+    Miss,
+    Damage,
+    PlayerTakeDamage,
+    Critical,
+    Exp,
+    Heal,
+}

@@ -1,0 +1,5 @@
+public enum GameCondition : byte
+{
+    Loading_Game,
+    In_Game
+}

@@ -1,0 +1,8 @@
+public enum GroundMaterial
+{
+    Basic,
+    Stone,
+    Grass,
+    Water,
+    Wood
+}

@@ -1,0 +1,6 @@
+public enum ItemRarity : byte
+{
+    Common,
+    Rare,
+    Legendary
+}

@@ -1,0 +1,5 @@
+public enum LatencyCheck
+{
+    IGNORE_LATENCY,
+    REF_LATENCY
+}

@@ -1,0 +1,9 @@
+public enum MainMenuCondition : byte
+{
+    MainMenu,
+    CharacterSelect,
+    CharacterCreation,
+    ServerMenu,
+    AboutMenu,
+    In_Game
+}

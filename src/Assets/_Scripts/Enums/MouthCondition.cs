@@ -1,0 +1,8 @@
+public enum MouthCondition : byte
+{
+    Closed,
+    Open,
+    Hurt,
+    Happy,
+    Pissed
+}

@@ -1,0 +1,11 @@
+public enum MovementAction : byte
+{
+    Idle,
+    Moving,
+    Jumping,
+    Dashing,
+    JumpDashing,
+    Falling,
+    Climbing,
+    OnLedge
+}

@@ -1,0 +1,7 @@
+public enum MovementLockType : byte
+{
+    None,
+    Soft_lock,
+    Soft_lock_bounce,
+    Hard_lock
+}

@@ -1,0 +1,6 @@
+public enum NetworkInitCondition : byte
+{
+    Singleplayer,
+    Host_Multiplayer,
+    Join_Multiplayer
+}

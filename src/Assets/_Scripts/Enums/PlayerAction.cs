@@ -1,0 +1,8 @@
+public enum PlayerAction : byte
+{
+    Idle,
+    Attacking,
+    Blocking,
+    Casting,
+    Interacting
+}

@@ -1,0 +1,7 @@
+public enum PlayerCondition : byte
+{
+    Connecting,
+    Spawning,
+    Active,
+    Dead
+}

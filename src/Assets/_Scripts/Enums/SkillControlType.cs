@@ -1,0 +1,9 @@
+public enum SkillControlType : byte
+{
+    Standard,
+    AreaOfEffect,
+    Channel,
+    HoldKeyDown,
+    HoldAndReleaseKey,
+    Passive
+}

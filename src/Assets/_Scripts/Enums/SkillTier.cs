@@ -1,0 +1,6 @@
+public enum SkillTier : byte
+{
+    Novice,
+    Class,
+    Tier_2
+}

@@ -1,0 +1,6 @@
+public enum SkillType : byte
+{
+    Offensive,
+    Cure,
+    Buff
+}

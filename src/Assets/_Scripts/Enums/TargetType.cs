@@ -1,0 +1,7 @@
+public enum SkillTargetType : byte
+{
+    NoTargetNeeded,
+    TargetAll,
+    TargetEnemy,
+    TargetFriendly
+}

@@ -1,0 +1,5 @@
+public enum WeaponSheatheCondition : byte
+{
+    PutAway,
+    TakenOut
+}

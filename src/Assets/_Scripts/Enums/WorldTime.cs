@@ -1,0 +1,5 @@
+public enum WorldTime : byte
+{
+    DAY,
+    NIGHT
+}

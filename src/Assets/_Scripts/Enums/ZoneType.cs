@@ -1,0 +1,7 @@
+public enum ZoneType : byte
+{
+    Safe,
+    Explorable,
+    Dungeon,
+    Arena
+}

@@ -1,0 +1,4 @@
+public interface ITakeDamage
+{
+    void TakeDamage(DamageStruct _damage);
+}

@@ -1,0 +1,5 @@
+public struct ServerSyncInfo
+{
+    public string _serverName;
+    public string _serverMOTD;
+}

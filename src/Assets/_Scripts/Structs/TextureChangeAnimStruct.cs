@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct TextureChangeAnimStruct
+{
+    public Texture _texture;
+    public float _bufferTime;
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+[System.Serializable]
+class MapInstanceVisuals {
+
+  [Header("Day/Night Cycle Conditions")]
+  public bool _isInteriorInstance = false;
+  [Space]
+  public Color _skySolidColor = Color.white;
+  public Color _ambientColor = Color.white;
+  public Color _directionalLightColor = Color.white;
+  [Space]
+  public Color _directionalLightNightColor = Color.black;
+  public Color _skySolidNightColor = Color.black;
+  public Color _ambientNightColor = Color.black;
+  [Space]
+  public Vector3 _directionalLightNightRotation = Vector3.zero;
+
+  [Header("Fog")]
+  public FogMode _fogMode = FogMode.ExponentialSquared;
+  public float _skybox_fogDensity = .03f;
+  public float _mainCam_fogDensity = .03f;
+  public bool _enableFog = true;
+
+
+  [Header("Weather Conditions")]
+  public ParticleSystem _weatherParticleSystem = null;
+  [Range(0, 100)] public int _chanceForWeather = 0;
+  public float _weatherIntervalBuffer = 250.89f;
+}
