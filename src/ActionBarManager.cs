@@ -64,7 +64,7 @@ public class ActionBarManager : MonoBehaviour
     private void Handle_Actionkeys()
     {
         if (InputControlManager.current.axisType !=
-            InputControlManager.GameInputType.KeyboardMouse
+            AnalogAxisType.Axis_Mouse
             && !InputControlManager.current.isGamePad_Actionbar) return;
 
         _actionSlots[0]._actionSlotHotkey.text =
@@ -157,7 +157,7 @@ public class ActionBarManager : MonoBehaviour
             }
 
             // Handle Actionbar Masking Events
-            if (_player._currentPlayerAction != PlayerAction.None)
+            if (_player._currentPlayerAction != PlayerAction.Idle)
             {
                 DisableActionSkill(i);
             }

@@ -160,6 +160,7 @@ public class AtlyssNetworkManager : NetworkManager
     public override void OnStartServer()
     {
         base.OnStartServer();
+        if (!_newGameWorldManager) _newGameWorldManager = new GameObject("_GameWorldManager", typeof(GameWorldManager));
         
         _profileDataSender.Init_RegisterProfileMessage();
 

@@ -47,6 +47,7 @@ public class MapInstancingManager : MonoBehaviour
             loadSceneMode = LoadSceneMode.Additive,
             localPhysicsMode = LocalPhysicsMode.Physics2D
         });
+        NetworkServer.SpawnObjects();
     }
 
     public void Init_UnloadSubScene(Scene _scene)
@@ -107,7 +108,7 @@ public class MapInstancingManager : MonoBehaviour
         if (!NetworkServer.active) yield break;
 
         Player _player = _conn.identity.GetComponent<Player>();
-        _player.Network_currentGameCondition = GameCondition.Loading_Game;
+        _player._currentGameCondition = GameCondition.Loading_Game;
         
         MapInstance _newInstance = null;
         yield return new WaitForSeconds(0.85f);
@@ -161,7 +162,7 @@ public class MapInstancingManager : MonoBehaviour
         _newInstance.SendPeer_ToSpawnPoint(_player.gameObject, _spawnTag);
 
         bool _raceChange = (_player._playerZoneType == ZoneType.Dungeon);
-        _player.Network_playerZoneType = _newInstance._zoneType;
+        _player._playerZoneType = _newInstance._zoneType;
         if(_newInstance._zoneType != ZoneType.Dungeon && _raceChange){
             _player.GetComponent<PlayerDungeoneering>().Clear_AllDungeonData();
         }
@@ -231,7 +232,7 @@ public class MapInstancingManager : MonoBehaviour
         }
 
         yield return new WaitForSeconds(0.85f);
-        _player.Network_currentGameCondition = GameCondition.In_Game;
-        _player.Network_currentPlayerCondition = PlayerCondition.Active;
+        _player._currentGameCondition = GameCondition.In_Game;
+        _player._currentPlayerCondition = PlayerCondition.Active;
     }
 }

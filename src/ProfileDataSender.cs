@@ -95,8 +95,8 @@ public class ProfileDataSender : MonoBehaviour
         PlayerVisual _pVisual = _player.GetComponent<PlayerVisual>();
         PlayerCasting _pCasting = _player.GetComponent<PlayerCasting>();
 
-        _player.Network_currentGameCondition = GameCondition.Loading_Game;
-        _player.Network_currentPlayerCondition = PlayerCondition.Connecting;
+        _player._currentGameCondition = GameCondition.Loading_Game;
+        _player._currentPlayerCondition = PlayerCondition.Connecting;
         NetworkServer.AddPlayerForConnection(_conn, _playerObject);
         NetworkServer.SetClientReady(_conn);
         
@@ -121,7 +121,7 @@ public class ProfileDataSender : MonoBehaviour
         if (_conn == null) yield break;
         
         Assign_PlayerInventory(_pInventory, _message);
-        _pCombat.Network_isUsingAltWeapon = _message._isAltWeaponEquipped;
+        _pCombat._isUsingAltWeapon = _message._isAltWeaponEquipped;
         HostConsole._current.New_LogMessage($"[ID {_conn.connectionId}] Inventory profile applied for {_player._nickname}.");
         
         yield return new WaitForSeconds(0.65f);
@@ -165,14 +165,14 @@ public class ProfileDataSender : MonoBehaviour
             _nickName = "null";
         }
         
-        _player.Network_nickname = _nickName;
-        _pStats.Network_currentLevel = _sProfile._currentLevel;
-        _pStats.Network_currentExp = _message._statsProfile._currentExp;
+        _player._nickname = _nickName;
+        _pStats._currentLevel = _sProfile._currentLevel;
+        _pStats._currentExp = _message._statsProfile._currentExp;
         if(_sProfile._classID != string.Empty){
-            _pStats.Network_syncClass = _sProfile._classID;
+            _pStats._syncClass = _sProfile._classID;
         }
-        _pStats.Network_currentSkillPoints = _sProfile._skillPoints;
-        _pStats.Network_currentAttributePoints = _sProfile._attributePoints;
+        _pStats._currentSkillPoints = _sProfile._skillPoints;
+        _pStats._currentAttributePoints = _sProfile._attributePoints;
 
         _pStats.Init_AttributeListing();
         for (int i = 0; i < _message._statsProfile._attributes.Length; i++)
@@ -236,8 +236,8 @@ public class ProfileDataSender : MonoBehaviour
         if (!NetworkServer.active) return;
         
         // Inventory Slots then items.
-        _pInventory.Network_currentCurrency = _message._currency;
-        _pInventory.Network_maxInventoryStruct = GameManager._current._statLogics._maxInventorySlotStruct;
+        _pInventory._currentCurrency = _message._currency;
+        _pInventory._maxInventoryStruct = GameManager._current._statLogics._maxInventorySlotStruct;
         for (int i = 0; i < _message._inventoryProfile.Length; i++)
         {
             ItemData[] _inventory = _message._inventoryProfile;
@@ -345,9 +345,9 @@ public class ProfileDataSender : MonoBehaviour
             _hideCape = _profile._hideCape
         };
 
-        _pVisual.Network_playerAppearanceStruct = _appearanceStruct;
+        _pVisual._playerAppearanceStruct = _appearanceStruct;
         
         PlayerSound _pSound = _pVisual.GetComponent<PlayerSound>();
-        _pSound.Network_voicePitch = _profile._voicePitch;
+        _pSound._voicePitch = _profile._voicePitch;
     }
 }

@@ -26,7 +26,7 @@ public class ScriptableCombatStatCondition : ScriptableCondition
                 _magicPower = p_stats._bonusStatStruct._magicPower += _statStructAddition._magicPower,
                 _defense = p_stats._bonusStatStruct._defense += _statStructAddition._defense
             };
-            p_stats.Network_bonusStatStruct = addStruct;
+            p_stats._bonusStatStruct = addStruct;
         }
 
         //For creeps.
@@ -41,7 +41,7 @@ public class ScriptableCombatStatCondition : ScriptableCondition
                 _defense = _targetEntity._isCreep._statStruct._defense += _statStructAddition._defense
             };
 
-            _targetEntity._isCreep.Network_statStruct = addStruct;
+            _targetEntity._isCreep._statStruct = addStruct;
         }        
     }
 
@@ -65,13 +65,13 @@ public class ScriptableCombatStatCondition : ScriptableCondition
                 _magicPower = p_stats._bonusStatStruct._magicPower -= _statStructAddition._magicPower,
                 _defense = p_stats._bonusStatStruct._defense -= _statStructAddition._defense
             };
-            p_stats.Network_bonusStatStruct = addStruct;
+            p_stats._bonusStatStruct = addStruct;
         }
 
         //For creeps.
         if(_targetEntity._isCreep)
         {
-            _targetEntity._isCreep.Network_statStruct = _targetEntity._isCreep._scriptCreep._creepStatStruct;
+            _targetEntity._isCreep._statStruct = _targetEntity._isCreep._scriptCreep._creepStatStruct;
         }
     }
 }

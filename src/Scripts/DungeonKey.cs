@@ -1,13 +1,6 @@
 using UnityEngine;
 using Mirror;
 
-public enum DungeonKey_Type
-{
-    Ruby,
-    Sapphire,
-    Turquoise
-}
-
 public class DungeonKey : NetworkBehaviour
 {
     InteractTrigger _interactTrigger = null;

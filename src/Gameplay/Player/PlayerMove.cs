@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Mirror;
-using Utilities;
 
 public class PlayerMove : NetworkBehaviour
 {

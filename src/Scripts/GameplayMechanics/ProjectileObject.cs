@@ -180,7 +180,7 @@ public class ProjectileObject : MonoBehaviour
         GameObject _newObj = null;
         if (_delaySpawns[_index]._useObjectPool)
         {
-            _newObj = PoolManager._current.GenerateObject(_delaySpawns[_index]._objectToSpawn, string.Empty);
+            _newObj = PoolManager._current.GenerateObject(_delaySpawns[_index]._objectToSpawn, string.Empty, 0f);
         }
         else
         {

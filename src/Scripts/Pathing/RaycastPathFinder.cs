@@ -231,11 +231,11 @@ public class RaycastPathFinder : NetworkBehaviour
             return;
         }
 
-        if (GetComponent<Creep>().Network_aggroedNetObj)
+        if (GetComponent<Creep>()._aggroedNetObj)
         {
             if (GetComponent<Creep>()._scriptCreep._dontFollowAggroTarget)
             {
-                if (_target == GetComponent<Creep>().Network_aggroedNetObj.transform)
+                if (_target == GetComponent<Creep>()._aggroedNetObj.transform)
                 {
                     return;
                 }

@@ -89,9 +89,9 @@ public class CreepArena : NetworkBehaviour // GENERIC SCRIPT! will be used for b
         _maxCreepsToKill = _setArenaSlot._creepArenaWaves[_currentWave]._creepCount;
 
         if (_currentWave >= _setArenaSlot._creepArenaWaves.Length-1 && _killedCreepsInWave >= _maxCreepsToKill) {
-            Network_arenaEnabled = false;
+            _arenaEnabled = false;
             _killedCreepsInWave = 0;
-            Network_currentWave = 0;
+            _currentWave = 0;
 
             _setArenaSlot = null;                
             return;
@@ -99,7 +99,7 @@ public class CreepArena : NetworkBehaviour // GENERIC SCRIPT! will be used for b
         
         if (_killedCreepsInWave >= _setArenaSlot._creepArenaWaves[_currentWave]._creepCount) {
             _killedCreepsInWave = 0;
-            Network_currentWave = _currentWave + 1;
+            _currentWave = _currentWave + 1;
         }
     }
     
@@ -121,7 +121,7 @@ public class CreepArena : NetworkBehaviour // GENERIC SCRIPT! will be used for b
         
         // If previously unassigned, begin arena session.
         Init_ArenaSession();
-        Network_arenaEnabled = true;
+        _arenaEnabled = true;
         _arenaWasEnabled = true;
     }
 

@@ -30,8 +30,8 @@ public class CreepLineOfSight : MonoBehaviour {
 
         if (_baseCreep._isDeAggroed) {return;} // Override to disable aggro detection if the cnp boss animation has been played or is currently setting up.
         
-        if (_baseCreep.Network_aggroedNetObj) {return;} // Must be unaggroed.
-        if (_baseCreep._currentCreepCondition != CreepCondition.Alive) {return;}
+        if (_baseCreep._aggroedNetObj) {return;} // Must be unaggroed.
+        if (_baseCreep._currentCreepCondition != CreepCondition.Active) {return;}
         if (_baseCreep._scriptCreep._creepHostilityCondition != CreepHostilityCondition.Hostile) {return;} // Only hostile creeps can be allowed to gain aggro.
         
         // Do something with PLAYER objects!!!
@@ -53,7 +53,7 @@ public class CreepLineOfSight : MonoBehaviour {
             // Aggro towards player...
             _baseCreep.Rpc_PlayAggroIcon(1); // 0 is interested sfx ('wild', '!' used when scans a player within interest radius).
             _baseCreep._pathFindCtrl._blocked = false;
-            _baseCreep.Network_aggroedNetObj = _netObj;
+            _baseCreep._aggroedNetObj = _netObj;
         }
     }
 
@@ -65,13 +65,13 @@ public class CreepLineOfSight : MonoBehaviour {
             _coneCollider.GetComponent<MeshCollider>().enabled = false;
             return;
         }
-        if (_baseCreep._currentCreepCondition != CreepCondition.Alive) {
+        if (_baseCreep._currentCreepCondition != CreepCondition.Active) {
             _coneCollider.GetComponent<MeshCollider>().enabled = false;
             _interestBuffer = 1f;
             _isInterested = false;
             return;
         }
-        _coneCollider.GetComponent<MeshCollider>().enabled = !_baseCreep.Network_aggroedNetObj;
+        _coneCollider.GetComponent<MeshCollider>().enabled = !_baseCreep._aggroedNetObj;
 
         _awarenessRadius = _baseCreep._scriptCreep._awarenessRadius;
         _awarenessChance = _baseCreep._scriptCreep._awarenessChance;
@@ -85,7 +85,7 @@ public class CreepLineOfSight : MonoBehaviour {
 
         if (_baseCreep._isDeAggroed) {return;} // Override to disable aggro detection if the cnp boss animation has been played or is currently setting up.
         
-        if (_baseCreep.Network_aggroedNetObj) {return;}
+        if (_baseCreep._aggroedNetObj) {return;}
         if (_baseCreep._scriptCreep._creepHostilityCondition != CreepHostilityCondition.Hostile) {return;} // Only hostile creeps can be allowed to gain aggro.
         
         // Behavior for interested counter...

@@ -161,7 +161,7 @@ public class CreepSpawner : NetworkBehaviour {
             
             
             _creepComponent._scriptCreep = _creepToInit;
-            _creepComponent.Network_creepNameID = _creepToInit._creepName;
+            _creepComponent._creepNameID = _creepToInit._creepName;
             _creepComponent._suppressWandererBehavior = _suppressWandererBehavior;
             
             // Dirty parenting.
@@ -187,14 +187,14 @@ public class CreepSpawner : NetworkBehaviour {
                 for (int i = 0; i < plrCols.Length; i++) {
                     if (plrCols[i] == null) {continue;}
                     
-                    _creepComponent.Network_aggroedNetObj = plrCols[i].GetComponent<NetworkIdentity>();
+                    _creepComponent._aggroedNetObj = plrCols[i].GetComponent<NetworkIdentity>();
                     break;
                 }
             }
             
             if (_creepArena) {
                 if (_creepArena._peersInArenaTrigger.Count <= 0) {return;}
-                _creepComponent.Network_aggroedNetObj = _creepArena._peersInArenaTrigger[Random.Range(0, _creepArena._peersInArenaTrigger.Count)];
+                _creepComponent._aggroedNetObj = _creepArena._peersInArenaTrigger[Random.Range(0, _creepArena._peersInArenaTrigger.Count)];
             }
         }
     }
@@ -229,7 +229,7 @@ public class CreepSpawner : NetworkBehaviour {
         bool _isFloorDetected = _physicsScene.Raycast(_randSpawn, Vector3.down, out var _hit, Mathf.Infinity, LayerMask.GetMask("Ground"), QueryTriggerInteraction.UseGlobal);
         if (_isFloorDetected) {
             
-            _creepObject.Network_currentCreepCondition = CreepCondition.Spawning; // Set Spawning Condition, so the other condition won't be immediately set...
+            _creepObject._currentCreepCondition = CreepCondition.Spawning; // Set Spawning Condition, so the other condition won't be immediately set...
             _creepObject.transform.position = _hit.point + Vector3.up * 3.65f;
             
             if (_setSpawnerRotationOnSpawn) {

@@ -11,7 +11,7 @@ public class FieldZoneInstance : NetworkBehaviour {
         set {
             if (value > _mapPartitions.Length - 1) { value = _mapPartitions.Length - 1; }
             if (value < 0) { value = _mapPartitions.Length; }
-            Network_mapPartitionIndex = value; }
+            _mapPartitionIndex = value; }
     }
     [SyncVar] public int _gameSessionIndex = 0;
     public int _GameSessionIndex {
@@ -20,7 +20,7 @@ public class FieldZoneInstance : NetworkBehaviour {
             if(value > _mapPartitions[_mapPartitionIndex]._sessionContainers.Length - 1 ) { 
                 value = _mapPartitions[_mapPartitionIndex]._sessionContainers.Length - 1; }
             if(value < 0) { value = _mapPartitions[_mapPartitionIndex]._sessionContainers.Length; }
-            Network_gameSessionIndex = value; }
+            _gameSessionIndex = value; }
     }
 
     [Header("Field Zone Map Partitions")]
@@ -82,7 +82,7 @@ public class FieldZoneInstance : NetworkBehaviour {
 
             for(int i = 0; i < _mapPartitions[p]._fieldZonePortals.Length; i++) {
                 FieldZonePortal _portal = _mapPartitions[p]._fieldZonePortals[i];
-                _portal.Network_hidePortal = true; }
+                _portal._hidePortal = true; }
 
             for(int s = 0; s < _mapPartitions[p]._sessionContainers.Length; s++) {
 
@@ -131,8 +131,8 @@ public class FieldZoneInstance : NetworkBehaviour {
 
             for(int i = 0; i < _partition._fieldZonePortals.Length; i++) {
                 FieldZonePortal _portal = _partition._fieldZonePortals[i];
-                _portal.Network_hidePortal = false;
-                _portal.Network_isPortalOpen = false; }
+                _portal._hidePortal = false;
+                _portal._isPortalOpen = false; }
 
             for(int o = 0; o < _session._networkObjectsToEnable.Length; o++) {
                 if(_session._networkObjectsToEnable[o].GetComponent<CreepSpawner>()) {
@@ -141,7 +141,7 @@ public class FieldZoneInstance : NetworkBehaviour {
 
                 if(_session._networkObjectsToEnable[o].GetComponent<FieldZonePortal>()) {
                     FieldZonePortal _portal = _session._networkObjectsToEnable[o].GetComponent<FieldZonePortal>();
-                    _portal.Network_isPortalOpen = true; }
+                    _portal._isPortalOpen = true; }
             }
         }
     }
@@ -157,7 +157,7 @@ public class FieldZoneInstance : NetworkBehaviour {
             if (_mapInstance._peersInInstance[i] == null) { continue; }
 
             Player _portalPlayer = _mapInstance._peersInInstance[i].GetComponent<Player>();
-            _portalPlayer.Network_currentGameCondition = GameCondition.Loading_Game; }
+            _portalPlayer._currentGameCondition = GameCondition.Loading_Game; }
 
         if (isServer && isClient && (Player._mainPlayer.gameObject.scene == gameObject.scene)) {
             _mapInstance.Destroy_HostCameraColliders(); }
@@ -182,8 +182,8 @@ public class FieldZoneInstance : NetworkBehaviour {
             if (_mapInstance._peersInInstance[i] == null) { continue; }
 
             Player _peer = _mapInstance._peersInInstance[i].GetComponent<Player>();
-            _peer.Network_currentGameCondition = GameCondition.In_Game;
-            _peer.Network_currentPlayerCondition = PlayerCondition.Active;
+            _peer._currentGameCondition = GameCondition.In_Game;
+            _peer._currentPlayerCondition = PlayerCondition.Active;
 
             if (isServer && isClient && (Player._mainPlayer.gameObject.scene == gameObject.scene)) {
                 _mapInstance.Spawn_HostCameraColliders(); }}
@@ -264,7 +264,7 @@ public class FieldZoneInstance : NetworkBehaviour {
         for(int i = 0; i < _mapPartitions[_mapPartitionIndex]._fieldZonePortals.Length; i++) {
 
             if(_mapPartitions[_mapPartitionIndex]._fieldZonePortals[i] == _lastUsedPortal) { continue; }
-            _mapPartitions[_mapPartitionIndex]._fieldZonePortals[i].Network_isPortalOpen = true; }
+            _mapPartitions[_mapPartitionIndex]._fieldZonePortals[i]._isPortalOpen = true; }
 
     }
 

@@ -364,7 +364,7 @@ public class ItemMenuCell : TabMenuCell
 		if(!_mainPlayer){ return; }
 		if(_bufferCommandRequest){ return; }
 		if(_mainPlayer._currentPlayerCondition != PlayerCondition.Active){ return; }
-		if(_mainPlayer._currentPlayerAction != PlayerAction.None){ return; }
+		if(_mainPlayer._currentPlayerAction != PlayerAction.Idle){ return; }
 		if(_mainPlayer._bufferingStatus){ return; }
 
 		PlayerInventory _pm = _mainPlayer.GetComponent<PlayerInventory>();
@@ -391,7 +391,7 @@ public class ItemMenuCell : TabMenuCell
 	{
 		if(!_mainPlayer){ return; }
 		if(_mainPlayer._currentPlayerCondition != PlayerCondition.Active){ return; }
-		if(_mainPlayer._currentPlayerAction != PlayerAction.None){ return; }
+		if(_mainPlayer._currentPlayerAction != PlayerAction.Idle){ return; }
 		if(_mainPlayer._bufferingStatus){ return; }
 		if(_bufferCommandRequest){ return; }
 		Init_CommandBuffer(0.6f);

@@ -52,8 +52,8 @@ public class FieldZonePortal : Portal {
         _minimapLastUsedIcon.enabled = _isLastUsedPortal;
 
         if(isServer) {
-            Network_isLastUsedPortal = _fieldZoneInstance._lastUsedPortal == this; }
-        Network_canUsePortal = (_peersOnPortal.Count == _fieldZoneInstance.GetComponent<MapInstance>()._peersInInstance.Count) && isServer;
+            _isLastUsedPortal = _fieldZoneInstance._lastUsedPortal == this; }
+        _canUsePortal = (_peersOnPortal.Count == _fieldZoneInstance.GetComponent<MapInstance>()._peersInInstance.Count) && isServer;
 
         for (int i = 0; i < _peersOnPortal.Count; i++) { 
             if(_peersOnPortal[i] == null) { 
@@ -66,7 +66,7 @@ public class FieldZonePortal : Portal {
     [ServerCallback] public override void OnInteract(NetworkIdentity _netID) {
         if(!_isPortalOpen) { return; }
         _fieldZoneInstance.Init_NewSession(_partitionIndex, _targetPortal._portalSpawnPoint, _targetPortal);
-        this.Network_isPortalOpen = false;
+        this._isPortalOpen = false;
     }
 
     public override void OnDrawGizmos() {

@@ -38,7 +38,7 @@ public class PlayerInteract : NetworkBehaviour
             {
                 return true;
             }
-            else if (_player._currentPlayerAction != PlayerActionState.Idling || _player._currentPlayerCondition != PlayerCondition.Active)
+            else if (_player._currentPlayerAction != PlayerAction.Idle || _player._currentPlayerCondition != PlayerCondition.Active)
             {
                 return true;
             }
@@ -132,7 +132,7 @@ public class PlayerInteract : NetworkBehaviour
         if (_interactableObj.GetComponent<ItemObject>())
         {
             ItemObject _itemObj = _interactableObj.GetComponent<ItemObject>();
-            if (_itemObj._isPickedUp || (_itemObj._currencyDropAmount > 0 && _itemObj.Network_taggedID))
+            if (_itemObj._isPickedUp || (_itemObj._currencyDropAmount > 0 && _itemObj._taggedID))
             {
                 _interactReticleObject.gameObject.SetActive(false);
                 return;
@@ -215,7 +215,7 @@ public class PlayerInteract : NetworkBehaviour
             if (_colliders[i].gameObject.TryGetComponent<ItemObject>(out _foundItemObj))
             {
                 if (!_foundItemObj) continue;
-                if (_foundItemObj.Network_taggedID && _foundItemObj.Network_taggedID != netIdentity) continue;
+                if (_foundItemObj._taggedID && _foundItemObj._taggedID != netIdentity) continue;
                 Handle_ItemObjectInteractQueue(_foundItemObj);
                 break;
             }
@@ -250,7 +250,7 @@ public class PlayerInteract : NetworkBehaviour
             if (_colliders[i].gameObject.TryGetComponent<PortalPodium>(out _portalPodium))
             {
                 if (_pMove._currentMovementAction == MovementAction.Jumping) continue;
-                FieldZoneInstance _fZI = _player.Network_playerMapInstance.GetComponent<FieldZoneInstance>();
+                FieldZoneInstance _fZI = _player._playerMapInstance.GetComponent<FieldZoneInstance>();
                 if (_fZI != _portalPodium._fieldZoneInstance) return;
                 if (_portalPodium._podiumActivated) continue;
                 Handle_PortalPodiumInteractQueue(_portalPodium);
@@ -324,7 +324,7 @@ public class PlayerInteract : NetworkBehaviour
     [Command]
     private void Cmd_InteractWithPortal(NetworkIdentity _playerID, Portal _portal)
     {
-        _pCombat.Network_currentSheathCondition = WeaponSheatheCondition.PutAway;
+        _pCombat._currentSheathCondition = WeaponSheatheCondition.PutAway;
         _portal.OnInteract(_playerID);
         _currentCommandBuffer = 2.35f;
     }
@@ -537,7 +537,7 @@ public class PlayerInteract : NetworkBehaviour
     [Command]
     private void Cmd_InteractWithPortalPodium(NetworkIdentity _playerID, int _podiumIndex)
     {
-        FieldZoneInstance _fZI = _player.Network_playerMapInstance.GetComponent<FieldZoneInstance>();
+        FieldZoneInstance _fZI = _player._playerMapInstance.GetComponent<FieldZoneInstance>();
         _fZI._sessionPortalPodiums[_podiumIndex].OnInteract(_playerID);
 
         _currentCommandBuffer = 2.35f;
@@ -563,7 +563,7 @@ public class PlayerInteract : NetworkBehaviour
         if (!_isInteractionInput)
             return;
 
-        FieldZoneInstance _fZI = _player.Network_playerMapInstance.GetComponent<FieldZoneInstance>();
+        FieldZoneInstance _fZI = _player._playerMapInstance.GetComponent<FieldZoneInstance>();
 
         for (int i = 0; i < _fZI._sessionPortalPodiums.Length; i++)
         {

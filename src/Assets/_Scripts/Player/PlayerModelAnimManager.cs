@@ -212,7 +212,7 @@ public class PlayerModelAnimManager : MonoBehaviour
         if (_player.isServer)
         {
             StatusEntity component = _player.GetComponent<StatusEntity>();
-            int network_currentStamina = component.Network_currentStamina = component._currentStamina - GameManager._current._statLogics._dashStaminaCost;
+            int network_currentStamina = component._currentStamina = component._currentStamina - GameManager._current._statLogics._dashStaminaCost;
             _player.GetComponent<StatusEntity>().Change_Stamina(network_currentStamina);
         }
         Player mainPlayer = Player._mainPlayer;

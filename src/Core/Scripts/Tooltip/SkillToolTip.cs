@@ -102,7 +102,7 @@ public class SkillToolTip : TooltipElement
 				                                          _scriptSkill._skillType);
 
 				// display if skill is targeted.
-				if(_scriptSkill._skillTargetType != SkillTargetType.None)
+				if(_scriptSkill._skillTargetType != SkillTargetType.NoTargetNeeded)
 				{
 					_toolTipDescription.text += "Requires a target to cast. ";
 				}

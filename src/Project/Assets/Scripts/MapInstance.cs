@@ -174,7 +174,7 @@ public class MapInstance : NetworkBehaviour
         int _weatherCheckRNG = UnityEngine.Random.Range(0, 2);
 
         if (_mapVisuals._weatherParticleSystem != null && _weatherCheckRNG == 1)
-            Network_isWeatherEnabled = true;
+            _isWeatherEnabled = true;
 
         _environmentLights = _environmentGroup.GetComponentsInChildren<Light>();
         _environmentRenders = _environmentGroup.GetComponentsInChildren<Renderer>();
@@ -283,7 +283,7 @@ public class MapInstance : NetworkBehaviour
     void Handle_InstanceRuntime()
     {
         if (!NetworkServer.active) { return; }
-        Network_instanceWorldTime = GameWorldManager._current._worldTime; //!!makeshift DNC-cycle transition!!//
+        _instanceWorldTime = GameWorldManager._current._worldTime; //!!makeshift DNC-cycle transition!!//
 
         Handle_PeersInInstance();
         Handle_Audio();
@@ -305,7 +305,7 @@ public class MapInstance : NetworkBehaviour
                 _peersInInstance.RemoveAt(i);
                 continue;
             }
-            _peersInInstance[i].GetComponent<Player>().Network_playerMapInstance = this;
+            _peersInInstance[i].GetComponent<Player>()._playerMapInstance = this;
         }
         if (_peersInInstance.Count > 0) return;
         if (!_availableToUnload) return;
@@ -356,7 +356,7 @@ public class MapInstance : NetworkBehaviour
     {
         int _percent = UnityEngine.Random.Range(0, 100);
         if (_percent > _mapVisuals._chanceForWeather) return;
-        Network_isWeatherEnabled = !_isWeatherEnabled;
+        _isWeatherEnabled = !_isWeatherEnabled;
     }
 
     void Handle_InstanceDirectionalLightWeather(ref VisualState _visState)

@@ -288,7 +288,7 @@ public class PlayerRaceModel : MonoBehaviour
 		{
 			PlayerVisual _visual = GetComponentInParent<PlayerVisual>();
 			PlayerCombat _playerCombat = GetComponentInParent<PlayerCombat>();
-			if (_visual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerAction.None) return;
+			if (_visual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerAction.Idle) return;
 			if (_playerCombat._isAirAttacked) return;
 		}
 		if (!_isIdleAnim || !_canAltIdleAnim) return;

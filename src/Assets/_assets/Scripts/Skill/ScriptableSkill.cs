@@ -83,7 +83,7 @@ public class ScriptableSkill : ScriptableObject
                     }
                 }
             }
-            if (_targetting.Network_syncSelectedEntity == null && _skillTargetType != SkillTargetType.NoTargetNeeded)
+            if (_targetting._syncSelectedEntity == null && _skillTargetType != SkillTargetType.NoTargetNeeded)
             {
                 return;
             }
@@ -135,7 +135,7 @@ public class ScriptableSkill : ScriptableObject
                     }
                 }
             }
-            if (_targetting.Network_syncSelectedEntity == null && _skillTargetType != SkillTargetType.NoTargetNeeded)
+            if (_targetting._syncSelectedEntity == null && _skillTargetType != SkillTargetType.NoTargetNeeded)
             {
                 return;
             }

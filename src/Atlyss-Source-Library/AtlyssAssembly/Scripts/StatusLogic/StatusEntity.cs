@@ -82,6 +82,62 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 		}
 	}
 
+	// Keeps _appliedConditions index-aligned with _syncConditions, starting and ending each condition's effect and UI entry.
+	void OnConditionsUpdated(SyncList<string>.Operation _op, int _index, string _oldItem, string _newItem)
+	{
+		switch (_op)
+		{
+			case SyncList<string>.Operation.OP_ADD:
+			case SyncList<string>.Operation.OP_INSERT:
+				if (_appliedConditions.Count < _syncConditions.Count) { Start_Condition(_index, _newItem); }
+				break;
+			case SyncList<string>.Operation.OP_SET:
+				End_Condition(_index);
+				Start_Condition(_index, _newItem);
+				break;
+			case SyncList<string>.Operation.OP_REMOVEAT:
+				End_Condition(_index);
+				break;
+			case SyncList<string>.Operation.OP_CLEAR:
+				for (int i = _appliedConditions.Count - 1; i >= 0; i--) { End_Condition(i); }
+				break;
+		}
+	}
+
+	void Start_Condition(int _index, string _conditionName)
+	{
+		ScriptableCondition _condition = Array.Find(Resources.LoadAll<ScriptableCondition>(string.Empty), c => c._conditionName == _conditionName);
+		if (!_condition) { Debug.LogError("No condition named " + _conditionName + " found in Resources."); return; }
+
+		ConditionData _data = new ConditionData { _scriptableCondition = _condition, _currentDuration = _condition._duration };
+		_appliedConditions.Insert(Mathf.Min(_index, _appliedConditions.Count), _data);
+
+		if (_condition._conditionEffectPrefab) { _data._conditionEffect = Instantiate(_condition._conditionEffectPrefab, transform); }
+		if (isServer && _condition._repeatRate <= 0) { _condition.Init_ConditionEffect(this); }
+		if (isLocalPlayer && _condition._displayConditionOnUI) { InGameUI._current.Add_ConditionListEntry(_data); }
+	}
+
+	void End_Condition(int _index)
+	{
+		if (_index < 0 || _index >= _appliedConditions.Count) { return; }
+
+		ConditionData _data = _appliedConditions[_index];
+		_appliedConditions.RemoveAt(_index);
+		_data._currentDuration = 0f;
+
+		if (isServer) { _data._scriptableCondition.End_ConditionEffect(this); }
+		if (_data._conditionEffect) { Destroy(_data._conditionEffect); }
+		if (!isLocalPlayer) { return; }
+
+		List<ConditionListDataEntry> _entries = InGameUI._current._conditionDataEntries;
+		for (int i = _entries.Count - 1; i >= 0; i--)
+		{
+			if (_entries[i]._conditionData != _data) { continue; }
+			Destroy(_entries[i].gameObject);
+			_entries.RemoveAt(i);
+		}
+	}
+
 	private void Update()
 	{
 		Handle_ServerParams();

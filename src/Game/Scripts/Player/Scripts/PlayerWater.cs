@@ -71,7 +71,7 @@ public class PlayerWater : MonoBehaviour
         _pVisual._waterExitEffect.Stop();
 
         if (_pVisual.isServer)
-            _pVisual.Network_movementAnimSpeedMod = _pVisual._movementAnimSpeedMod - 0.55f;
+            _pVisual._movementAnimSpeedMod = _pVisual._movementAnimSpeedMod - 0.55f;
 
         _pSound._aSrcGeneral.PlayOneShot(_pSound._waterEnter, 0.45f);
     }
@@ -110,7 +110,7 @@ public class PlayerWater : MonoBehaviour
         _pVisual._waterExitEffect.Play();
 
         if (_pVisual.isServer)
-            _pVisual.Network_movementAnimSpeedMod = _pVisual._movementAnimSpeedMod + 0.55f;
+            _pVisual._movementAnimSpeedMod = _pVisual._movementAnimSpeedMod + 0.55f;
 
         if(_pSound._aSrcGeneral.enabled)
             _pSound._aSrcGeneral.PlayOneShot(_pSound._waterExit, 0.45f);

@@ -52,7 +52,7 @@ public class ScriptableStatusCondition : ScriptableCondition
 
         if(!_usePercentageOfMaxMana)
         {
-            _targetEntity.Network_currentMana = _targetEntity._currentMana + _applyMana;
+            _targetEntity._currentMana = _targetEntity._currentMana + _applyMana;
         }
         else
         {
@@ -68,7 +68,7 @@ public class ScriptableStatusCondition : ScriptableCondition
                 percentageMaxMana = _applyMana * _targetEntity._isCreep._statStruct._maxMana / 100;
             }
 
-            _targetEntity.Network_currentMana = _targetEntity._currentMana + percentageMaxMana;
+            _targetEntity._currentMana = _targetEntity._currentMana + percentageMaxMana;
         }
     }
 
@@ -89,7 +89,7 @@ public class ScriptableStatusCondition : ScriptableCondition
             _targetEntity.Subtract_health(_endApplyHealth);
         }
 
-        _targetEntity.Network_currentMana = _targetEntity._currentMana + _endApplyMana;
+        _targetEntity._currentMana = _targetEntity._currentMana + _endApplyMana;
     }
 
     private void OnValidate()

@@ -32,7 +32,7 @@ public class QuickSwapWeaponGUI : MonoBehaviour
         _weaponQuickSwapSlot.isEnabled = !_pc._isUsingAltWeapon;
 
         // Turn GUI off and on, simple.
-        if (_player._currentPlayerAction != PlayerActionState.Idle || _player._currentPlayerCondition != PlayerCondition.Active || _pc._isChargingWeapon)
+        if (_player._currentPlayerAction != PlayerAction.Idle || _player._currentPlayerCondition != PlayerCondition.Active || _pc._isChargingWeapon)
         {
             _weaponQuickSwapIcon.color = Color.gray;
             _altWeaponQuickSwapIcon.color = Color.gray;

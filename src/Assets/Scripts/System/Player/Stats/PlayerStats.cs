@@ -103,6 +103,21 @@ public partial class PlayerStats : NetworkBehaviour
             OnAttributesUpdated(0, i, new AttributeStruct(), _syncAttributes[i]);
         }
     }
+
+    void OnAttributesUpdated(SyncList<AttributeStruct>.Operation _op, int _index, AttributeStruct _oldItem, AttributeStruct _newItem)
+    {
+        _playerAttributes.Clear();
+        for (int i = 0; i < _syncAttributes.Count; i++) { _playerAttributes.Add(_syncAttributes[i]); }
+
+        if (isLocalPlayer && TabMenu._current && TabMenu._current._statsCell)
+        {
+            StatsMenuCell _statsCell = TabMenu._current._statsCell;
+            for (int i = _statsCell._listDataEntries.Count; i < _playerAttributes.Count; i++) { _statsCell.Create_StatListData(_playerAttributes[i]); }
+        }
+
+        if (isServer && _op == SyncList<AttributeStruct>.Operation.OP_SET && _playerAttributes.Count >= GameManager._current._statLogics._statAttributes.Length)
+        { Apply_StatCalculations(); }
+    }
     
     void Update()
     {

@@ -285,9 +285,9 @@ public class ItemObjectVisual : NetworkBehaviour
             base.transform.Translate(_followDirection * 17.85f * Time.deltaTime);
         }
 
-        if (_itemObject.Network_taggedID) 
+        if (_itemObject._taggedID) 
         {  
-            if (_itemObject.Network_taggedID != Player._mainPlayer.netIdentity)  
+            if (_itemObject._taggedID != Player._mainPlayer.netIdentity)  
             {
                 _itemVisualSpriteRend.color = Color.Lerp(_itemVisualSpriteRend.color, Color.grey, 0.25f * Time.deltaTime);
             } else 

@@ -237,7 +237,7 @@ public class ItemListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerEx
     #region --- Highlighted Input Requests ---     
     void inputRequests_Highlighted()
     {
-        if (Player._mainPlayer._currentPlayerAction != Player.ActionStates.IDLE) { return; }
+        if (Player._mainPlayer._currentPlayerAction != PlayerAction.Idle) { return; }
         if (_parentItemSlotUI) { _parentItemSlotUI.GetComponent<Button>().Select(); }
 
         if (TabMenu._current._itemCell._bufferCommandRequest) { return; }

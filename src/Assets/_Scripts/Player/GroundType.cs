@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GroundType : MonoBehaviour
+{
+    public GroundMaterial groundMaterial = GroundMaterial.Basic;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SpawnPoint : MonoBehaviour
+{
+    public string _spawnPointTag = "startPoint";
+}

@@ -1,0 +1,55 @@
+// Stand-in for UnityEngine's Animator, AnimatorStateInfo, RuntimeAnimatorController (engine, not rebuilt): parameters, layer weights and the state each Play/CrossFade asks for are kept; nothing animates and no animation event fires.
+using System.Collections.Generic;
+namespace UnityEngine
+{
+    public class RuntimeAnimatorController : Object { }
+
+    public struct AnimatorStateInfo
+    {
+        internal string _name;
+        public bool IsName(string name) => _name != null && (name == _name || name.EndsWith("." + _name));
+    }
+
+    public class Animator : Behaviour
+    {
+        Dictionary<int, object> _params = new Dictionary<int, object>();
+        Dictionary<int, string> _states = new Dictionary<int, string>();
+        Dictionary<int, float> _weights = new Dictionary<int, float>();
+
+        public static int StringToHash(string name)
+        {
+            unchecked { uint h = 2166136261; foreach (char c in name) h = (h ^ c) * 16777619; return (int)h; }
+        }
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public float speed { get; set; } = 1f;
+
+        T Get<T>(int id) { return _params.TryGetValue(id, out object v) && v is T t ? t : default; }
+        void Set(int id, object v) => _params[id] = v;
+        public void SetFloat(string name, float v) => Set(StringToHash(name), v);
+        public void SetFloat(int id, float v) => Set(id, v);
+        public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
+        public float GetFloat(string name) => Get<float>(StringToHash(name));
+        public float GetFloat(int id) => Get<float>(id);
+        public void SetBool(string name, bool v) => Set(StringToHash(name), v);
+        public void SetBool(int id, bool v) => Set(id, v);
+        public bool GetBool(string name) => Get<bool>(StringToHash(name));
+        public bool GetBool(int id) => Get<bool>(id);
+        public void SetInteger(string name, int v) => Set(StringToHash(name), v);
+        public void SetInteger(int id, int v) => Set(id, v);
+        public int GetInteger(string name) => Get<int>(StringToHash(name));
+        public int GetInteger(int id) => Get<int>(id);
+        // A trigger stays set until ResetTrigger (no state machine consumes it here).
+        public void SetTrigger(string name) => Set(StringToHash(name), true);
+        public void SetTrigger(int id) => Set(id, true);
+        public void ResetTrigger(string name) => Set(StringToHash(name), false);
+        public void ResetTrigger(int id) => Set(id, false);
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { _states[layer < 0 ? 0 : layer] = stateName; }
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f) => Play(stateName, layer, normalizedTimeOffset);
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateName, layer, 0f);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { _states.TryGetValue(layerIndex, out string n); return new AnimatorStateInfo { _name = n }; }
+        public float GetLayerWeight(int layerIndex) { return _weights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f; }
+        public void SetLayerWeight(int layerIndex, float weight) => _weights[layerIndex] = weight;
+    }
+}
