@@ -1,5 +1,6 @@
 // The start: the main scene (build index 1), the managers it holds on the objects their GetComponent calls imply, and their links.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Mirror;
 using MilkShake;
@@ -36,16 +37,17 @@ public static partial class Host
         Go("_EventSystem").AddComponent<EventSystem>();
         BuildSettingsManager();
 
-        // Main camera rig.
-        var camGo = Go("Main Camera");
+        // Camera rig: CameraFunction turns and follows; the main camera (with its collision dolly) is its child.
+        var rig = Go("CameraRig");
+        var camFn = rig.AddComponent<CameraFunction>();
+        var camGo = Go("Main Camera", rig.transform);
         camGo.tag = "MainCamera";
-        var cam = camGo.AddComponent<Camera>();
+        camGo.transform.localPosition = new Vector3(0f, 0f, -4f);
+        camFn._mainCamera = camGo.AddComponent<Camera>();
         camGo.AddComponent<AudioListener>();
         camGo.AddComponent<CameraCollision>();
         camGo.AddComponent<WaterCamera>();
         camGo.AddComponent<Scr_QualityCrush>();
-        var camFn = camGo.AddComponent<CameraFunction>();
-        camFn._mainCamera = cam;
         camFn._UICamera = Child<Camera>(camGo.transform, "UICamera", false);
         camFn.MyShaker = camGo.AddComponent<Shaker>();
 
@@ -151,6 +153,30 @@ public static partial class Host
         Range(sm, 0.1f, 20f, "_cameraSensitivitySlider");
         Range(sm, 1f, 30f, "_cameraSmoothingSlider");
         Range(sm, -2f, 2f, "_cameraHorizPosSlider", "_cameraVertPosSlider");
+
+        // The widgets start at the profile's defaults, as the scene holds them before a settings.json exists.
+        var d = new SettingsProfile();
+        foreach (var (slider, v) in new[] { ("_masterVolumeSlider", d._masterVolume), ("_gameVolumeSlider", d._gameVolume), ("_guiVolumeSlider", d._guiVolume),
+            ("_ambienceVolumeSlider", d._ambienceVolume), ("_musicVolumeSlider", d._musicVolume), ("_voiceVolumeSlider", d._voiceVolume),
+            ("_cameraFieldOfViewSlider", d._cameraFieldOfView), ("_cameraSensitivitySlider", d._cameraSensitivity), ("_cameraSmoothingSlider", d._cameraSmoothing),
+            ("_cameraHorizPosSlider", d._cameraHoriz), ("_cameraVertPosSlider", d._cameraVert) })
+            Get<Slider>(sm, slider).value = v;
+        Link(sm, "_fullScreenToggle", "_anisoTropicTexturingToggle", "_vSyncToggle", "_cameraBitCrushShaderToggle", "_cameraUnderwaterShaderToggle",
+            "_cameraShakeToggle", "_jiggleBonesToggle", "_goreEffectToggle", "_limitProportionsToggle", "_muteAllSoundToggle", "_muteMusicToggle",
+            "_inputStrafeWhileHoldingWeapon", "_inputStrafeWhileCastingOffensiveSkill", "_networkDisplayHostTag", "_networkDisplayLocalNameTag", "_networkFlagPvPOnMapEnter");
+        foreach (var (toggle, v) in new[] { ("_anisoTropicTexturingToggle", d._anisotropicTextureSetting), ("_vSyncToggle", d._isVsync),
+            ("_cameraUnderwaterShaderToggle", d._cameraUnderwaterShaderEnabled), ("_cameraShakeToggle", d._cameraShakeEnabled),
+            ("_inputStrafeWhileHoldingWeapon", d._inputStrafeWhileHoldingWeapon), ("_inputStrafeWhileCastingOffensiveSkill", d._inputStrafeWhileCastingOffensiveSkill),
+            ("_networkDisplayHostTag", d._networkDisplayHostTag), ("_networkDisplayLocalNameTag", d._networkDisplayLocalPlayerNameTag) })
+            Get<Toggle>(sm, toggle).isOn = v;
+        Link(sm, "_fullScreenResolutionDropdown", "_antiAliasingDropdown", "_textureFilterDropdown", "_textureQualityDropdown", "_cameraRenderDistanceDropdown");
+        foreach (var (dropdown, options, v) in new[] { ("_antiAliasingDropdown", "Off,2x,4x,8x", d._antiAliasingSetting), ("_textureFilterDropdown", "Bilinear,Point", d._textureFilterSetting),
+            ("_textureQualityDropdown", "Full,Half,Quarter", d._textureQualitySetting), ("_cameraRenderDistanceDropdown", "Near,Medium,Far,Very Far", d._cameraRenderDistanceValue) })
+        {
+            var dd = Get<Dropdown>(sm, dropdown);
+            dd.AddOptions(options.Split(',').ToList());
+            dd.value = v;
+        }
     }
 
     static GameObject BuildInGameUI()
@@ -219,6 +245,7 @@ public static partial class Host
         Set(items, "_playerRaceModelDisplays", races.Select(r => UnityEngine.Object.Instantiate(r._raceModel, modelBox.transform).GetComponent<PlayerRaceModel>()).ToArray());
         Set(items, "_equipSlots", EquipSlots(items.transform));
         Set(equips, "_equipSlots", EquipSlots(equips.transform));
+        Link(equips, "_weaponSlotDisplay", "_altWeaponSlotDisplay");
         LinkArray(equips, "_equipFilterButtons", 8);
         return go;
     }

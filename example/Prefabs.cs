@@ -19,6 +19,8 @@ public static partial class Host
         if (ui) go.AddComponent<RectTransform>();
         return go;
     }
+    /// <summary>An asset the prefab references that the data folder doesn't hold.</summary>
+    static T Asset<T>(string name) where T : ScriptableObject { var a = ScriptableObject.CreateInstance<T>(); a.name = name; return a; }
     static GameObject Done(GameObject prefab) { EngineHost.FillPlaceholders(prefab); return prefab; }
 
     static void BuildPrefabs()
@@ -55,6 +57,7 @@ public static partial class Host
     static GameObject Entry<T>(string name, System.Action<T> wire) where T : Component
     {
         var go = Prefab(name, true);
+        go.AddComponent<Image>();   // the entry's backdrop
         var c = go.AddComponent<T>();
         wire?.Invoke(c);
         return Done(go);
@@ -86,7 +89,7 @@ public static partial class Host
         var model = Go("Model", t);
         model.AddComponent<Animator>();
         model.AddComponent<PlayerModelAnimManager>();
-        var render = model.AddComponent<RenderModify>();
+        var render = go.AddComponent<RenderModify>();   // on the root: RaceModelEquipDisplay looks for it in its parents
         render._objModel = go;
 
         rm._baseBodyMesh = Skin(t, "BodyMesh", 4);
@@ -119,8 +122,8 @@ public static partial class Host
             for (int i = 0; i < 4; i++) Skin(box.transform, c + "_" + i, 1);
             Set(ed, c, box.transform);
         }
-        ed._neckCollarMesh = Child<MeshFilter>(t, "NeckCollar", false);
-        ed._shoulderPadRenders = Children<MeshFilter>(t, "ShoulderPad", 2, false);
+        ed._neckCollarMesh = MeshObj(t, "NeckCollar");
+        ed._shoulderPadRenders = new[] { MeshObj(t, "ShoulderPad_L"), MeshObj(t, "ShoulderPad_R") };
         ed._capeContainer = Go("Cape", t);
         ed._backWeaponRenderContainer = Weapons(t, "BackWeapons");
         ed._hipWeaponRenderContainer = Weapons(t, "HipWeapons");
@@ -153,6 +156,12 @@ public static partial class Host
             Skin(holder.transform, "mesh", 1);
         }
         return box.transform;
+    }
+    static MeshFilter MeshObj(Transform parent, string name)
+    {
+        var f = Child<MeshFilter>(parent, name, false);
+        f.gameObject.AddComponent<MeshRenderer>();
+        return f;
     }
     static Transform Weapons(Transform parent, string name)
     {
@@ -189,6 +198,7 @@ public static partial class Host
         go.AddComponent<NetworkIdentity>();
         go.AddComponent<NetworkTransform>();
         var cc = go.AddComponent<CharacterController>();
+        cc.center = new Vector3(0f, 1f, 0f);
         var player = go.AddComponent<Player>();
         var move = go.AddComponent<PlayerMove>();
         go.AddComponent<PlayerStats>();
@@ -206,6 +216,12 @@ public static partial class Host
         go.AddComponent<ChatBehaviour>();
         var status = go.AddComponent<StatusEntity>();
         Set(move, "_playerController", cc);
+        combat._unarmedScriptableWeaponType = Resources.Load<ScriptableWeaponType>("_weaponType/weaponType_unarmed") ?? Asset<ScriptableWeaponType>("weaponType_unarmed");
+        combat._currentScriptableWeaponType = combat._unarmedScriptableWeaponType;
+        var novice = Resources.Load<ScriptablePlayerBaseClass>("_class/class_novice");
+        if (novice) Set(go.GetComponent<PlayerCasting>(), "_noviceSkills", novice._classSkills);
+        var chat = go.GetComponent<ChatBehaviour>();
+        Set(chat, "_chatTextGroups", Children<CanvasGroup>(go.transform, "ChatTextGroup", 2));
 
         Set(visual, "_raceModelContainer", Go("RaceModelContainer", go.transform).transform);
         visual._raceModelRotater = Child<RotateObject>(go.transform, "RaceModelRotater", false);
@@ -221,7 +237,7 @@ public static partial class Host
             Set(combat, col, box);
             Set(combat, dmg, box.gameObject.AddComponent<DamageCollider>());
         }
-        status._nameTagElement = Child<NameTagElement>(go.transform, "NameTag");
+        Set(status, "_nameTagElement", Child<NameTagElement>(go.transform, "NameTag"));
         Done(go);
         visual._raceModelObject = null;   // made from the race asset at spawn (PlayerVisual.Locate_RaceTag)
         visual._visualAnimator = null;

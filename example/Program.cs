@@ -1,6 +1,8 @@
 // The start: `dotnet run --project example [--data <folder>] [--server]` boots the game and runs its player loop until Application.Quit.
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 public static class Program
@@ -17,9 +19,18 @@ public static class Program
         }
 
         Host.BootToMenu(data);
+        Console.WriteLine(Host.Screen());
         // --server stands for the player pressing the menu's dedicated-server button.
         if (server) MainMenuManager._current.Init_MultiplayerServer();
-        EngineHost.RunUntilQuit();
+
+        // The player loop, one fixed step per frame, paced to real time.
+        var clock = Stopwatch.StartNew();
+        for (long frame = 1; !EngineHost.quitRequested; frame++)
+        {
+            EngineHost.Step(1);
+            long wait = (long)(frame * Time.fixedDeltaTime * 1000) - clock.ElapsedMilliseconds;
+            if (wait > 0) Thread.Sleep((int)wait);
+        }
         return 0;
     }
 }

@@ -68,7 +68,7 @@ namespace UnityEngine
         public bool drawHeightmap = true, drawTreesAndFoliage = true;
     }
 
-    /// <summary>A capsule along Y. Move slides the transform: sideways it stops at solid (non-trigger) colliders, downward it lands on the solid collider below (isGrounded, CollisionFlags.Below; steps up to the capsule's radius), upward it stops under one (Above). Colliders of its own hierarchy are ignored.</summary>
+    /// <summary>A capsule along Y. Move slides the transform: sideways it stops at solid (non-trigger) colliders, downward it lands on the solid collider below (isGrounded, CollisionFlags.Below; steps up to the capsule's radius), upward it stops under one (Above). Colliders on its object and children are ignored.</summary>
     public class CharacterController : Collider
     {
         const float Skin = 0.01f;
@@ -80,7 +80,7 @@ namespace UnityEngine
         public CollisionFlags collisionFlags { get; private set; }
         internal override PhysicsShape Shape() => PhysicsShape.Capsule(transform, center, radius, height, 1);
 
-        bool Solid(Collider c) => !c.isTrigger && c.transform.root != transform.root && !Physics.Ignores(this, c);
+        bool Solid(Collider c) => !c.isTrigger && !c.transform.IsChildOf(transform) && !Physics.Ignores(this, c);
         bool Sweep(Vector3 from, Vector3 dir, float r, float dist, out RaycastHit hit) => Physics.Sweep(from, dir, r, dist, Solid, out hit);
 
         public CollisionFlags Move(Vector3 motion)

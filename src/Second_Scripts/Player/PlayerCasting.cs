@@ -255,12 +255,11 @@ public class PlayerCasting : NetworkBehaviour
         _isCasting = false;
         _castTimer = 0f;
         _player._currentPlayerAction = PlayerAction.Idle;
+        _currentCastSkill = null;
         Apply_Cooldowns(_castSlot, _skill._skillRanks[_rank]._coolDown);
 
         _skill.Init_SkillBehavior(_statusEntity, _rank);
         Target_SkillBehavior(_castSlot, _rank);
-        _currentCastSkill = null;
-
         Rpc_CastEffect(_castSlot, 1);
     }
 

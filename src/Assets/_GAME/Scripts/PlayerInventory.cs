@@ -164,6 +164,10 @@ public class PlayerInventory : NetworkBehaviour
         _itemStruct._isEquipped = false;
         _itemStruct._isAltWeapon = false;
 
+        // -1 is no modifier; an index the equipment has no modifier slot for counts as none.
+        ScriptableEquipment _equip = _item as ScriptableEquipment;
+        if (!_equip || _equip._equipModifierSlots == null || _itemStruct._modifierIndex >= _equip._equipModifierSlots.Length) { _itemStruct._modifierIndex = -1; }
+
         if (_item._isEquipmentItem)
         {
             _remaining = 1;
