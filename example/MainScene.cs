@@ -1,6 +1,5 @@
 // The start: the main scene (build index 1), the managers it holds on the objects their GetComponent calls imply, and their links.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Mirror;
 using MilkShake;
@@ -24,10 +23,9 @@ public static partial class Host
         anm._networkObjectLibrary = new NetworkObjectLibrary { _itemObject = ItemPrefab, _creepObject = CreepPrefab };
         mim._hubMap = HubScene;
 
-        // Game data, world clock, pools.
+        // Game data and pools (the server makes its GameWorldManager when it starts).
         var game = Go("_GameManager");
         Set(game.AddComponent<GameManager>(), "_floatingTextObject", FloatingTextPrefab);
-        game.AddComponent<GameWorldManager>();
         var pool = game.AddComponent<PoolManager>();
         pool.containerParent = Go("_pool", game.transform).transform;
         pool._emptyContainerFab = EmptyPrefab;
@@ -51,11 +49,11 @@ public static partial class Host
         camFn._UICamera = Child<Camera>(camGo.transform, "UICamera", false);
         camFn.MyShaker = camGo.AddComponent<Shaker>();
 
-        var hostConsole = Go("_HostConsole", null, true).AddComponent<HostConsole>();
+        Go("_HostConsole", null, true).AddComponent<HostConsole>();
         var load = Go("_LoadSceneManager", null, true);
         load.AddComponent<Animator>();
         load.AddComponent<LoadSceneManager>();
-        var error = Go("_ErrorPrompt", null, true).AddComponent<ErrorPromptTextManager>();
+        Go("_ErrorPrompt", null, true).AddComponent<ErrorPromptTextManager>();
 
         // Tooltips: each with a CanvasGroup and its MenuElement.
         var tips = Go("_ToolTipManager", null, true).AddComponent<ToolTipManager>();
@@ -250,15 +248,15 @@ public static partial class Host
         return go;
     }
 
-    static readonly string[] EquipTags = { "helm", "chestpiece", "leggings", "cape", "weapon", "shield", "ring" };
+    static readonly string[] EquipTags = { "Helm", "Chest", "Leggings", "Cape", "Ring", "Shield", "Weapon", "Alt Weapon" };   // PlayerEquipment's slot tags
     static EquipMenuCell_EquipSlot[] EquipSlots(Transform parent)
     {
         return EquipTags.Select((tag, i) => new EquipMenuCell_EquipSlot
         {
             _equipSlot_ID = i, _equipSlot_tag = tag,
-            _equipSlot_Icon = Child<Image>(parent, "EquipIcon_" + tag),
-            _equipSlot_emptyIcon = Child<Image>(parent, "EquipEmpty_" + tag),
-            _equipSlot_Button = Child<Button>(parent, "EquipButton_" + tag),
+            _equipSlot_Icon = Child<Image>(parent, "EquipIcon_" + i),
+            _equipSlot_emptyIcon = Child<Image>(parent, "EquipEmpty_" + i),
+            _equipSlot_Button = Child<Button>(parent, "EquipButton_" + i),
         }).ToArray();
     }
 }

@@ -19,6 +19,7 @@ public static partial class Host
         if (ui) go.AddComponent<RectTransform>();
         return go;
     }
+    static AudioClip[] Clips(string name, int count) => Enumerable.Range(0, count).Select(i => new AudioClip { name = name + "_" + i }).ToArray();
     /// <summary>An asset the prefab references that the data folder doesn't hold.</summary>
     static T Asset<T>(string name) where T : ScriptableObject { var a = ScriptableObject.CreateInstance<T>(); a.name = name; return a; }
     static GameObject Done(GameObject prefab) { EngineHost.FillPlaceholders(prefab); return prefab; }
@@ -43,6 +44,9 @@ public static partial class Host
                 var path = (string)JObject.Parse(File.ReadAllText(file))["_raceModel"];
                 if (!string.IsNullOrEmpty(path)) EngineHost.RegisterAsset(path, BuildRaceModel(Path.GetFileName(path)));
             }
+            // The other prefabs the data names (creep models, effects, projectiles, skill objects): a plain form of each kind.
+            foreach (var path in DataPrefabPaths())
+                if (!Resources.Load<GameObject>(path)) EngineHost.RegisterAsset(path, BuildDataPrefab(Path.GetFileName(path)));
             ItemPrefab = BuildItemObject();
             CreepPrefab = BuildCreepBase();
             PlayerPrefab = BuildPlayer();
@@ -88,7 +92,7 @@ public static partial class Host
 
         var model = Go("Model", t);
         model.AddComponent<Animator>();
-        model.AddComponent<PlayerModelAnimManager>();
+        model.AddComponent<PlayerModelAnimManager>()._scepterChargeEffects = Children<ParticleSystem>(model.transform, "ScepterCharge", 2, false);
         var render = go.AddComponent<RenderModify>();   // on the root: RaceModelEquipDisplay looks for it in its parents
         render._objModel = go;
 
@@ -175,6 +179,42 @@ public static partial class Host
         return box.transform;
     }
 
+    static System.Collections.Generic.IEnumerable<string> DataPrefabPaths() =>
+        Directory.GetFiles(EngineHost.resourcesPath, "*.json", SearchOption.AllDirectories)
+            .SelectMany(f => JToken.Parse(File.ReadAllText(f)).SelectTokens("$..*").OfType<JValue>())
+            .Select(v => v.Value as string).Where(v => v != null && v.StartsWith("prefab/")).Distinct();
+
+    static GameObject BuildDataPrefab(string name)
+    {
+        var go = Prefab(name);
+        if (name.StartsWith("Projectile_") || name.StartsWith("SkillObject_"))
+        {
+            // Networked hit objects: a trigger with the DamageCollider that deals the hit.
+            go.AddComponent<NetworkIdentity>();
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            go.AddComponent<SphereCollider>().isTrigger = true;
+            go.AddComponent<DamageCollider>();
+            if (name.StartsWith("Projectile_")) go.AddComponent<ProjectileObject>();
+            else go.AddComponent<SkillObject>();
+        }
+        else if (name.StartsWith("Creep_") || name.StartsWith("PolymorphModel_"))
+        {
+            // A model: animated skinned mesh, with the RenderModify that tints it.
+            var model = Go("Model", go.transform);
+            model.AddComponent<Animator>();
+            Skin(model.transform, "Mesh", 1);
+            go.AddComponent<RenderModify>()._findRendersOnStart = true;
+            Child<AudioSource>(go.transform, "Audio", false);
+        }
+        else
+        {
+            // An effect: particles and a sound.
+            go.AddComponent<ParticleSystem>();
+            go.AddComponent<AudioSource>();
+        }
+        return Done(go);
+    }
+
     static GameObject BuildItemObject()
     {
         var go = Prefab("ItemObject");
@@ -187,6 +227,14 @@ public static partial class Host
     {
         var go = Prefab("CreepObject");
         go.AddComponent<NetworkIdentity>();
+        go.AddComponent<NetworkTransform>();
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<CapsuleCollider>();
+        go.AddComponent<StatusEntity>();
+        go.AddComponent<ItemDropEntity>();
+        go.AddComponent<RenderModify>();
+        go.AddComponent<RaycastPathFinder>();
+        go.AddComponent<WanderBehavior>();
         go.AddComponent<Creep>();
         return Done(go);
     }
@@ -216,6 +264,12 @@ public static partial class Host
         go.AddComponent<ChatBehaviour>();
         var status = go.AddComponent<StatusEntity>();
         Set(move, "_playerController", cc);
+        Set(move, "_baseGravityMultiplier", 8f);   // how fast falling speeds up (the prefab's tuning)
+        var sound = go.GetComponent<PlayerSound>();
+        sound._generalSounds = Clips("general", 12);
+        sound._footstepSounds = Clips("footstep", System.Enum.GetValues(typeof(GroundMaterial)).Length);
+        sound._landSounds = Clips("land", System.Enum.GetValues(typeof(GroundMaterial)).Length);
+        Child<PlayerCastEffect>(go.transform, "CastEffect", false);
         combat._unarmedScriptableWeaponType = Resources.Load<ScriptableWeaponType>("_weaponType/weaponType_unarmed") ?? Asset<ScriptableWeaponType>("weaponType_unarmed");
         combat._currentScriptableWeaponType = combat._unarmedScriptableWeaponType;
         var novice = Resources.Load<ScriptablePlayerBaseClass>("_class/class_novice");
@@ -235,7 +289,9 @@ public static partial class Host
             var box = Child<BoxCollider>(go.transform, col, false);
             box.isTrigger = true;
             Set(combat, col, box);
-            Set(combat, dmg, box.gameObject.AddComponent<DamageCollider>());
+            var damage = box.gameObject.AddComponent<DamageCollider>();
+            damage._parentObject = go;
+            Set(combat, dmg, damage);
         }
         Set(status, "_nameTagElement", Child<NameTagElement>(go.transform, "NameTag"));
         Done(go);

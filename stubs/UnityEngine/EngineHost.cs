@@ -70,7 +70,7 @@ namespace UnityEngine
             SceneManager.ProcessPending();
             _behaviours.RemoveAll(b => b._destroyed);
             foreach (var mb in _behaviours.ToArray())
-                if (!mb._started && mb._enableCalled && !mb._destroyed) { mb._started = true; Call(mb, "Start"); }
+                if (!mb._started && mb._enableCalled && !mb._destroyed && !DyingNow(mb) && !DyingNow(mb.gameObject)) { mb._started = true; Call(mb, "Start"); }
             var live = _behaviours.Where(b => b._started).ToArray();
             foreach (var mb in live) if (mb._enableCalled && !mb._destroyed) Call(mb, "Update");
             foreach (var mb in live) if (mb._enableCalled && !mb._destroyed) Call(mb, "FixedUpdate");
@@ -222,6 +222,8 @@ namespace UnityEngine
         }
 
         // ---- destruction ----
+        // Unity gives no Start to an object destroyed (without delay) before it started.
+        static bool DyingNow(Object o) => o._destroyQueued && _pendingDestroy.Any(p => ReferenceEquals(p.obj, o) && p.due <= Time.time + 1e-5f);
         internal static void QueueDestroy(Object obj, float t) { obj._destroyQueued = true; _pendingDestroy.Add((obj, Time.time + Math.Max(0f, t))); }
         static void ProcessDestroys()
         {

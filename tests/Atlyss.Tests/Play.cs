@@ -1,0 +1,33 @@
+// Player actions several test files need, done as a player does them through the menus' own buttons.
+using System.IO;
+using System.Linq;
+using UnityEngine.UI;
+
+public static class Play
+{
+    /// <summary>Character select (state 1) → clicks the first empty slot → Create (state 2) → picks the race, types the name, waits for the stat roll, presses Create.
+    /// Returns the slot once its file is written and the menu is back at character select with that character selected.</summary>
+    public static int CreateCharacter(string nickname, int raceIndex)
+    {
+        var mmm = MainMenuManager._current;
+        var ccm = mmm.GetComponent<CharacterCreationManager>();
+        mmm.Set_MenuCondition(1);
+        var slot = SlotEntries().First(e => e._characterFileData._isEmptySlot);
+        slot.Select_CharacterData();
+        mmm.Set_MenuCondition(2);
+        Host.Run(0.1f);
+        ccm.SelectRace(raceIndex);
+        Host.Get<InputField>(ccm, "_characterNameInputField").text = nickname;
+        Host.RunUntil(() => Host.Get<Button>(ccm, "_createCharacterButton").interactable, 2f);   // the stat roll ends
+        ccm.CreateCharacter();
+        Host.Run(0.1f);
+        return slot._dataID;
+    }
+
+    /// <summary>The character select list's entries, one a slot.</summary>
+    public static CharacterSelectListDataEntry[] SlotEntries() =>
+        Host.Get<System.Collections.Generic.List<CharacterSelectListDataEntry>>(MainMenuManager._current.GetComponent<CharacterSelectManager>(), "_characterSelectEntries").ToArray();
+
+    /// <summary>Path of a saved character slot (ProfileDataManager's data folder).</summary>
+    public static string CharacterFilePath(int slot) => Path.Combine(Host.DataPath, "profileCollections", "characterProfile_" + slot);
+}
