@@ -65,6 +65,7 @@ public static partial class Host
         // In-game HUD (MainMenuManager._inGameUIObject) and in-game menu (_inGameMenuUIObject).
         var inGameUI = BuildInGameUI();
         var tabMenu = BuildTabMenu(races);
+        ItemSceneParts(pool, inGameUI, tabMenu);
 
         // The menu: MainMenuManager, CharacterSelectManager and CharacterCreationManager on one object, under a parent that state 5 disables.
         var menuRoot = Go("_MainMenu", null, true);

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static partial class Host
 {
-    static void BuildMapScene(string mapName, ZoneType zone, bool isHub)
+    static MapInstance BuildMapScene(string mapName, ZoneType zone, bool isHub)
     {
         var root = Go("_MapInstance");
         root.AddComponent<NetworkIdentity>();
@@ -35,6 +35,8 @@ public static partial class Host
         Set(map, "_skyboxCamera", Child<Camera>(root.transform, "SkyboxCamera", false));
         Set(map, "_directionalLightObj", Child<Light>(root.transform, "DirectionalLight", false));
         Set(map, "_weatherASrc", Child<AudioSource>(root.transform, "WeatherAudio", false));
+        if (isHub) BuildHubPortals();
         FinishRoots();
+        return map;
     }
 }

@@ -220,6 +220,7 @@ public static partial class Host
         var go = Prefab("ItemObject");
         go.AddComponent<NetworkIdentity>();
         go.AddComponent<ItemObject>();
+        ItemObjectParts(go);
         return Done(go);
     }
 
@@ -275,7 +276,7 @@ public static partial class Host
         var novice = Resources.Load<ScriptablePlayerBaseClass>("_class/class_novice");
         if (novice) Set(go.GetComponent<PlayerCasting>(), "_noviceSkills", novice._classSkills);
         var chat = go.GetComponent<ChatBehaviour>();
-        Set(chat, "_chatTextGroups", Children<CanvasGroup>(go.transform, "ChatTextGroup", 2));
+        BuildChat(chat);
 
         Set(visual, "_raceModelContainer", Go("RaceModelContainer", go.transform).transform);
         visual._raceModelRotater = Child<RotateObject>(go.transform, "RaceModelRotater", false);

@@ -1,40 +1,101 @@
-using UnityEngine;
+// Issue 8: character creation, character select, delete and host settings, done as a player does them from the main menu.
+using System.IO;
+using System.Linq;
 using UnityEngine.UI;
 
 public class MenusTests : GameTest
 {
-    static void Dump(List<string> log) { foreach (var l in log) if (!l.Contains("Cannot see if") && !l.StartsWith("   at")) Console.WriteLine(l); log.Clear(); }
-    static string Info(CharacterSelectListDataEntry e) => Host.Get<Text>(e, "_characterNicknameText").text + " | " + Host.Get<Text>(e, "_characterInfoText").text;
+    static MainMenuManager Menu => MainMenuManager._current;
+    static CharacterCreationManager Creation => Menu.GetComponent<CharacterCreationManager>();
+    static CharacterSelectManager Select => Menu.GetComponent<CharacterSelectManager>();
+    static string SlotText(int i) => Host.Get<Text>(Play.SlotEntries()[i], "_characterNicknameText").text + " | " + Host.Get<Text>(Play.SlotEntries()[i], "_characterInfoText").text;
+
     [Fact]
-    public void Scratch()
+    public void Create_FillsAndSavesTheCharacterFile()
     {
-        var mmm = MainMenuManager._current;
-        var ccm = mmm.GetComponent<CharacterCreationManager>();
-        var csm = mmm.GetComponent<CharacterSelectManager>();
-        Console.WriteLine("slot " + Play.CreateCharacter("Nibbs", 0));
-        Console.WriteLine("slot " + Play.CreateCharacter("Pip", 1));
-        Dump(Log);
+        Menu.Set_MenuCondition(1);
+        Play.SlotEntries()[0].Select_CharacterData();
+        Menu.Set_MenuCondition(2);
+        Creation.SelectRace(0);                         // Imp
+        Creation.Apply_EarValue(1);
+        Creation.SelectCustomizationTab(3);
+        Creation.Apply_WeaponValue(1);                  // its second starting weapon
+        Host.Get<InputField>(Creation, "_characterNameInputField").text = "Nibbs";
+        Host.Run(0.5f);                                 // the stat roll ends
+        Creation.CreateCharacter();
+        Host.Run(0.1f);
+
+        Assert.True(File.Exists(Play.CharacterFilePath(0)));
+        Assert.Equal(MainMenuCondition.CharacterSelect, Menu._mainMenuCondition);
+        Assert.Equal("Nibbs | Lv. 1 Imp Novice", SlotText(0));
+        var file = ProfileDataManager._current._characterFile;
+        Assert.Equal(1, file._appearanceProfile._setEar);
+        Assert.Equal(new[] { "Health Potion", "Leather Top*", "Leather Pants*", "Wooden Bow*" }, file._inventoryProfile.Select(i => i._itemName + (i._isEquipped ? "*" : "")));
+        // Each attribute holds the value its counter showed when the roll ended.
+        foreach (var (name, counter) in new[] { ("Strength", "_strengthCounter"), ("Mind", "_mindCounter"), ("Dexterity", "_dexterityCounter"), ("Vitality", "_vitalityCounter") })
+            Assert.Equal(Host.Get<Text>(Creation, counter).text, file._statsProfile._attributes.Single(a => a._attributeName == name)._attributeValue.ToString());
+    }
+
+    [Fact]
+    public void Select_AfterRestart_ListsBothAndDisplaysTheSelected()
+    {
+        Play.CreateCharacter("Nibbs", 0);
+        Play.CreateCharacter("Pip", 1);
         Host.BootToMenu(DataPath);
-        mmm = MainMenuManager._current; ccm = mmm.GetComponent<CharacterCreationManager>(); csm = mmm.GetComponent<CharacterSelectManager>();
-        mmm.Set_MenuCondition(1);
-        Host.Run(0.1f);
-        foreach (var e in Play.SlotEntries().Take(3)) Console.WriteLine(Info(e));
+
+        Menu.Set_MenuCondition(1);
+        Host.Run(0.05f);
+        Assert.Equal(15, Play.SlotEntries().Length);
+        Assert.Equal(new[] { "Nibbs | Lv. 1 Imp Novice", "Pip | Lv. 1 Poon Novice", "Empty Slot | -" }, Enumerable.Range(0, 3).Select(SlotText));
+
         Play.SlotEntries()[1].Select_CharacterData();
-        Host.Run(0.1f);
-        for (int i = 0; i < ccm._raceDisplayModels.Length; i++) { var m = ccm._raceDisplayModels[i]; var ed = m.GetComponent<RaceModelEquipDisplay>(); Console.WriteLine($"{i} {m.gameObject.activeSelf} {m._scriptablePlayerRace._raceName} scale {m._armatureTransform.localScale} hue {m._setSkinColorProfile._hue} wt {ed._scriptWeaponType?.name} legs {Host.Get<ScriptableArmor>(ed, "_cachedLegs")?._itemName}"); }
-        Console.WriteLine(ProfileDataManager._current._characterFile._appearanceProfile._setSkinColorProfile._hue);
-        csm.Init_DeleteCharacterPrompt(true);
-        var input = Host.Get<InputField>(csm, "_characterDeleteConfirmInput");
-        var confirm = Host.Get<Button>(csm, "_characterDeleteConfirmButton");
-        input.text = "Pipp"; Host.Run(0.05f);
-        Console.WriteLine("confirm wrong " + confirm.interactable);
-        input.text = "Pip"; Host.Run(0.05f);
-        Console.WriteLine("confirm right " + confirm.interactable);
-        csm.Init_DeleteCharacter();
-        Host.Run(0.1f);
-        Dump(Log);
-        foreach (var e in Play.SlotEntries().Take(3)) Console.WriteLine(Info(e));
-        Console.WriteLine(File.Exists(Play.CharacterFilePath(1)) + " " + Play.SlotEntries().Length);
-        Console.WriteLine(Host.Screen());
+        var models = Creation._raceDisplayModels;
+        Assert.False(models[0].gameObject.activeSelf);
+        Assert.True(models[1].gameObject.activeSelf);
+        var look = ProfileDataManager._current._characterFile._appearanceProfile;
+        Assert.Equal(new UnityEngine.Vector3(look._widthWeight, look._heightWeight, 1f), models[1]._armatureTransform.localScale);
+        var gear = models[1].GetComponent<RaceModelEquipDisplay>();
+        Assert.Same(((ScriptableWeapon)GameManager._current.LocateItem("Wooden Bow")).weaponType, gear._scriptWeaponType);
+        Assert.Equal("Leather Pants", Host.Get<ScriptableArmor>(gear, "_cachedLegs")._itemName);
+    }
+
+    [Fact]
+    public void Delete_NeedsTheExactNameThenEmptiesTheSlot()
+    {
+        Play.CreateCharacter("Nibbs", 0);
+        Select.Init_DeleteCharacterPrompt(true);
+        var typed = Host.Get<InputField>(Select, "_characterDeleteConfirmInput");
+        var confirm = Host.Get<Button>(Select, "_characterDeleteConfirmButton");
+
+        typed.text = "Nibs";
+        Host.Run(0.05f);
+        Assert.False(confirm.interactable);
+        Assert.True(File.Exists(Play.CharacterFilePath(0)));
+
+        typed.text = "Nibbs";
+        Host.Run(0.05f);
+        Assert.True(confirm.interactable);
+        Select.Init_DeleteCharacter();
+        Host.Run(0.05f);
+        Assert.False(File.Exists(Play.CharacterFilePath(0)));
+        Assert.Equal(15, Play.SlotEntries().Length);
+        Assert.Equal("Empty Slot | -", SlotText(0));
+    }
+
+    [Fact]
+    public void HostSettings_SurviveARestart()
+    {
+        foreach (var (field, value) in new[] { ("_serverNameInput", "Nibbs' Den"), ("_serverPasswordInput", "secret"), ("_serverPortInput", "7780"),
+            ("_serverMaxConnectionsInput", "8"), ("_serverMotd1Input", "Welcome"), ("_serverMotd2Input", "Be kind"), ("_serverMotd3Input", "Have fun") })
+            Host.Get<InputField>(Menu, field).text = value;
+        Menu.Save_HostSettingsToProfile();
+        Assert.True(File.Exists(Path.Combine(Host.DataPath, "profileCollections", "hostSettings.json")));
+
+        Host.BootToMenu(DataPath);
+        Assert.Equal("Nibbs' Den", Host.Get<InputField>(Menu, "_serverNameInput").text);
+        Assert.Equal("7780", Host.Get<InputField>(Menu, "_serverPortInput").text);
+        Assert.Equal("Have fun", Host.Get<InputField>(Menu, "_serverMotd3Input").text);
+        var net = AtlyssNetworkManager._current;
+        Assert.Equal(("Nibbs' Den", "secret", 8, "Welcome", "Be kind", "Have fun"), (net._serverName, net._serverPassword, net.maxConnections, net._serverMotd1, net._serverMotd2, net._serverMotd3));
     }
 }

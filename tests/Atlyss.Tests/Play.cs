@@ -30,4 +30,23 @@ public static class Play
 
     /// <summary>Path of a saved character slot (ProfileDataManager's data folder).</summary>
     public static string CharacterFilePath(int slot) => Path.Combine(Host.DataPath, "profileCollections", "characterProfile_" + slot);
+
+    /// <summary>Solo: the menu's solo mode (Set_HostMode(0)) → character select → clicks the slot → Enter Game (Select_CharacterFile);
+    /// runs until the local player stands in the hub, In_Game and Active. Returns that player.</summary>
+    public static Player StartSolo(int slot) => StartSession(slot, 0);
+
+    /// <summary>As StartSolo, hosting a multiplayer game (Set_HostMode(1)).</summary>
+    public static Player StartHost(int slot) => StartSession(slot, 1);
+
+    static Player StartSession(int slot, int hostMode)
+    {
+        var mmm = MainMenuManager._current;
+        mmm.Set_HostMode(hostMode);
+        mmm.Set_MenuCondition(1);
+        SlotEntries()[slot].Select_CharacterData();
+        mmm.GetComponent<CharacterSelectManager>().Select_CharacterFile();
+        Host.RunUntil(() => Player._mainPlayer && Player._mainPlayer._currentGameCondition == GameCondition.In_Game
+            && Player._mainPlayer._currentPlayerCondition == PlayerCondition.Active, 30f);
+        return Player._mainPlayer;
+    }
 }

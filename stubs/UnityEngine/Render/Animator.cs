@@ -1,8 +1,12 @@
-// Stand-in for UnityEngine's Animator, AnimatorStateInfo, RuntimeAnimatorController (engine, not rebuilt): parameters, layer weights and the state each Play/CrossFade asks for are kept; nothing animates and no animation event fires.
+// Stand-in for UnityEngine's Animator, AnimatorStateInfo, RuntimeAnimatorController, AnimationClip, AnimationEvent (engine, not rebuilt): parameters, layer weights and the state each Play/CrossFade asks for are kept; nothing animates. Playing a state whose clip (by name, in the controller's animationClips) has events calls them on the Animator's object at their times, as Unity's clips do, unless the layer plays another state first.
 using System.Collections.Generic;
+using System.Reflection;
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object { }
+    /// <summary>animationClips is settable here: the host builds the controller the scene's Animator would hold.</summary>
+    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
+    public class AnimationClip : Object { public float length; public AnimationEvent[] events = new AnimationEvent[0]; }
+    public class AnimationEvent { public float time, floatParameter; public int intParameter; public string functionName, stringParameter = ""; public Object objectReferenceParameter; }
 
     public struct AnimatorStateInfo
     {
@@ -45,7 +49,43 @@ namespace UnityEngine
         public void ResetTrigger(string name) => Set(StringToHash(name), false);
         public void ResetTrigger(int id) => Set(id, false);
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { _states[layer < 0 ? 0 : layer] = stateName; }
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
+        {
+            layer = layer < 0 ? 0 : layer;
+            _states[layer] = stateName;
+            _pending.RemoveAll(p => ReferenceEquals(p.a, this) && p.layer == layer);
+            foreach (var clip in runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0])
+                if (clip != null && clip.name == stateName)
+                    foreach (var e in clip.events) _pending.Add((this, layer, Time.time + e.time, e));
+        }
+
+        // Clip events due this frame run at the frame's end.
+        static readonly List<(Animator a, int layer, float due, AnimationEvent e)> _pending = new List<(Animator, int, float, AnimationEvent)>();
+        static Animator()
+        {
+            EngineHost.Resetting += () => _pending.Clear();
+            EngineHost.FrameEnd += () =>
+            {
+                foreach (var p in _pending.FindAll(x => x.due <= Time.time + 1e-5f))
+                {
+                    _pending.Remove(p);
+                    if (p.a && p.a.isActiveAndEnabled) Fire(p.a, p.e);
+                }
+            };
+        }
+        static void Fire(Animator a, AnimationEvent e)
+        {
+            foreach (var mb in a.GetComponents<MonoBehaviour>())
+            {
+                var m = mb.GetType().GetMethod(e.functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (m == null) continue;
+                var ps = m.GetParameters();
+                var t = ps.Length == 0 ? null : ps[0].ParameterType;
+                object arg = t == typeof(float) ? e.floatParameter : t == typeof(int) ? e.intParameter : t == typeof(string) ? e.stringParameter : t == typeof(AnimationEvent) ? e : (object)e.objectReferenceParameter;
+                try { m.Invoke(mb, t == null ? null : new[] { arg }); }
+                catch (TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+            }
+        }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f) => Play(stateName, layer, normalizedTimeOffset);
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f) => Play(stateName, layer, 0f);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { _states.TryGetValue(layerIndex, out string n); return new AnimatorStateInfo { _name = n }; }

@@ -427,6 +427,7 @@ public partial class PlayerStats : NetworkBehaviour
         _playerStatsProfile._classID = _syncClass;
         _playerStatsProfile._skillPoints = _currentSkillPoints;
         _playerStatsProfile._attributePoints = _currentAttributePoints;
+        _playerStatsProfile._classTier = ProfileDataManager._current._characterFile._statsProfile._classTier;
 
         _playerStatsProfile._attributes = _playerAttributes.ToArray();
 
