@@ -8,17 +8,18 @@ public static partial class Host
 {
     public static GameObject CoinPickupPrefab;
 
-    /// <summary>The item object prefab: body, the solid collider on "Interactable" that the interact sphere finds, the pickup trigger, name tag and visuals.</summary>
+    /// <summary>The item object prefab: body and its solid collider on "Interactable" (what the interact sphere finds), the pickup trigger, name tag and visuals.</summary>
     static void ItemObjectParts(GameObject go)
     {
         CoinPickupPrefab = BuildCoinPickup();
         go.AddComponent<NetworkTransform>();
         var io = go.GetComponent<ItemObject>();
         io._rb = go.AddComponent<Rigidbody>();
-        go.AddComponent<SphereCollider>().isTrigger = true;   // meets the player it flies to (ItemObjectVisual.OnTriggerEnter)
-        var body = Child<CapsuleCollider>(go.transform, "Collider", false);
-        body.gameObject.layer = LayerMask.NameToLayer("Interactable");
+        go.layer = LayerMask.NameToLayer("Interactable");
+        var body = go.AddComponent<CapsuleCollider>();   // turned off while it flies to the player (ItemObject.FixedUpdate)
         body.radius = 0.3f; body.height = 0.6f; body.center = new Vector3(0f, 0.3f, 0f);
+        var trigger = go.AddComponent<SphereCollider>();   // meets the player it flies to (ItemObjectVisual.OnTriggerEnter)
+        trigger.isTrigger = true; trigger.radius = 0.6f;
         var v = go.AddComponent<ItemObjectVisual>();
 
         var tag = Child<NameTagElement>(go.transform, "NameTag");
@@ -61,6 +62,15 @@ public static partial class Host
             var box = Go("_container" + prefab.name, pool.containerParent);
             pool.objectPools.Add(new ObjectPool { _poolTag = tag, _spawnedPrefab = prefab, _objectContainer = box, _objectPool = new List<GameObject>(), _objectCount = 3 });
         }
+    }
+
+    /// <summary>The floating number: a container it moves, holding the scaler and the text.</summary>
+    static void FloatingTextParts(FloatingValue fv)
+    {
+        var number = Go("Number", fv.transform);
+        Set(fv, "_setNumberContainer", number.transform);
+        var scale = Child<LerpScale>(number.transform, "Scale", false);
+        scale.gameObject.AddComponent<TMPro.TextMeshPro>();
     }
 
     static GameObject BuildCoinPickup()

@@ -17,6 +17,7 @@ public static partial class Host
         // Network manager: its MapInstancingManager and ProfileDataSender on the same object (AtlyssNetworkManager.Awake).
         var net = Go("_NetworkManager");
         var anm = net.AddComponent<AtlyssNetworkManager>();
+        net.AddComponent<Mirror.TelepathyTransport>();   // the transport (port from the host settings)
         var mim = net.AddComponent<MapInstancingManager>();
         net.AddComponent<ProfileDataSender>();
         anm.playerPrefab = PlayerPrefab;
@@ -29,6 +30,7 @@ public static partial class Host
         var pool = game.AddComponent<PoolManager>();
         pool.containerParent = Go("_pool", game.transform).transform;
         pool._emptyContainerFab = EmptyPrefab;
+        AddEffectPools(pool);
 
         Go("_InputControlManager").AddComponent<InputControlManager>();
         Set(Go("_AudioManager").AddComponent<AudioManager>(), "isGlobalAudioManager", true);
@@ -66,6 +68,7 @@ public static partial class Host
         var inGameUI = BuildInGameUI();
         var tabMenu = BuildTabMenu(races);
         ItemSceneParts(pool, inGameUI, tabMenu);
+        SkillsSceneParts(inGameUI);
 
         // The menu: MainMenuManager, CharacterSelectManager and CharacterCreationManager on one object, under a parent that state 5 disables.
         var menuRoot = Go("_MainMenu", null, true);
@@ -194,10 +197,12 @@ public static partial class Host
 
         Link(Child<DeathPromptManager>(go.transform, "_DeathPrompt"), "_deathPromptElement");
         Set(Child<TargetInfoDisplayManager>(go.transform, "_TargetInfo"), "_conditionIconPrefab", ConditionEntryPrefab);
+        ConditionUIParts(go);
         var zones = Child<ZoneSelectionManager>(go.transform, "_ZoneSelection");
         Link(zones, "_zoneSelectElement");
         Set(zones, "_zoneSelectPrefab", ZoneEntryPrefab);
         Set(zones, "_contentContainerPrefab", Prefab("ZoneContentContainer", true));
+        Set(zones, "_mainContainer", Go("ZoneContainers", zones.transform, true).transform);   // the page containers' parent
         LinkArray(zones, "_filterTabToolTips", 4);
         return go;
     }

@@ -36,6 +36,7 @@ public static partial class Host
         Set(map, "_directionalLightObj", Child<Light>(root.transform, "DirectionalLight", false));
         Set(map, "_weatherASrc", Child<AudioSource>(root.transform, "WeatherAudio", false));
         if (isHub) BuildHubPortals();
+        if (isHub) BuildHubMovementParts();
         FinishRoots();
         return map;
     }

@@ -50,6 +50,8 @@ public static partial class Host
             ItemPrefab = BuildItemObject();
             CreepPrefab = BuildCreepBase();
             PlayerPrefab = BuildPlayer();
+            MovementPrefabParts();
+            BuildCombatPrefabs();
         }
         finally { EngineHost.buildingPrefabs = false; }
 
@@ -71,6 +73,7 @@ public static partial class Host
     {
         var go = Prefab("FloatingText");
         var fv = go.AddComponent<FloatingValue>();
+        FloatingTextParts(fv);
         Set(fv, "_floatGradients", System.Enum.GetValues(typeof(FloatTextColor)).Cast<object>().Select(_ => ScriptableObject.CreateInstance<TMP_ColorGradient>()).ToArray());
         return Done(go);
     }
@@ -271,6 +274,7 @@ public static partial class Host
         sound._footstepSounds = Clips("footstep", System.Enum.GetValues(typeof(GroundMaterial)).Length);
         sound._landSounds = Clips("land", System.Enum.GetValues(typeof(GroundMaterial)).Length);
         Child<PlayerCastEffect>(go.transform, "CastEffect", false);
+        PlayerSkillsParts(go);
         combat._unarmedScriptableWeaponType = Resources.Load<ScriptableWeaponType>("_weaponType/weaponType_unarmed") ?? Asset<ScriptableWeaponType>("weaponType_unarmed");
         combat._currentScriptableWeaponType = combat._unarmedScriptableWeaponType;
         var novice = Resources.Load<ScriptablePlayerBaseClass>("_class/class_novice");

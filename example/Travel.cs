@@ -26,13 +26,13 @@ public static partial class Host
         box.size = size ?? new Vector3(1f, 2f, 1f);
         box.center = new Vector3(0f, box.size.y / 2f, 0f);
         if (typeof(NetworkBehaviour).IsAssignableFrom(typeof(T))) go.AddComponent<NetworkIdentity>();
-        go.AddComponent<AudioSource>();
+        if (typeof(Portal).IsAssignableFrom(typeof(T))) go.AddComponent<AudioSource>();   // the portal's hum (Portal.Handle_PortalEffect)
         return go.AddComponent<T>();
     }
 
-    static Portal ScenePortal(string name, Vector3 pos, string scene, string caption, string spawnTag)
+    static Portal ScenePortal(string name, Vector3 pos, string scene, string caption, string spawnTag, Transform parent = null)
     {
-        var p = Interactable<Portal>(name, pos);
+        var p = Interactable<Portal>(name, pos, parent);
         p._scenePortal._subScene = scene;
         p._scenePortal._portalCaptionTitle = caption;
         p._scenePortal._spawnPointTag = spawnTag;
@@ -96,7 +96,7 @@ public static partial class Host
                 fp._scenePortal._portalCaptionTitle = "Partition " + (char)('A' + (1 - p));
                 parts[p]._fieldZonePortals[k] = fp;
             }
-            ScenePortal("Portal_Sanctum", o + new Vector3(0f, 0f, -10f), HubScene, "Sanctum", "startPoint").transform.SetParent(root.transform, true);
+            ScenePortal("Portal_Sanctum", o + new Vector3(0f, 0f, -10f), HubScene, "Sanctum", "startPoint", root.transform);
         }
         for (int p = 0; p < 2; p++)
             for (int k = 0; k < 2; k++) parts[p]._fieldZonePortals[k]._targetPortal = parts[1 - p]._fieldZonePortals[k];
@@ -122,11 +122,12 @@ public static partial class Host
         }
         keyTrigger._onTriggerInvoked.AddListener(key.Init_PickupKey);
 
-        var door = Interactable<InteractTrigger>("Door_Ruby", d + new Vector3(0f, 0f, 6f), null, new Vector3(1f, 2f, 0.5f));
+        // The door's lock panel (what the player interacts with) beside the passage; its leaf blocks the way until opened.
+        var door = Interactable<InteractTrigger>("Door_Ruby", d + new Vector3(1.5f, 0f, 5.5f), null, new Vector3(1f, 2f, 0.5f));
         door._requireDungeonKey = true;
         door._dungeonKeyType = DungeonKey_Type.Ruby;
         var leaf = Go("DoorLeaf", door.transform);
-        leaf.transform.localPosition = new Vector3(0f, 0f, 0.5f);
+        leaf.transform.localPosition = new Vector3(-1.5f, 0f, 1f);
         var wall = leaf.AddComponent<BoxCollider>();
         wall.size = new Vector3(6f, 4f, 0.5f);
         wall.center = new Vector3(0f, 2f, 0f);

@@ -104,7 +104,7 @@ public class AtlyssNetworkManager : NetworkManager
 
     private void Console_GetInput()
     {
-        if (!System.Console.KeyAvailable)
+        if (!_allowConsoleInput || (System.Console.IsInputRedirected ? System.Console.In.Peek() < 0 : !System.Console.KeyAvailable))
             return;
 
         if (!_allowConsoleInput)
@@ -113,7 +113,8 @@ public class AtlyssNetworkManager : NetworkManager
         // Hide main menu game music.
         AudioListener.volume = 0.0f;
 
-        System.ConsoleKeyInfo key = System.Console.ReadKey();
+        char _c = System.Console.IsInputRedirected ? (char)System.Console.In.Read() : '\0'; // piped terminal: one character, no key info
+        System.ConsoleKeyInfo key = System.Console.IsInputRedirected ? new System.ConsoleKeyInfo(_c, _c == '\n' || _c == '\r' ? System.ConsoleKey.Enter : _c == '\b' ? System.ConsoleKey.Backspace : 0, false, false, false) : System.Console.ReadKey();
 
         switch (key.Key)
         {

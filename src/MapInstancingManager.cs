@@ -195,7 +195,7 @@ public class MapInstancingManager : MonoBehaviour
         _newInstance.Send_ObjectSyncUpdateMessage(_conn);
 
         // Always message to our old instance, that we are leaving.
-        if (_oldScene != string.Empty)
+        if (_oldScene != string.Empty && _oldScene != _newScene)
         {
             SceneMessage _sceneMessage = new SceneMessage { sceneName = _oldScene, sceneOperation = SceneOperation.UnloadAdditive };
             _conn.Send(_sceneMessage);

@@ -27,6 +27,7 @@ public class ScriptableCombatStatCondition : ScriptableCondition
                 _defense = p_stats._bonusStatStruct._defense += _statStructAddition._defense
             };
             p_stats._bonusStatStruct = addStruct;
+            p_stats.Apply_StatCalculations();
         }
 
         //For creeps.
@@ -47,11 +48,6 @@ public class ScriptableCombatStatCondition : ScriptableCondition
 
     public override void End_ConditionEffect(StatusEntity _targetEntity)
     {
-        if(!(_targetEntity._currentHealth > 0))
-        {
-            return;
-        }
-
         //For player.
         if(_targetEntity._isPlayer)
         {
@@ -66,6 +62,7 @@ public class ScriptableCombatStatCondition : ScriptableCondition
                 _defense = p_stats._bonusStatStruct._defense -= _statStructAddition._defense
             };
             p_stats._bonusStatStruct = addStruct;
+            p_stats.Apply_StatCalculations();
         }
 
         //For creeps.

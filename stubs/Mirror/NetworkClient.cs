@@ -1,4 +1,5 @@
-// Stand-in for Mirror's NetworkClient: in-process the client is the host's local client (shares the server's objects); a client to any other address fails to connect.
+// Stand-in for Mirror's NetworkClient: in-process the client is the host's local client (shares the server's objects); a client of a server
+// in another process on this machine connects over TCP (Net) and gets copies of the server's objects; other addresses fail to connect.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -40,6 +41,7 @@ namespace Mirror
             if (ready || connection == null || !isConnected) return false;
             ready = true;
             connection.isReady = true;
+            Net.SendReady();
             if (NetworkServer.localConnection != null) NetworkServer.SetClientReady(NetworkServer.localConnection);
             return true;
         }
@@ -53,8 +55,31 @@ namespace Mirror
 
         public static void ClearSpawners() { }
 
-        // On a host the objects are the server's: its shutdown unspawns and destroys them.
-        public static void DestroyAllClientObjects() { }
+        internal static GameObject PrefabByAssetId(string assetId)
+        {
+            GameObject player = NetworkManager.singleton != null ? NetworkManager.singleton.playerPrefab : null;
+            if (player != null && player.name == assetId) return player;
+            foreach (GameObject prefab in prefabs) if (prefab != null && prefab.name == assetId) return prefab;
+            return null;
+        }
+
+        // On a host the objects are the server's: its shutdown unspawns and destroys them. A remote client destroys its copies.
+        public static void DestroyAllClientObjects()
+        {
+            foreach (NetworkIdentity identity in new List<NetworkIdentity>(Net.clientSpawned.Values))
+                if (identity != null) { identity.ClientStop(); if (!identity.sceneObject) UnityEngine.Object.Destroy(identity.gameObject); }
+            Net.clientSpawned.Clear();
+        }
+
+        // The TCP link to the server is up: Mirror's connect callback.
+        internal static void OnRemoteConnected()
+        {
+            isConnecting = false;
+            isConnected = true;
+            connection = new NetworkConnectionToServer();
+            RegisterHandler<SceneMessage>(msg => { if (NetworkManager.singleton != null) NetworkManager.singleton.OnClientSceneMessage(msg); });
+            if (NetworkManager.singleton != null) NetworkManager.singleton.OnClientConnect();
+        }
 
         public static void Disconnect()
         {
@@ -73,6 +98,7 @@ namespace Mirror
 
         internal static void Shutdown()
         {
+            Net.CloseClient();
             active = isConnected = isConnecting = ready = false;
             connection = null;
             localPlayer = null;

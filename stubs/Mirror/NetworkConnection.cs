@@ -1,4 +1,5 @@
-// Stand-in for Mirror's NetworkConnection/ToClient/ToServer: in-process only the host's local pair exists; Send queues the message for the other side (NetworkLoop).
+// Stand-in for Mirror's NetworkConnection/ToClient/ToServer: in-process the host's local pair, Send queues the message for the other side (NetworkLoop);
+// a connection to another process sends over its TCP link (Net).
 using UnityEngine;
 
 namespace Mirror
@@ -20,6 +21,7 @@ namespace Mirror
     {
         readonly string _address;
         public string address => _address;
+        internal Peer peer;  // a client in another process
 
         public NetworkConnectionToClient(int id, string address = "localhost") : base(id) { _address = address; }
 
@@ -27,11 +29,13 @@ namespace Mirror
         public override void Send<T>(T message, int channelId = 0)
         {
             if (this == NetworkServer.localConnection) NetworkLoop.Enqueue(() => NetworkClient.Deliver(message));
+            else peer?.Send(Net.Message(message));
         }
 
         public override void Disconnect()
         {
             if (this == NetworkServer.localConnection) NetworkClient.Disconnect();
+            else if (peer != null) peer.Close();  // removed at the next frame end, as Mirror does
             else NetworkServer.RemoveConnection(this);
         }
     }
@@ -44,7 +48,8 @@ namespace Mirror
         public override void Send<T>(T message, int channelId = 0)
         {
             NetworkConnectionToClient conn = NetworkServer.localConnection;
-            if (conn != null) NetworkLoop.Enqueue(() => NetworkServer.Deliver(conn, message));
+            if (Net.server != null) Net.server.Send(Net.Message(message));
+            else if (conn != null) NetworkLoop.Enqueue(() => NetworkServer.Deliver(conn, message));
             else Debug.LogWarning($"[Mirror] {typeof(T).Name} sent with no server in this process.");
         }
 

@@ -1,4 +1,5 @@
 // Stand-in for Mirror's NetworkIdentity: netId, ownership and the spawn callbacks of its NetworkBehaviours, in-process; also finds SyncVar changes once per frame and calls their hooks.
+// On a client in another process (Net) it is spawned from the server's spawn message.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -18,15 +19,18 @@ namespace Mirror
         public bool isClientOnly => isClient && !isServer;
         [field: NonSerialized] public NetworkConnectionToClient connectionToClient { get; internal set; }
         [NonSerialized] internal bool sceneObject;
+        [NonSerialized] internal string assetId;  // the prefab's name, for clients in other processes
+        internal NetworkBehaviour[] Behaviours => behaviours;
 
         [NonSerialized] NetworkBehaviour[] behaviours = new NetworkBehaviour[0];
         [NonSerialized] SyncVarSlot[] syncVars = new SyncVarSlot[0];
 
-        internal bool IsSpawned => netId != 0 && NetworkServer.spawned.TryGetValue(netId, out NetworkIdentity found) && ReferenceEquals(found, this);
+        internal bool IsSpawned => netId != 0 && (Net.IsRemoteClient ? Net.clientSpawned : NetworkServer.spawned).TryGetValue(netId, out NetworkIdentity found) && ReferenceEquals(found, this);
 
         internal void ServerSpawn(uint id, NetworkConnectionToClient owner, bool isSceneObject)
         {
             netId = id;
+            if (!isSceneObject) assetId ??= name.Replace("(Clone)", "").Trim();
             NetworkServer.spawned[id] = this;
             isServer = true;
             sceneObject = isSceneObject;
@@ -34,6 +38,25 @@ namespace Mirror
             CollectBehaviours();
             foreach (NetworkBehaviour nb in behaviours) Call(nb.OnStartServer);
             if (NetworkClient.active) ClientStart();
+            Net.ServerSpawned(this);
+        }
+
+        // A client in another process: the server's object is copied here.
+        internal void ClientSpawnRemote(uint id)
+        {
+            netId = id;
+            CollectBehaviours();
+        }
+
+        internal void ClientStartRemote(bool owned, bool local)
+        {
+            if (isClient) return;
+            isClient = true;
+            isOwned = owned;
+            isLocalPlayer = local;
+            foreach (NetworkBehaviour nb in behaviours) Call(nb.OnStartClient);
+            if (isLocalPlayer) foreach (NetworkBehaviour nb in behaviours) Call(nb.OnStartLocalPlayer);
+            if (isOwned) foreach (NetworkBehaviour nb in behaviours) Call(nb.OnStartAuthority);
         }
 
         // The host's local client sees the spawned object (the same object).
@@ -68,7 +91,16 @@ namespace Mirror
 
         internal void Unspawn()
         {
+            if (Net.IsRemoteClient && IsSpawned)
+            {
+                Net.clientSpawned.Remove(netId);
+                ClientStop();
+                if (ReferenceEquals(NetworkClient.localPlayer, this)) NetworkClient.localPlayer = null;
+                netId = 0;
+                return;
+            }
             if (!IsSpawned) return;
+            Net.ServerUnspawned(this, !sceneObject);
             ClientStop();
             foreach (NetworkBehaviour nb in behaviours) Call(nb.OnStopServer);
             NetworkServer.spawned.Remove(netId);

@@ -21,13 +21,15 @@ namespace Mirror
 
         static void FrameEnd()
         {
-            if (NetworkClient.isConnecting)
+            if (NetworkClient.isConnecting && !Net.PollConnect())
             {
                 NetworkClient.isConnecting = false;
                 Debug.LogWarning($"[Mirror] no server reachable at {(NetworkManager.singleton != null ? NetworkManager.singleton.networkAddress : "?")} from this process.");
                 if (NetworkManager.singleton != null) NetworkManager.singleton.OnClientDisconnect();
                 else NetworkClient.Shutdown();
             }
+
+            Net.FrameEnd();
 
             // Messages queued while delivering wait for the next frame.
             for (int n = pending.Count; n > 0; n--)
@@ -36,7 +38,7 @@ namespace Mirror
                 catch (Exception e) { Debug.LogException(e); }
             }
 
-            if (!NetworkClient.active) return;
+            if (!NetworkClient.active || Net.IsRemoteClient) return;
             foreach (NetworkIdentity identity in new List<NetworkIdentity>(NetworkServer.spawned.Values))
                 if (identity != null) identity.PollSyncVars();
         }
@@ -44,6 +46,7 @@ namespace Mirror
         static void Reset()
         {
             pending.Clear();
+            Net.Reset();
             NetworkServer.ResetStatics();
             NetworkClient.ResetStatics();
             NetworkManager.singleton = null;

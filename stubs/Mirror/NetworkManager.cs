@@ -1,6 +1,8 @@
-// Stand-in for Mirror's NetworkManager: starts/stops the in-process server and the host's local client with Mirror's callbacks; a client to another process fails to connect (for now).
+// Stand-in for Mirror's NetworkManager: starts/stops the server and the host's local client with Mirror's callbacks; the server listens on
+// the transport's port and a client connects to a server in another process on this machine (Net).
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Mirror
 {
@@ -27,6 +29,7 @@ namespace Mirror
             if (NetworkServer.active) return;
             NetworkLoop.Hook();
             NetworkServer.active = true;
+            Net.Listen();
             OnStartServer();
             NetworkServer.SpawnObjects();
         }
@@ -45,7 +48,7 @@ namespace Mirror
             OnClientConnect();
         }
 
-        // No other process is reachable yet: the attempt fails at the end of this frame (NetworkLoop).
+        // Connects to networkAddress on this machine; polled at each frame end (NetworkLoop), a failure ends in OnClientDisconnect.
         public void StartClient()
         {
             if (NetworkClient.active) return;
@@ -53,6 +56,7 @@ namespace Mirror
             NetworkClient.active = true;
             NetworkClient.isConnecting = true;
             OnStartClient();
+            Net.Connect(networkAddress);
         }
 
         public void StopHost()
@@ -67,7 +71,9 @@ namespace Mirror
             if (NetworkServer.localConnection != null) NetworkServer.RemoveConnection(NetworkServer.localConnection);
             foreach (NetworkIdentity identity in new List<NetworkIdentity>(NetworkServer.spawned.Values))
                 if (identity != null) identity.ClientStop();
+            bool remote = Net.IsRemoteClient;
             OnStopClient();
+            if (remote) NetworkClient.DestroyAllClientObjects();
             NetworkClient.Shutdown();
         }
 
@@ -82,7 +88,13 @@ namespace Mirror
         internal void OnClientSceneMessage(SceneMessage message)
         {
             if (NetworkServer.active) return;
-            Debug.LogWarning($"[Mirror] scene message {message.sceneOperation} {message.sceneName} on a remote client is not supported yet.");
+            Scene scene = SceneManager.GetSceneByName(message.sceneName);
+            if (message.sceneOperation == SceneOperation.UnloadAdditive)
+            {
+                if (scene.IsValid()) { Net.ClientUnloadedScene(scene.name); SceneManager.UnloadSceneAsync(scene); }
+            }
+            else if (message.sceneOperation == SceneOperation.LoadAdditive) { if (!scene.IsValid() || !scene.isLoaded) SceneManager.LoadSceneAsync(message.sceneName, LoadSceneMode.Additive); }
+            else SceneManager.LoadScene(message.sceneName);
         }
 
         public virtual void OnStartServer() { }

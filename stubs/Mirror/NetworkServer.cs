@@ -1,4 +1,5 @@
-// Stand-in for Mirror's NetworkServer: in-process server; its only connection is the host's local client (id 0, "localhost"), no transport yet.
+// Stand-in for Mirror's NetworkServer: in-process server with the host's local client (id 0, "localhost"); clients in other processes
+// on this machine connect over TCP (Net, id 1.., "127.0.0.1").
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,7 +10,7 @@ namespace Mirror
     public static class NetworkServer
     {
         public static bool active { get; internal set; }
-        public static bool dontListen; // nothing listens in-process anyway
+        public static bool dontListen; // solo: no TCP listener
         public static NetworkConnectionToClient localConnection { get; internal set; }
         public static readonly Dictionary<int, NetworkConnectionToClient> connections = new Dictionary<int, NetworkConnectionToClient>();
         public static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
@@ -38,7 +39,11 @@ namespace Mirror
 
         public static void SendToReady<T>(T message, int channelId = 0) where T : struct, NetworkMessage => SendToAll(message, channelId, true);
 
-        public static void SetClientReady(NetworkConnectionToClient conn) => conn.isReady = true;
+        public static void SetClientReady(NetworkConnectionToClient conn)
+        {
+            if (!conn.isReady && conn.peer != null) { conn.isReady = true; Net.SendAllSpawned(conn); }
+            conn.isReady = true;
+        }
 
         // Spawns every NetworkIdentity of the loaded scenes not spawned yet (inactive ones too; prefab templates registered
         // as playerPrefab or with NetworkClient.RegisterPrefab are skipped).
@@ -110,6 +115,7 @@ namespace Mirror
         internal static void RemoveConnection(NetworkConnectionToClient conn)
         {
             if (!connections.Remove(conn.connectionId)) return;
+            conn.peer?.Close();
             if (conn == localConnection) localConnection = null;
             if (NetworkManager.singleton != null) NetworkManager.singleton.OnServerDisconnect(conn);
             else DestroyPlayerForConnection(conn);
@@ -132,6 +138,7 @@ namespace Mirror
             localConnection = null;
             active = false;
             dontListen = false;
+            Net.StopListening();
         }
 
         internal static void ResetStatics()

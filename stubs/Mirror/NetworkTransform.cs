@@ -1,4 +1,5 @@
-// Stand-in for Mirror's NetworkTransform: in-process the server object is the client copy, so a teleport just moves the transform.
+// Stand-in for Mirror's NetworkTransform: in-process the server object is the client copy, so a teleport just moves the transform;
+// clients in other processes get the teleport as an rpc (RemoteCalls, called here as the weaver would), positions follow through Net.
 using UnityEngine;
 
 namespace Mirror
@@ -8,11 +9,16 @@ namespace Mirror
         public bool syncPosition = true; // kept only: nothing to sync in-process
 
         [ClientRpc]
-        public void RpcTeleport(Vector3 destination) => transform.position = destination;
+        public void RpcTeleport(Vector3 destination)
+        {
+            if (RemoteCalls.Intercept(this, nameof(RpcTeleport), new object[] { destination }) && !NetworkServer.active) return;
+            transform.position = destination;
+        }
 
         [ClientRpc]
         public void RpcTeleport(Vector3 destination, Quaternion rotation)
         {
+            if (RemoteCalls.Intercept(this, nameof(RpcTeleport), new object[] { destination, rotation }) && !NetworkServer.active) return;
             transform.position = destination;
             transform.rotation = rotation;
         }

@@ -1,10 +1,21 @@
-// Stand-in for Mirror's SyncList<T>: a list that raises Callback on every change, at once (the host's server list is the client's list).
+// Stand-in for Mirror's SyncList<T>: a list that raises Callback on every change, at once (the host's server list is the client's list);
+// on a server its operations are also logged for remote clients (Net), where Apply replays them.
 using System.Collections;
+using System;
 using System.Collections.Generic;
 
 namespace Mirror
 {
-    public class SyncList<T> : IList<T>, IReadOnlyList<T>
+    internal interface ISyncList
+    {
+        Type ItemType { get; }
+        IList Items { get; }
+        List<(byte op, int index, object item)> Log { get; }
+        void Apply(byte op, int index, object item);
+        void Load(IList items);
+    }
+
+    public class SyncList<T> : IList<T>, IReadOnlyList<T>, ISyncList
     {
         public enum Operation : byte { OP_ADD, OP_CLEAR, OP_INSERT, OP_REMOVEAT, OP_SET }
         public delegate void SyncListChanged(Operation op, int itemIndex, T oldItem, T newItem);
@@ -12,7 +23,29 @@ namespace Mirror
 
         readonly List<T> objects = new List<T>();
 
-        void Changed(Operation op, int index, T oldItem, T newItem) => Callback?.Invoke(op, index, oldItem, newItem);
+        readonly List<(byte op, int index, object item)> log = new List<(byte, int, object)>();
+
+        void Changed(Operation op, int index, T oldItem, T newItem)
+        {
+            if (NetworkServer.active) log.Add(((byte)op, index, newItem));
+            Callback?.Invoke(op, index, oldItem, newItem);
+        }
+
+        Type ISyncList.ItemType => typeof(T);
+        IList ISyncList.Items => objects;
+        List<(byte op, int index, object item)> ISyncList.Log => log;
+        void ISyncList.Load(IList items) { objects.Clear(); foreach (T item in items) objects.Add(item); }
+        void ISyncList.Apply(byte op, int index, object item)
+        {
+            switch ((Operation)op)
+            {
+                case Operation.OP_ADD: Add((T)item); break;
+                case Operation.OP_INSERT: Insert(index, (T)item); break;
+                case Operation.OP_SET: this[index] = (T)item; break;
+                case Operation.OP_REMOVEAT: RemoveAt(index); break;
+                case Operation.OP_CLEAR: Clear(); break;
+            }
+        }
 
         public int Count => objects.Count;
         public bool IsReadOnly => false;

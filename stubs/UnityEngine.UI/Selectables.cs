@@ -70,7 +70,7 @@ namespace UnityEngine.UI
     }
 
     // Focus as in Unity: ActivateInputField/Select focus it from the next LateUpdate; Return while focused ends the edit.
-    // DeactivateInputField (or Return) invokes onEndEdit with the text; setting text invokes onValueChanged.
+    // DeactivateInputField (or Return) invokes onEndEdit with the text; setting text invokes onValueChanged; while focused, typed characters (Input.inputString) are added.
     public class InputField : Selectable, IPointerClickHandler
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -106,6 +106,7 @@ namespace UnityEngine.UI
 
         protected virtual void Update()
         {
+            if (_focused && Input.inputString.Length > 0) text = m_Text + Input.inputString;
             if (_focused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
                 DeactivateInputField();
         }

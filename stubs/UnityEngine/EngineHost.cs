@@ -57,7 +57,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in _objects.ToArray()) { foreach (var c in g._components) c._destroyed = true; g._destroyed = true; }
-            _objects.Clear(); _behaviours.Clear(); _pendingDestroy.Clear(); _invokes.Clear();
+            _objects.Clear(); _byType.Clear(); _behaviours.Clear(); _pendingDestroy.Clear(); _invokes.Clear();
             Coroutine.Clear(); SceneManager.Clear(); Resources.Clear(); Time.Reset(); Input.Reset(); PlayerPrefs.Reset();
             quitRequested = false; buildingPrefabs = false;
             Resetting?.Invoke();
@@ -99,16 +99,30 @@ namespace UnityEngine
         }
         internal static IEnumerable<GameObject> LiveObjects()
         {
-            foreach (var g in _objects.ToArray())
+            for (int i = 0; i < _objects.Count; i++)
+            {
+                var g = _objects[i];
                 if (!g._destroyed) { var r = g.rootGO; if (!r._asset && r._scene != null && r._scene.isLoaded) yield return g; }
+            }
         }
+        // Components by the types FindObjectsOfType was asked for, kept up to date as components are added.
+        static readonly Dictionary<Type, List<Component>> _byType = new Dictionary<Type, List<Component>>();
+        internal static void Track(Component c) { foreach (var kv in _byType) if (kv.Key.IsInstanceOfType(c)) kv.Value.Add(c); }
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
             if (type == typeof(GameObject)) { foreach (var g in LiveObjects()) if (includeInactive || g.activeInHierarchy) yield return g; yield break; }
             if (typeof(ScriptableObject).IsAssignableFrom(type)) { foreach (var o in Resources.Loaded()) if (type.IsInstanceOfType(o)) yield return o; yield break; }
-            foreach (var g in LiveObjects())
-                if (includeInactive || g.activeInHierarchy)
-                    foreach (var c in g._components.ToArray()) if (type.IsInstanceOfType(c) && !c._destroyed) yield return c;
+            if (!_byType.TryGetValue(type, out var list))
+            {
+                _byType[type] = list = new List<Component>();
+                foreach (var g in _objects) foreach (var c in g._components) if (type.IsInstanceOfType(c)) list.Add(c);
+            }
+            list.RemoveAll(c => c._destroyed);
+            foreach (var c in list.ToArray())
+            {
+                var g = c._go; var r = g.rootGO;
+                if (!g._destroyed && !r._asset && r._scene != null && r._scene.isLoaded && (includeInactive || g.activeInHierarchy)) yield return c;
+            }
         }
         internal static Object New(Type type) => (Object)Activator.CreateInstance(type, true);
         static Dictionary<string, Type> _types;
@@ -180,7 +194,7 @@ namespace UnityEngine
                 t._parent = old._parent; t._localPosition = old._localPosition; t._localRotation = old._localRotation; t._localScale = old._localScale;
                 if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = t;
                 foreach (var ch in old._children) { ch._parent = t; t._children.Add(ch); }
-                go._components[0] = t; go._transform = t; old._destroyed = true;
+                go._components[0] = t; go._transform = t; old._destroyed = true; Track(t);
                 SerialRules.ApplyDefaults(t);
                 return t;
             }
@@ -188,7 +202,7 @@ namespace UnityEngine
                 foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (rt != null && !rt.IsAbstract && go.GetComponent(rt) == null) AddComponent(go, rt);
             var c = (Component)New(type);
-            c._go = go; go._components.Add(c);
+            c._go = go; go._components.Add(c); Track(c);
             SerialRules.ApplyDefaults(c);
             ComponentAdded?.Invoke(c);
             if (c is MonoBehaviour mb) UpdateState(mb);

@@ -19,7 +19,7 @@ namespace UnityEngine
         public bool isStatic { get; set; }
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) { this.name = name; _transform = new Transform(); _transform._go = this; _components.Add(_transform); EngineHost.Register(this); }
+        public GameObject(string name) { this.name = name; _transform = new Transform(); _transform._go = this; _components.Add(_transform); EngineHost.Track(_transform); EngineHost.Register(this); }
         public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
 
         public GameObject gameObject => this;
@@ -63,11 +63,16 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type) { for (var tr = _transform; tr != null; tr = tr._parent) if (tr._go.activeInHierarchy) foreach (var c in tr._go._components) if (type.IsInstanceOfType(c)) return c; return null; }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) { var l = new List<T>(); for (var tr = _transform; tr != null; tr = tr._parent) if (includeInactive || tr._go.activeInHierarchy) foreach (var c in tr._go._components) if (c is T t) l.Add(t); return l.ToArray(); }
 
-        internal IEnumerable<Component> Walk(bool includeInactive)
+        internal List<Component> Walk(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
-            foreach (var c in _components.ToArray()) yield return c;
-            foreach (var ch in _transform._children.ToArray()) foreach (var c in ch._go.Walk(includeInactive)) yield return c;
+            var r = new List<Component>();
+            if (includeInactive || activeInHierarchy) Collect(includeInactive, r);
+            return r;
+        }
+        void Collect(bool includeInactive, List<Component> r)
+        {
+            r.AddRange(_components);
+            foreach (var ch in _transform._children) if (includeInactive || ch._go._activeSelf) ch._go.Collect(includeInactive, r);
         }
         internal IEnumerable<GameObject> Hierarchy() { yield return this; foreach (var ch in _transform._children.ToArray()) foreach (var g in ch._go.Hierarchy()) yield return g; }
 

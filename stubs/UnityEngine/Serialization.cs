@@ -109,7 +109,7 @@ namespace UnityEngine
             {
                 if (comp is Transform) continue;
                 var nc = (Component)EngineHost.New(comp.GetType());
-                nc._go = c; c._components.Add(nc); map[comp] = nc; pairs.Add((comp, nc));
+                nc._go = c; c._components.Add(nc); EngineHost.Track(nc); map[comp] = nc; pairs.Add((comp, nc));
             }
             foreach (var ch in st._children) CloneGo(ch._go, t, map, pairs);
             return c;

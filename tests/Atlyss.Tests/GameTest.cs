@@ -10,6 +10,7 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        Console.SetIn(TextReader.Null); // the dedicated server's console must not read the test runner's input
         Debug.logged += OnLog;
         Host.BootToMenu(DataPath);
     }

@@ -17,6 +17,7 @@ public class MenusTests : GameTest
         Play.SlotEntries()[0].Select_CharacterData();
         Menu.Set_MenuCondition(2);
         Creation.SelectRace(0);                         // Imp
+        int ear = (Host.Get<PlayerRaceModel>(Creation, "_currentRaceModel")._SetEarIndex + 1) % 2; // the roll picked one of two ears
         Creation.Apply_EarValue(1);
         Creation.SelectCustomizationTab(3);
         Creation.Apply_WeaponValue(1);                  // its second starting weapon
@@ -29,7 +30,7 @@ public class MenusTests : GameTest
         Assert.Equal(MainMenuCondition.CharacterSelect, Menu._mainMenuCondition);
         Assert.Equal("Nibbs | Lv. 1 Imp Novice", SlotText(0));
         var file = ProfileDataManager._current._characterFile;
-        Assert.Equal(1, file._appearanceProfile._setEar);
+        Assert.Equal(ear, file._appearanceProfile._setEar);
         Assert.Equal(new[] { "Health Potion", "Leather Top*", "Leather Pants*", "Wooden Bow*" }, file._inventoryProfile.Select(i => i._itemName + (i._isEquipped ? "*" : "")));
         // Each attribute holds the value its counter showed when the roll ended.
         foreach (var (name, counter) in new[] { ("Strength", "_strengthCounter"), ("Mind", "_mindCounter"), ("Dexterity", "_dexterityCounter"), ("Vitality", "_vitalityCounter") })

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 public static class Play
 {
     /// <summary>Character select (state 1) → clicks the first empty slot → Create (state 2) → picks the race, types the name, waits for the stat roll, presses Create.
-    /// Returns the slot once its file is written and the menu is back at character select with that character selected.</summary>
-    public static int CreateCharacter(string nickname, int raceIndex)
+    /// weaponIndex picks another of the race's starting weapons on the weapons tab. Returns the slot once its file is written and the menu is back at character select with that character selected.</summary>
+    public static int CreateCharacter(string nickname, int raceIndex, int weaponIndex = 0)
     {
         var mmm = MainMenuManager._current;
         var ccm = mmm.GetComponent<CharacterCreationManager>();
@@ -17,6 +17,7 @@ public static class Play
         mmm.Set_MenuCondition(2);
         Host.Run(0.1f);
         ccm.SelectRace(raceIndex);
+        if (weaponIndex > 0) { ccm.SelectCustomizationTab(3); ccm.Apply_WeaponValue(weaponIndex); }   // the weapons tab: the race's starting weapon by index
         Host.Get<InputField>(ccm, "_characterNameInputField").text = nickname;
         Host.RunUntil(() => Host.Get<Button>(ccm, "_createCharacterButton").interactable, 2f);   // the stat roll ends
         ccm.CreateCharacter();

@@ -54,6 +54,14 @@ public class PlayerCasting : NetworkBehaviour
 
         Server_HandleCast();
 
+        // The action bar's hotkeys select their slots (ActionBarManager only plays their press sound).
+        if (isLocalPlayer && !_player._inChat && !(_player._inUI && Cursor.lockState == CursorLockMode.None))
+        {
+            InputControlManager _input = InputControlManager.current;
+            KeyCode[] _keys = { _input.actionBar_0, _input.actionBar_1, _input.actionBar_2, _input.actionBar_3, _input.actionBar_4, _input.actionBar_5 };
+            for (int i = 0; i < _keys.Length; i++) { if (Input.GetKeyDown(_keys[i])) { Client_SelectSkill(i); } }
+        }
+
         if (isLocalPlayer && !_skillMenuBuilt && _skillLibrary.Count > 0 && _player._currentGameCondition == GameCondition.In_Game && TabMenu._current && TabMenu._current._skillsCell)
         {
             TabMenu._current._skillsCell.Clear_ListData();
@@ -165,6 +173,22 @@ public class PlayerCasting : NetworkBehaviour
         _current._loadoutIndex = _skillStruct._loadoutIndex;
         _current._isAppliedToLoadout = true;
         _syncSkills[_libraryIndex] = _current;
+    }
+
+    // A skill point raises a skill's rank, once the player's level meets that rank's requirement.
+    [Command]
+    public void Cmd_RankUpSkill(int _libraryIndex)
+    {
+        PlayerStats _pStats = GetComponent<PlayerStats>();
+        if (_libraryIndex < 0 || _libraryIndex >= _syncSkills.Count || _libraryIndex >= _skillLibrary.Count || _pStats._currentSkillPoints <= 0) { return; }
+
+        SkillStruct _struct = _syncSkills[_libraryIndex];
+        ScriptableSkill _skill = _skillLibrary[_libraryIndex]._scriptSkill;
+        if (_struct._rank >= _skill._skillRanks.Length || _pStats._currentLevel < _skill._skillRanks[_struct._rank]._levelRequirement) { return; }
+
+        _struct._rank++;
+        _syncSkills[_libraryIndex] = _struct;
+        _pStats._currentSkillPoints--;
     }
 
     [Command]

@@ -1,11 +1,16 @@
-// Stand-in for UnityEngine's Animator, AnimatorStateInfo, RuntimeAnimatorController, AnimationClip, AnimationEvent (engine, not rebuilt): parameters, layer weights and the state each Play/CrossFade asks for are kept; nothing animates. Playing a state whose clip (by name, in the controller's animationClips) has events calls them on the Animator's object at their times, as Unity's clips do, unless the layer plays another state first.
+// Stand-in for UnityEngine's Animator, AnimatorStateInfo, RuntimeAnimatorController, AnimationClip, AnimationEvent (engine, not rebuilt): parameters, layer weights and the state each Play/CrossFade asks for are kept; nothing animates. Playing a state whose clip (by name, in the controller's animationClips) has events calls them on the Animator's object at their times, as Unity's clips do, unless the layer plays another state first. Clip curves set with SetCurve on "m_Enabled" (a Behaviour's or Collider's) or "m_IsActive" (a GameObject's) are sampled each frame while their state plays, and return to their former values when the layer plays another state (write defaults).
 using System.Collections.Generic;
 using System.Reflection;
 namespace UnityEngine
 {
     /// <summary>animationClips is settable here: the host builds the controller the scene's Animator would hold.</summary>
     public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
-    public class AnimationClip : Object { public float length; public AnimationEvent[] events = new AnimationEvent[0]; }
+    public class AnimationClip : Object
+    {
+        public float length; public AnimationEvent[] events = new AnimationEvent[0];
+        internal readonly List<(string path, System.Type type, string prop, AnimationCurve curve)> _curves = new List<(string, System.Type, string, AnimationCurve)>();
+        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve) => _curves.Add((relativePath, type, propertyName, curve));
+    }
     public class AnimationEvent { public float time, floatParameter; public int intParameter; public string functionName, stringParameter = ""; public Object objectReferenceParameter; }
 
     public struct AnimatorStateInfo
@@ -57,13 +62,35 @@ namespace UnityEngine
             foreach (var clip in runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0])
                 if (clip != null && clip.name == stateName)
                     foreach (var e in clip.events) _pending.Add((this, layer, Time.time + e.time, e));
+            if (_clips.TryGetValue(layer, out var old)) { _clips.Remove(layer); Sample(old.clip, 0f, true); }
+            foreach (var clip in runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0])
+                if (clip != null && clip.name == stateName && clip._curves.Count > 0) { _clips[layer] = (clip, Time.time); if (!_animated.Contains(this)) _animated.Add(this); }
+        }
+
+        // Curves: what each layer's playing clip drives, sampled at the frame's end; the values they overwrote.
+        readonly Dictionary<int, (AnimationClip clip, float start)> _clips = new Dictionary<int, (AnimationClip, float)>();
+        readonly Dictionary<(Object, string), bool> _defaults = new Dictionary<(Object, string), bool>();
+        static readonly List<Animator> _animated = new List<Animator>();
+        void Sample(AnimationClip clip, float t, bool restore)
+        {
+            foreach (var (path, type, prop, curve) in clip._curves)
+            {
+                var tr = string.IsNullOrEmpty(path) ? transform : transform.Find(path);
+                Object target = tr == null ? null : type == typeof(GameObject) ? tr.gameObject : (Object)tr.GetComponent(type);
+                if (!target) continue;
+                bool now = target is GameObject g ? g.activeSelf : target is Collider c ? c.enabled : ((Behaviour)target).enabled;
+                if (!_defaults.ContainsKey((target, prop))) _defaults[(target, prop)] = now;
+                bool v = restore ? _defaults[(target, prop)] : curve.Evaluate(t) >= 0.5f;
+                if (v == now) continue;
+                if (target is GameObject go) go.SetActive(v); else if (target is Collider col) col.enabled = v; else ((Behaviour)target).enabled = v;
+            }
         }
 
         // Clip events due this frame run at the frame's end.
         static readonly List<(Animator a, int layer, float due, AnimationEvent e)> _pending = new List<(Animator, int, float, AnimationEvent)>();
         static Animator()
         {
-            EngineHost.Resetting += () => _pending.Clear();
+            EngineHost.Resetting += () => { _pending.Clear(); _animated.Clear(); };
             EngineHost.FrameEnd += () =>
             {
                 foreach (var p in _pending.FindAll(x => x.due <= Time.time + 1e-5f))
@@ -71,6 +98,9 @@ namespace UnityEngine
                     _pending.Remove(p);
                     if (p.a && p.a.isActiveAndEnabled) Fire(p.a, p.e);
                 }
+                _animated.RemoveAll(a => !a);
+                foreach (var a in _animated.ToArray())
+                    if (a.isActiveAndEnabled) foreach (var kv in new List<KeyValuePair<int, (AnimationClip clip, float start)>>(a._clips)) a.Sample(kv.Value.clip, Time.time - kv.Value.start, false);
             };
         }
         static void Fire(Animator a, AnimationEvent e)

@@ -85,7 +85,7 @@ public class Player : NetworkBehaviour {
                     _pMove.Set_MovementAction(MovementAction.Idle);
 
                     // Enable Networked Flag_PvP On Enter.
-                    if (SettingsManager._current._networkFlagPvPOnMapEnter && isLocalPlayer) {
+                    if (SettingsManager._current._networkFlagPvPOnMapEnter.isOn && isLocalPlayer) {
 
                         if(_playerZoneType != ZoneType.Safe && ! AtlyssNetworkManager._current._inSoloMode) {
                             Cmd_FlagPvp(true);
@@ -266,6 +266,7 @@ public class Player : NetworkBehaviour {
 
     [ServerCallback]
     private void Handle_ServerConditions() {
+        if (!NetworkServer.active) return; // [ServerCallback]: skipped off the server (Mirror's weaver adds this check)
         this.gameObject.name = $"[connID: {connectionToClient.connectionId}] _player({_nickname})";
         
         if (_currentPlayerCondition == PlayerCondition.Dead || _playerZoneType == ZoneType.Safe) { 

@@ -262,6 +262,7 @@ public class CreepSpawner : NetworkBehaviour {
         
         Destroy(_creep._creepObject);
         NetworkServer.Destroy(_creep.gameObject);
+        _spawnedCreeps.Remove(_creep);
         
         if (_creepArena) {
             _creepArena._killedCreepsInWave++;

@@ -384,6 +384,7 @@ public class ItemMenuCell : TabMenuCell
 		if(!_mainPlayer){ return; }
 		if(_bufferCommandRequest){ return; }
 
+		_reservedEquipID = TabMenu._current._selectedListID;
 		PromptCmd_EquipItem(_reservedEquipID);
 	}
 

@@ -52,8 +52,8 @@ public class FieldZonePortal : Portal {
         _minimapLastUsedIcon.enabled = _isLastUsedPortal;
 
         if(isServer) {
-            _isLastUsedPortal = _fieldZoneInstance._lastUsedPortal == this; }
-        _canUsePortal = (_peersOnPortal.Count == _fieldZoneInstance.GetComponent<MapInstance>()._peersInInstance.Count) && isServer;
+            _isLastUsedPortal = _fieldZoneInstance._lastUsedPortal == this;
+            _canUsePortal = (_peersOnPortal.Count == _fieldZoneInstance.GetComponent<MapInstance>()._peersInInstance.Count) && isServer; }
 
         for (int i = 0; i < _peersOnPortal.Count; i++) { 
             if(_peersOnPortal[i] == null) { 

@@ -30,6 +30,13 @@ public class SkillListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerE
         ToolTipManager._current._skillToolTip.Disable_ToolTip();
     }
 
+    // The entry's rank-up button: spends a skill point on this skill.
+    public void Init_RankUpSkill()
+    {
+        if (!Player._mainPlayer) { return; }
+        Player._mainPlayer.GetComponent<PlayerCasting>().Cmd_RankUpSkill(_skillStruct._skillLibraryIndex);
+    }
+
     // Picks the skill up to drag it onto an action bar slot.
     public void OnPointerDown(PointerEventData eventData)
     {

@@ -67,7 +67,7 @@ public class PlayerTargeting : NetworkBehaviour
 
         Ray _ray = CameraFunction._current._mainCamera.ScreenPointToRay(Input.mousePosition);
         RaycastHit _hit;
-        if (!gameObject.scene.GetPhysicsScene().Raycast(_ray.origin, _ray.direction, out _hit, 1000f, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)) { return; }
+        if (!gameObject.scene.GetPhysicsScene().Raycast(_ray.origin, _ray.direction, out _hit, 1000f, Physics.AllLayers, QueryTriggerInteraction.Ignore)) { return; }   // all layers: creep bodies lie on Ignore Raycast
 
         StatusEntity _entity = _hit.collider.GetComponentInParent<StatusEntity>();
         if (!Is_ValidTarget(_entity)) { return; }

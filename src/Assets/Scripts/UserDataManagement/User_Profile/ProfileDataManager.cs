@@ -106,6 +106,10 @@ public class ProfileDataManager : MonoBehaviour
             // Set our appearance profile.
             _characterFile._appearanceProfile._hideHelm = _playerVisual._playerAppearanceStruct._hideHelm;
             _characterFile._appearanceProfile._hideCape = _playerVisual._playerAppearanceStruct._hideCape;
+            _characterFile._appearanceProfile._helmDyeIndex = _playerVisual._playerAppearanceStruct._helmDyeIndex;
+            _characterFile._appearanceProfile._chestDyeIndex = _playerVisual._playerAppearanceStruct._chestDyeIndex;
+            _characterFile._appearanceProfile._legsDyeIndex = _playerVisual._playerAppearanceStruct._legsDyeIndex;
+            _characterFile._appearanceProfile._capeDyeIndex = _playerVisual._playerAppearanceStruct._capeDyeIndex;
 
             // Inventory Profile.
             _characterFile._currency = _playerInventory._currentCurrency;
@@ -269,6 +273,7 @@ public class ProfileDataManager : MonoBehaviour
         AtlyssNetworkManager._current._serverName = _hostSettingsProfile._serverName;
         AtlyssNetworkManager._current._serverPassword = _hostSettingsProfile._serverPassword;
         AtlyssNetworkManager._current.maxConnections = _hostSettingsProfile._maxAllowedConnections;
+        if (Mirror.Transport.active is Mirror.PortTransport _portTransport) _portTransport.Port = (ushort)_hostSettingsProfile._serverPort;
         AtlyssNetworkManager._current._serverMotd1 = _hostSettingsProfile._motd_1;
         AtlyssNetworkManager._current._serverMotd2 = _hostSettingsProfile._motd_2;
         AtlyssNetworkManager._current._serverMotd3 = _hostSettingsProfile._motd_3;

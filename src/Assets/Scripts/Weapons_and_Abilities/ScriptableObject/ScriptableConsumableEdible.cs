@@ -24,6 +24,8 @@ public class ScriptableConsumableEdible : ScriptableConsumable
             return;
         }
 
+        foreach (ScriptableCondition _condition in _conditions) { _condition.Apply_ConditionToEntity(_statusEntity); }
+
         if (this._healthRecovery > 0) 
         {
             _statusEntity.Add_Health(this._healthRecovery);

@@ -647,10 +647,6 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 					_data._scriptableCondition.Init_ConditionEffect(this);
 					_data._currentRepeatRate = 0;
 				}
-				else
-				{
-					_data._currentRepeatRate += Time.deltaTime;
-				}
 			}
 		}
 	}

@@ -23,7 +23,7 @@ public class ScriptableStatusCondition : ScriptableCondition
 
         if(!_usePercentageOfMaxHealth)
         {
-            _targetEntity.Add_Health(_applyHealth);
+            if (_applyHealth > 0) { _targetEntity.Add_Health(_applyHealth); } else { _targetEntity.Subtract_health(-_applyHealth); }
         }
         else
         {
@@ -46,7 +46,7 @@ public class ScriptableStatusCondition : ScriptableCondition
             }
             else //Else damage.
             {
-                _targetEntity.Subtract_health(percentageMaxHealth);
+                _targetEntity.Subtract_health(-percentageMaxHealth);
             }
         }
 
@@ -86,7 +86,7 @@ public class ScriptableStatusCondition : ScriptableCondition
         }
         else
         {
-            _targetEntity.Subtract_health(_endApplyHealth);
+            _targetEntity.Subtract_health(-_endApplyHealth);
         }
 
         _targetEntity._currentMana = _targetEntity._currentMana + _endApplyMana;

@@ -259,7 +259,7 @@ public partial class PlayerStats : NetworkBehaviour
 
         _cB.Target_GameLogicMessage(string.Format("<color=yellow><b>You are now level {0}!</b></color>", _currentLevel));
         _cB.Target_GameLogicMessage(string.Format("Obtained Attribute Points. (+{0})", _attribPointsThisLevel));
-        _cB.Target_GameLogicMessage(string.Format("Obtained Skill Points. (+{0})", _skillPointsThisLevel));
+        if (_currentLevel % 2 == 0) _cB.Target_GameLogicMessage(string.Format("Obtained Skill Points. (+{0})", _skillPointsThisLevel));
         HostConsole._current.New_LogMessage(string.Format("{0} leveled up to {1}.", _player._nickname, _currentLevel));
 
         Rpc_LevelUpEffect();
@@ -311,6 +311,8 @@ public partial class PlayerStats : NetworkBehaviour
         _baseStatStruct = _newStatStruct;
 
         Apply_EquipmentStats(_newStatStruct);
+        _newStatStruct._maxHealth += _bonusStatStruct._maxHealth; _newStatStruct._maxMana += _bonusStatStruct._maxMana; _newStatStruct._attack += _bonusStatStruct._attack;
+        _newStatStruct._magicPower += _bonusStatStruct._magicPower; _newStatStruct._defense += _bonusStatStruct._defense;
         _statStruct = _newStatStruct;
 
         _player.Target_SaveProfile();

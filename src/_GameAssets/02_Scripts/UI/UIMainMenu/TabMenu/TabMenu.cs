@@ -248,6 +248,7 @@ public class TabMenu : MonoBehaviour
         TabMenuCell _itemMenuCell = _itemCell;
         GameObject _itemListDataObject = (GameObject)Instantiate(_itemMenuCell._listDataObject_prefab);
         ItemListDataEntry _entry = _itemListDataObject.GetComponent<ItemListDataEntry>();
+        _entry._dataID = _id;
         _entry._itemData = _pInventory._heldItems[_id];
         _entry._scriptableItem = _scriptableItem;
         _itemMenuCell._listDataEntries.Add(_entry);

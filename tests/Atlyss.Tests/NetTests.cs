@@ -1,0 +1,128 @@
+// Issue 17: joining a game by address: this test process hosts, a second process of the built example joins "localhost" over TCP.
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class NetTests : GameTest, IDisposable
+{
+    readonly List<Process> _peers = new List<Process>();
+    readonly ConcurrentQueue<string> _out = new ConcurrentQueue<string>();
+    readonly List<string> _seen = new List<string>();
+
+    /// <summary>Runs frames paced to real time (the other process runs in real time) until the condition holds.</summary>
+    static bool RunReal(Func<bool> condition, double seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            if (condition()) return true;
+            EngineHost.Step(1);
+            Thread.Sleep(10);
+        }
+        return condition();
+    }
+
+    Process Join(string data, string password, int slot)
+    {
+        var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+        foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "--data", data, "--join", "localhost", "--password", password, "--slot", slot.ToString() })
+            psi.ArgumentList.Add(a);
+        var p = Process.Start(psi);
+        p.OutputDataReceived += (_, e) => { if (e.Data != null) _out.Enqueue(e.Data); };
+        p.ErrorDataReceived += (_, e) => { if (e.Data != null) _out.Enqueue("ERR " + e.Data); };
+        p.BeginOutputReadLine(); p.BeginErrorReadLine();
+        _peers.Add(p);
+        return p;
+    }
+
+    /// <summary>Asks the joined process for its status until a line matches (frames keep running here meanwhile); fails the test if none does.</summary>
+    string JoinerStatus(Process p, Func<string, bool> match, double seconds)
+    {
+        string found = null;
+        var ask = Stopwatch.StartNew();
+        RunReal(() =>
+        {
+            while (_out.TryDequeue(out string l)) { _seen.Add(l); if (l.StartsWith("[net]") && match(l)) found = l; }
+            if (found == null && ask.ElapsedMilliseconds > 300) { p.StandardInput.WriteLine("status"); ask.Restart(); }
+            return found != null;
+        }, seconds);
+        Assert.True(found != null, string.Join("\n", _seen.TakeLast(40)));
+        return found;
+    }
+
+    static void Say(ChatBehaviour chat, string message)
+    {
+        Input.Press(KeyCode.Return); Host.Run(0.02f); Input.Release(KeyCode.Return);
+        Host.RunUntil(() => chat._focusedInChat, 1f);
+        Input.TypeString(message); Host.Run(0.02f);
+        Input.Press(KeyCode.Return); Host.Run(0.02f); Input.Release(KeyCode.Return);
+    }
+
+    static void CopyDir(string from, string to)
+    {
+        foreach (var d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(d.Replace(from, to));
+        Directory.CreateDirectory(to);
+        foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(f, f.Replace(from, to), true);
+    }
+
+    static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return port; }
+
+    [Fact]
+    public void TwoProcesses_JoinSeeEachOtherChat_WrongPasswordRefused_LeaveReturnsToMenu()
+    {
+        int hostSlot = Play.CreateCharacter("Hosty", 0), joinSlot = Play.CreateCharacter("Joiny", 0);
+        var mmm = MainMenuManager._current;
+        Host.Get<InputField>(mmm, "_serverPortInput").text = FreePort().ToString();
+        Host.Get<InputField>(mmm, "_serverPasswordInput").text = "sesame";
+        var host = Play.StartHost(hostSlot);
+        string joinData = DataPath + "-join";
+        CopyDir(DataPath, joinData);
+
+        // A wrong password: the server refuses and disconnects; the joiner is back at the menu.
+        var wrong = Join(joinData, "guess", joinSlot);
+        Assert.True(RunReal(() => Log.Any(l => l.Contains("disconnected, incorrect password was recieved.")), 40), string.Join("\n", _seen.Concat(_out)));
+        wrong.Kill(true);
+
+        // The right one: both processes see both players in the hub.
+        var joiner = Join(joinData, "sesame", joinSlot);
+        Assert.True(RunReal(() => UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny" && p._currentGameCondition == GameCondition.In_Game), 60),
+            string.Join("\n", _out.Concat(Log.TakeLast(30))));
+        JoinerStatus(joiner, l => l.Contains("players: Hosty,Joiny*") && l.Contains("me: In_Game/Active"), 30);
+
+        // Chat both ways.
+        Say(host.GetComponent<ChatBehaviour>(), "hello from the host");
+        JoinerStatus(joiner, l => l.Contains("Hosty: <color=yellow>hello from the host"), 15);
+        joiner.StandardInput.WriteLine("say hi from the joiner");
+        Assert.True(RunReal(() => Host.Get<Text>(host.GetComponent<ChatBehaviour>(), "_chatText").text.Contains("hi from the joiner"), 15));
+
+        // A hit: the joiner travels to the field and strikes a creep; the server's creep loses health and the joiner sees the same value.
+        var joined = UnityEngine.Object.FindObjectsOfType<Player>().First(p => p._nickname == "Joiny");
+        joiner.StandardInput.WriteLine("travel " + Host.FieldScene);
+        Assert.True(RunReal(() => joined.gameObject.scene.path == Host.FieldScene && joined._currentGameCondition == GameCondition.In_Game
+            && UnityEngine.Object.FindObjectsOfType<Creep>().Any(c => c._currentCreepCondition == CreepCondition.Active), 40));
+        var full = UnityEngine.Object.FindObjectsOfType<Creep>().ToDictionary(c => c, c => c.GetComponent<StatusEntity>()._currentHealth);
+        Creep hit = null;
+        for (int i = 0; i < 20 && hit == null; i++)
+        {
+            joiner.StandardInput.WriteLine("near"); joiner.StandardInput.WriteLine("attack");
+            RunReal(() => (hit = full.Keys.FirstOrDefault(c => c && c.GetComponent<StatusEntity>()._currentHealth < full[c])) != null, 0.6);
+        }
+        Assert.True(hit != null, $"joiner at {joined.transform.position} creeps " + string.Join(" ", full.Keys.Where(c => c).Select(c => $"{c.netId}:{c.transform.position}:{c._currentCreepCondition}")) + "\n" + string.Join("\n", _out.Concat(Log.TakeLast(40))));
+        JoinerStatus(joiner, l => l.Contains($"{hit.netId}:{hit.GetComponent<StatusEntity>()._currentHealth}"), 10);
+
+        // Leaving: the joiner is back at the main menu, the host goes on without its player.
+        joiner.StandardInput.WriteLine("leave");
+        Assert.True(RunReal(() => !UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny"), 20));
+        JoinerStatus(joiner, l => l.Contains("players:  |") && l.Contains("menu: MainMenu"), 20);
+        Assert.True(host && host._currentGameCondition == GameCondition.In_Game);
+    }
+
+    void IDisposable.Dispose()
+    {
+        foreach (var p in _peers) { try { if (!p.HasExited) p.Kill(true); } catch (Exception) { } p.Dispose(); }
+        base.Dispose();
+    }
+}
