@@ -9,7 +9,6 @@ namespace Mirror
         public static bool Intercept(NetworkBehaviour self, string method, object[] args)
         {
             if (Net.invoking) { Net.invoking = false; return false; }  // received from the network: run here
-            if (System.Environment.GetEnvironmentVariable("NET_BISECT") == "1") return false;
             MethodInfo m = Net.MethodOf(self.GetType(), method, args.Length);
             if (m == null) return false;
             if (m.IsDefined(typeof(CommandAttribute), true))

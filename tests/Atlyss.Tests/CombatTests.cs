@@ -108,9 +108,11 @@ public class CombatTests : GameTest
         var c = FieldSlime();
         var combat = P.GetComponent<PlayerCombat>();
         var anim = P.GetComponentInChildren<PlayerModelAnimManager>();
+        var se = P.GetComponent<StatusEntity>();
+        void AfterItsSwing() { int h = se._currentHealth; Assert.True(Host.RunUntil(() => se._currentHealth < h, 5f)); Host.Run(0.3f); }   // its next comes after its attack rate
         StandBefore(c);
-        Tap(Keys.attack);
-        Host.Run(0.6f);
+        Tap(Keys.attack);   // the sword out, a swing: the slime aggroes
+        AfterItsSwing();
 
         // Charge: holding the attack key charges in steps of the weapon type's charge time; releasing swings the charged clip.
         int hp = Health(c);
@@ -126,7 +128,7 @@ public class CombatTests : GameTest
         Assert.True(P.GetComponent<PlayerVisual>()._visualAnimator.GetCurrentAnimatorStateInfo(3).IsName("ChargeAttack_Sword_2"));
 
         // Jump attack: attack while airborne past the weapon type's air time; the jump hit box is on until landing.
-        Host.Run(1f);
+        AfterItsSwing();
         hp = Health(c);
         StandBefore(c);
         var move = P.GetComponent<PlayerMove>();
