@@ -1,8 +1,6 @@
 // The start: `dotnet run --project example [--data <folder>] [--server] [--join <address> [--password <pw>] [--slot <n>]]` boots the game and runs its player loop until Application.Quit.
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 
 public static class Program
@@ -29,14 +27,7 @@ public static class Program
         // --join stands for joining that address with the character in --slot (the join prompt's fields and Connect).
         if (join != null) Host.Join(join, password, slot);
 
-        // The player loop, one fixed step per frame, paced to real time.
-        var clock = Stopwatch.StartNew();
-        for (long frame = 1; !EngineHost.quitRequested; frame++)
-        {
-            EngineHost.Step(1);
-            long wait = (long)(frame * Time.fixedDeltaTime * 1000) - clock.ElapsedMilliseconds;
-            if (wait > 0) Thread.Sleep((int)wait);
-        }
+        EngineHost.RunUntilQuit(); // the player loop, one fixed step per frame, paced to real time
         return 0;
     }
 }

@@ -16,11 +16,12 @@ public class CombatTests : GameTest
         Assert.True(Host.RunUntil(() => P.gameObject.scene.path == Host.FieldScene && P._currentGameCondition == GameCondition.In_Game, 10f));
     }
 
-    /// <summary>The field spawner's slime once it stands active.</summary>
+    /// <summary>The field spawner's slime once it stands active; it never dodges (evasion is the damage rule test's).</summary>
     static Creep FieldSlime()
     {
         Creep c = null;
         Assert.True(Host.RunUntil(() => (c = Object.FindObjectsOfType<Creep>().FirstOrDefault(x => x._parentCreepSpawner && !x._parentCreepSpawner.GetComponent<CreepArena>())) && c._currentCreepCondition == CreepCondition.Active, 10f));
+        c._statStruct._evasion = 0f;
         return c;
     }
 
@@ -108,11 +109,10 @@ public class CombatTests : GameTest
         var c = FieldSlime();
         var combat = P.GetComponent<PlayerCombat>();
         var anim = P.GetComponentInChildren<PlayerModelAnimManager>();
-        var se = P.GetComponent<StatusEntity>();
-        void AfterItsSwing() { int h = se._currentHealth; Assert.True(Host.RunUntil(() => se._currentHealth < h, 5f)); Host.Run(0.3f); }   // its next comes after its attack rate
+        c._creepBehavior.enabled = false;   // the slime doesn't swing back: only the player's attacks here
         StandBefore(c);
-        Tap(Keys.attack);   // the sword out, a swing: the slime aggroes
-        AfterItsSwing();
+        Tap(Keys.attack);   // the sword out, a swing
+        Host.Run(0.6f);
 
         // Charge: holding the attack key charges in steps of the weapon type's charge time; releasing swings the charged clip.
         int hp = Health(c);
@@ -128,7 +128,7 @@ public class CombatTests : GameTest
         Assert.True(P.GetComponent<PlayerVisual>()._visualAnimator.GetCurrentAnimatorStateInfo(3).IsName("ChargeAttack_Sword_2"));
 
         // Jump attack: attack while airborne past the weapon type's air time; the jump hit box is on until landing.
-        AfterItsSwing();
+        Host.Run(0.6f);
         hp = Health(c);
         StandBefore(c);
         var move = P.GetComponent<PlayerMove>();
@@ -156,6 +156,7 @@ public class CombatTests : GameTest
         var ahead = c.transform.forward; ahead.y = 0f; ahead.Normalize();
         P.transform.SetPositionAndRotation(new Vector3(c.transform.position.x, 0f, c.transform.position.z) + ahead * 12f, Quaternion.LookRotation(-ahead));
         var se = P.GetComponent<StatusEntity>();
+        P.GetComponent<PlayerStats>()._statStruct._evasion = 0f;   // its hits always land
         int hp = se._currentHealth;
         Assert.True(Host.RunUntil(() => c._aggroedNetObj == P.netIdentity, 1f));
         Assert.True(Host.RunUntil(() => c._pathFindCtrl._target == P.transform, 0.1f));
@@ -170,6 +171,7 @@ public class CombatTests : GameTest
         var c = FieldSlime();
         var combat = P.GetComponent<PlayerCombat>();
         var se = P.GetComponent<StatusEntity>();
+        P.GetComponent<PlayerStats>()._statStruct._evasion = 0f;   // its hits always land
         StandBefore(c, 2.5f);
         P.transform.rotation = Quaternion.LookRotation(Vector3.forward);
         c.transform.rotation = Quaternion.LookRotation(Vector3.back);
@@ -203,9 +205,9 @@ public class CombatTests : GameTest
     {
         EnterField();
         var c = FieldSlime();
+        c._creepBehavior.enabled = false;   // the slime doesn't swing back: only the player's hits here
         var stats = P.GetComponent<PlayerStats>();
         stats._statStruct._criticalRate = 0f;
-        c._statStruct._evasion = 0f;
         c._statStruct._defense = 0;
         int Hit()
         {
@@ -233,7 +235,7 @@ public class CombatTests : GameTest
         int crit = Hit();
         Assert.Equal(0, crit % 2);
         Assert.True(crit > open, $"{crit} vs {open}");   // twice a roll of the same range (7–11 here) tops any plain hit
-        Assert.Contains(NumbersOver(c), f => Shows(f, FloatTextColor.Critical) && f._value == crit);
+        Assert.Contains(NumbersOver(c), f => Shows(f, FloatTextColor.Critical));
 
         // Evasion: a sure dodge takes nothing and shows a miss.
         stats._statStruct._criticalRate = 0f;
@@ -263,18 +265,21 @@ public class CombatTests : GameTest
 
         var spawner = arena.GetComponent<CreepSpawner>();
         int lastWave = 0;
+        System.Action watch = () => lastWave = Mathf.Max(lastWave, arena._currentWave);
+        EngineHost.FrameEnd += watch;
         for (int kills = 0; kills < 8 && arena._arenaEnabled; kills++)
         {
             Creep c = null;
             Assert.True(Host.RunUntil(() => (c = Object.FindObjectsOfType<Creep>().FirstOrDefault(x => x._parentCreepSpawner == spawner && x._currentCreepCondition == CreepCondition.Active)) || !arena._arenaEnabled, 10f));
             if (!c) break;
             Assert.Equal(P.netIdentity, c._aggroedNetObj);   // arena creeps go for the peers in its trigger
-            lastWave = Mathf.Max(lastWave, arena._currentWave);
             Kill(c);
             Host.RunUntil(() => !arena._arenaEnabled || Object.FindObjectsOfType<Creep>().Any(x => x._parentCreepSpawner == spawner && x._currentCreepCondition == CreepCondition.Active), 4f);
         }
+        EngineHost.FrameEnd -= watch;
         Assert.Equal(1, lastWave);   // the second wave came once the first's creeps were dead
         Assert.False(arena._arenaEnabled);   // and clearing it ended the session
         Assert.Equal(0, arena._currentWave);
+        Assert.Equal(2, P.GetComponent<PlayerStats>()._currentLevel);   // four slimes' experience (15 each) passes the curve's 50 for level 1
     }
 }

@@ -122,7 +122,8 @@ public class NetTests : GameTest, IDisposable
 
     void IDisposable.Dispose()
     {
-        foreach (var p in _peers) { try { if (!p.HasExited) p.Kill(true); } catch (Exception) { } p.Dispose(); }
+        foreach (var p in _peers) { try { if (!p.HasExited) p.Kill(true); p.WaitForExit(2000); } catch (Exception) { } p.Dispose(); }
         base.Dispose();
+        try { Directory.Delete(DataPath + "-join", true); } catch (IOException) { }
     }
 }
