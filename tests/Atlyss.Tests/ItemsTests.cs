@@ -209,6 +209,11 @@ public class ItemsTests : GameTest
         Assert.Equal("Health Potion", file._quickItemSlotProfile[0]);
         Assert.Equal(1, file._inventoryProfile.Single(i => i._itemName == "Health Potion")._quantity);
         Assert.Equal(crimson, file._appearanceProfile._chestDyeIndex);
+
+        Host.BootToMenu(DataPath);                         // after a restart, the next session puts the saved quick slot back on the bar
+        Play.StartSolo(_slot);
+        Host.Run(1f);
+        Assert.Equal("Health Potion", QuickItemActionBarGUI._current._quickItemSlots[0]._setItemName);
     }
 
     [Fact]
