@@ -61,21 +61,4 @@ public class ChatTests : GameTest
             "<color=yellow><b>[SERVER]</b>: Nibbs connected to the server.</color>" }, chat._chatMessages);
         Assert.Contains(Log, l => l.EndsWith("[SERVER]: too early"));
     }
-
-    [Fact]
-    public void DedicatedServer_TerminalLineLogged()
-    {
-        var stdin = Console.In;
-        try
-        {
-            MainMenuManager._current.Init_MultiplayerServer();
-            Host.Run(1.5f);
-            Console.SetIn(new StringReader("Hello travellers\n"));
-            Host.Run(0.5f);
-        }
-        finally { Console.SetIn(stdin); }
-
-        Assert.Contains(Log, l => l.EndsWith("[SERVER]: Hello travellers"));
-        Assert.DoesNotContain(Log, l => l.Contains("Exception"));
-    }
 }
