@@ -111,11 +111,19 @@ public class MovementTests : GameTest
     }
 
     [Fact]
-    public void Camera_MouseTurnsIt_UnlessAMenuUnlocksIt()
+    public void Camera_MouseTurnsIt_NotWhileTheTabMenuIsOpen_UnlessAMenuUnlocksIt()
     {
         Solo();
         var cam = CameraFunction._current;
         float rotY = cam._RotY;
+        Host.Run(0.1f);
+        Tap(KeyCode.Tab, 0.1f);   // the Tab menu is open: the mouse drags items, the view holds still
+        Assert.True(TabMenu._current._isOpen);
+        Input.SetAxis("Mouse X", 1f);
+        Host.Run(0.1f);
+        Input.SetAxis("Mouse X", 0f);
+        Assert.Equal(rotY, cam._RotY);
+        Tap(KeyCode.Tab, 0.1f);   // closed: the mouse turns it again
         Input.SetAxis("Mouse X", 1f);
         Host.Run(0.1f);
         Input.SetAxis("Mouse X", 0f);

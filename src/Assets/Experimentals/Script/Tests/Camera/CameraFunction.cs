@@ -32,7 +32,7 @@ public class CameraFunction : MonoBehaviour
     {
         if (!Player._mainPlayer) { return; }
 
-        if (!unlockedCamera && InputControlManager.current)
+        if (!unlockedCamera && !Player._mainPlayer._inUI && InputControlManager.current)
         {
             _RotY += InputControlManager.current.altHoriz_input * inputSensitivity;
             _RotX = Mathf.Clamp(_RotX - InputControlManager.current.altVert_input * inputSensitivity, -clampAngle, clampAngle);
