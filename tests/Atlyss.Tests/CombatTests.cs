@@ -255,7 +255,7 @@ public class CombatTests : GameTest
     }
 
     [Fact]
-    public void Arena_EnteringStartsItsWaves_ClearingThemEndsIt()
+    public void Arena_EnteringStartsItsWaves_ClearingThemEndsItAndClearsItsCreeps()
     {
         EnterField();
         var arena = Object.FindObjectOfType<CreepArena>();
@@ -274,12 +274,17 @@ public class CombatTests : GameTest
             if (!c) break;
             Assert.Equal(P.netIdentity, c._aggroedNetObj);   // arena creeps go for the peers in its trigger
             Kill(c);
-            Host.RunUntil(() => !arena._arenaEnabled || Object.FindObjectsOfType<Creep>().Any(x => x._parentCreepSpawner == spawner && x._currentCreepCondition == CreepCondition.Active), 4f);
+            Host.RunUntil(() => !c, 4f);   // a kill counts once the spawner removes the body
+            Host.Run(0.1f);
         }
         EngineHost.FrameEnd -= watch;
         Assert.Equal(1, lastWave);   // the second wave came once the first's creeps were dead
         Assert.False(arena._arenaEnabled);   // and clearing it ended the session
         Assert.Equal(0, arena._currentWave);
+        Host.Run(Host.Get<float>(spawner, "_invokeTimeToClearDisable") + 0.1f);   // its spawner is disabled: the arena's creeps are cleared, none comes again, the arena is reset
+        Assert.False(Host.RunUntil(() => Object.FindObjectsOfType<Creep>().Any(x => x._parentCreepSpawner == spawner), 20f));
+        Assert.False(Host.Get<bool>(arena, "_arenaWasEnabled"));
+        Assert.Null(Host.Get<object>(arena, "_setArenaSlot"));
         Assert.Equal(2, P.GetComponent<PlayerStats>()._currentLevel);   // four slimes' experience (15 each) passes the curve's 50 for level 1
     }
 }

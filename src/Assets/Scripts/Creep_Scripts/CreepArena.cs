@@ -94,6 +94,7 @@ public class CreepArena : NetworkBehaviour // GENERIC SCRIPT! will be used for b
             _currentWave = 0;
 
             _setArenaSlot = null;                
+            _creepSpawnerObject.Clear_DisableSpawner();
             return;
         }   
         
