@@ -38,6 +38,7 @@ public class AtlyssNetworkManager : NetworkManager
     [Header("Headless Console")]
     private string _consoleInputBuffer = "";
     private bool _allowConsoleInput = false;
+    private System.Threading.Tasks.Task<int> _pipedInputRead; // redirected input: the pending read of its next character
     #endregion
 
     #region Main-Thread
@@ -104,7 +105,8 @@ public class AtlyssNetworkManager : NetworkManager
 
     private void Console_GetInput()
     {
-        if (!_allowConsoleInput || (System.Console.IsInputRedirected ? System.Console.In.Peek() < 0 : !System.Console.KeyAvailable))
+        if (_allowConsoleInput && System.Console.IsInputRedirected) _pipedInputRead ??= System.Threading.Tasks.Task.Run(() => System.Console.In.Read()); // piped terminal: one character read off the loop, never waited on
+        if (!_allowConsoleInput || (System.Console.IsInputRedirected ? !_pipedInputRead.IsCompleted || _pipedInputRead.Result < 0 : !System.Console.KeyAvailable))
             return;
 
         if (!_allowConsoleInput)
@@ -113,7 +115,8 @@ public class AtlyssNetworkManager : NetworkManager
         // Hide main menu game music.
         AudioListener.volume = 0.0f;
 
-        char _c = System.Console.IsInputRedirected ? (char)System.Console.In.Read() : '\0'; // piped terminal: one character, no key info
+        char _c = System.Console.IsInputRedirected ? (char)_pipedInputRead.Result : '\0'; // piped terminal: one character, no key info
+        _pipedInputRead = null;
         System.ConsoleKeyInfo key = System.Console.IsInputRedirected ? new System.ConsoleKeyInfo(_c, _c == '\n' || _c == '\r' ? System.ConsoleKey.Enter : _c == '\b' ? System.ConsoleKey.Backspace : 0, false, false, false) : System.Console.ReadKey();
 
         switch (key.Key)

@@ -64,29 +64,45 @@ public class SessionTests : GameTest
     }
 
     [Fact]
-    public void DedicatedServer_StartsAloneAndATypedTerminalLineIsLoggedAndSent()
+    public void DedicatedServer_ServesAJoinerWhileItsPipedInputIsSilent_ALaterTypedLineIsSent()
     {
-        MainMenuManager._current.Init_MultiplayerServer();
-        Host.Run(0.1f);
-        Assert.Equal(MainMenuCondition.ServerMenu, MainMenuManager._current._mainMenuCondition);
-        Assert.True(NetworkServer.active);
-        Assert.False(NetworkClient.active);
+        int slot = Play.CreateCharacter("Joiny", 0);
+        var mmm = MainMenuManager._current;
+        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        port.Start();
+        Host.Get<UnityEngine.UI.InputField>(mmm, "_serverPortInput").text = ((System.Net.IPEndPoint)port.LocalEndpoint).Port.ToString();
+        port.Stop();
+        Host.Get<UnityEngine.UI.InputField>(mmm, "_serverPasswordInput").text = "sesame";
+        mmm.Save_HostSettingsToProfile();
 
-        // From the terminal: the start with --server, a line typed on its standard input.
+        // From the terminal: the start with --server (these host settings), its standard input an open pipe that nobody writes to yet.
+        string serverData = Path.Combine(DataPath, "server", "profileCollections");
+        Directory.CreateDirectory(serverData);
+        File.Copy(Path.Combine(DataPath, "profileCollections", "hostSettings.json"), Path.Combine(serverData, "hostSettings.json"));
         var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory };
         foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Example.dll"), "--server", "--data", Path.Combine(DataPath, "server") }) psi.ArgumentList.Add(a);
         using var server = Process.Start(psi);
         var output = new List<string>();
-        var sent = new ManualResetEventSlim();
-        server.OutputDataReceived += (_, e) => { lock (output) output.Add(e.Data); if (e.Data != null && e.Data.EndsWith("[SERVER]: hello everyone")) sent.Set(); };
+        server.OutputDataReceived += (_, e) => { lock (output) output.Add(e.Data); };
         server.BeginOutputReadLine();
-        server.StandardInput.WriteLine("hello everyone");
-        server.StandardInput.Flush();
-        bool seen = sent.Wait(TimeSpan.FromSeconds(30));
-        server.Kill();
-        server.WaitForExit();
-        lock (output) Assert.True(seen, string.Join("\n", output));
-        Assert.Contains(output, l => l == "ATLYSS Server successfully hosted!");
+        bool Printed(string text) { lock (output) return output.Any(l => l != null && l.Contains(text)); }
+        bool RunReal(Func<bool> condition, float seconds) => Host.RunUntil(() => { Thread.Sleep(20); return condition(); }, seconds);   // frames paced to the server's real time
+        try
+        {
+            Assert.True(RunReal(() => Printed("ATLYSS Server successfully hosted!"), 30f));
+            Host.Join("localhost", "guess", slot);   // refused at once
+            Assert.True(RunReal(() => Printed("incorrect password was recieved"), 10f));
+            Host.Run(1f);
+            Host.Join("localhost", "sesame", slot);
+            Assert.True(RunReal(() => Player._mainPlayer && Player._mainPlayer._currentGameCondition == GameCondition.In_Game, 40f));
+            var chat = Player._mainPlayer.GetComponent<ChatBehaviour>();
+            chat.Cmd_SendMessage("hello server");
+            Assert.True(RunReal(() => Printed("Joiny: hello server"), 10f));
+            server.StandardInput.WriteLine("hello everyone");   // typed later: logged, and sent to the joined player
+            server.StandardInput.Flush();
+            Assert.True(RunReal(() => Printed("[SERVER]: hello everyone") && chat._chatMessages.Any(m => m.Contains("hello everyone")), 10f));
+        }
+        finally { server.Kill(); server.WaitForExit(); }
     }
 
     [Fact]
