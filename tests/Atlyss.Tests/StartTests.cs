@@ -37,6 +37,42 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void Settings_SetDefaultsRestoresTheProfileDefaults_TheTextureFilterReachesTheGraphics()
+    {
+        var sm = SettingsManager._current;
+        Slider Slider(string name) => Host.Get<Slider>(SettingsManager._current, name);
+        var defaults = new SettingsProfile();
+        sm.Open_SettingsMenu();
+        Slider("_cameraFieldOfViewSlider").value = 72f;
+        Slider("_masterVolumeSlider").value = 0.4f;
+        Host.Get<Toggle>(sm, "_vSyncToggle").isOn = false;
+        sm.Save_SettingsData();
+        Host.Run(0.1f);
+        Assert.Equal(0, QualitySettings.vSyncCount);
+
+        sm.Set_DefaultSettings();
+        Host.Run(0.1f);
+        Assert.Equal(defaults._cameraFieldOfView, Slider("_cameraFieldOfViewSlider").value);
+        Assert.Equal(defaults._cameraFieldOfView, CameraFunction._current._mainCamera.fieldOfView);
+        Assert.Equal(defaults._masterVolume, Slider("_masterVolumeSlider").value);
+        Host.Get<UnityEngine.Audio.AudioMixer>(sm, "_masterMixer").GetFloat("masterVolume", out float master);
+        Assert.Equal(Mathf.Log10(defaults._masterVolume) * 20, master);
+        Assert.Equal(1, QualitySettings.vSyncCount);
+        Host.BootToMenu(DataPath);
+        Assert.Equal(defaults._cameraFieldOfView, Slider("_cameraFieldOfViewSlider").value);
+        Assert.Equal(defaults._masterVolume, Slider("_masterVolumeSlider").value);
+
+        var filter = Host.Get<Dropdown>(SettingsManager._current, "_textureFilterDropdown");
+        var graphic = Assert.Single(Resources.LoadAll<Texture>("_GRAPHIC/"));
+        filter.value = 1;
+        SettingsManager._current.Set_TextureFilterToggle();
+        Assert.Equal(FilterMode.Point, graphic.filterMode);
+        filter.value = 0;
+        SettingsManager._current.Set_TextureFilterToggle();
+        Assert.Equal(FilterMode.Bilinear, graphic.filterMode);
+    }
+
+    [Fact]
     public void KeyBindings_DefaultWrittenThenLoadedProfileIsTheKeys()
     {
         string file = Path.Combine(Profiles(DataPath), "inputControl", "inputProfile.json");

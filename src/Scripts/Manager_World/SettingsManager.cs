@@ -262,7 +262,9 @@ public class SettingsManager : MonoBehaviour
 
     public void Set_DefaultSettings()
     {
-
+        if (!Directory.Exists(_dataPath)) Directory.CreateDirectory(_dataPath);
+        File.WriteAllText(_dataPath + "/settings.json", JsonUtility.ToJson(new SettingsProfile(), true));
+        Load_SettingsData();
     }
 
     private void Update()
