@@ -47,7 +47,7 @@ public static partial class Host
         pool.transform.position = HubWaterPos;
         var box = pool.AddComponent<BoxCollider>();
         box.isTrigger = true;
-        box.size = new Vector3(20f, 6f, 20f);
+        box.size = new Vector3(20f, 30f, 20f);   // deep enough to swim up within it
 
         Interactable<InteractTrigger>("Lever", HubLeverPos);
     }

@@ -122,7 +122,7 @@ public static partial class Host
         ed._armorBoobMesh = Skin(t, "ArmorBoobMesh", 1);
         ed._armorFeetMesh = Skin(t, "ArmorFeetMesh", 1);
         ed._helms = Child<EquipDisplayArray>(t, "Helms", false);
-        ed._helms._displayArray = Enumerable.Range(0, 8).Select(i => Go("Helm_" + i, ed._helms.transform)).ToArray();
+        ed._helms._displayArray = Children<MeshRenderer>(ed._helms.transform, "Helm", 8, false).Select(r => r.gameObject).ToArray();   // each helm display is a mesh render (its material is tinted)
         foreach (var c in new[] { "_robeSkirtObjectContainer", "_armCuffObjectContainer", "_bootCuffObjectContainer", "_leggingPieceObjectContainer" })
         {
             var box = Go(c, t);

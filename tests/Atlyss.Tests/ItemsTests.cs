@@ -217,11 +217,12 @@ public class ItemsTests : GameTest
     }
 
     [Fact]
-    public void Equip_ChestpieceAndWeapons_ChangeStatsAndModel_QSwapsToTheAltWeapon_AndAreSaved()
+    public void Equip_ChestpieceHelmAndWeapons_ChangeStatsAndModel_QSwapsToTheAltWeapon_AndAreSaved()
     {
         StartGame();
         OnGround("Cloth Robe");
         OnGround("Wooden Bow");
+        OnGround("Leather Cap");
         PickUp(2f);
         ToggleMenu();
         var before = Stats._statStruct;
@@ -249,6 +250,12 @@ public class ItemsTests : GameTest
         Assert.Null(Equipped("Chest"));
         Assert.Equal(before._magicDefense, Stats._statStruct._magicDefense);
         Assert.DoesNotContain(display._armorBodyMesh.materials[bodyMaterial].mainTexture, robeLooks);
+
+        // The cap is worn at once, with its stats.
+        RightClick(Entry("Leather Cap"));
+        Assert.Equal("Leather Cap", Equipped("Helm")._itemName);
+        Assert.Equal(before._defense - 2 + 1, Stats._statStruct._defense);
+        Assert.Equal(before._maxHealth - 10 + 5, Stats._statStruct._maxHealth);   // the leather top (+10) is off
 
         // The sword off and on.
         var combat = _p.GetComponent<PlayerCombat>();
@@ -278,8 +285,15 @@ public class ItemsTests : GameTest
         InGameUI._current.Disonnect_Game();
         Host.Run(0.5f);
         var file = SavedFile();
-        Assert.Equal(new[] { "Cloth Robe", "Health Potion", "Leather Pants*", "Leather Top", "Wooden Bow*alt", "Wooden Sword*" },
-            file._inventoryProfile.Select(i => i._itemName + (i._isEquipped ? "*" : "") + (i._isAltWeapon ? "alt" : "")).OrderBy(n => n));
+        var saved = new[] { "Cloth Robe", "Health Potion", "Leather Cap*", "Leather Pants*", "Leather Top", "Wooden Bow*alt", "Wooden Sword*" };
+        Assert.Equal(saved, file._inventoryProfile.Select(i => i._itemName + (i._isEquipped ? "*" : "") + (i._isAltWeapon ? "alt" : "")).OrderBy(n => n));
         Assert.False(file._isAltWeaponEquipped);
+
+        Host.BootToMenu(DataPath);   // after a restart, character select shows the cap and the session brings every item back
+        _p = Play.StartSolo(_slot);
+        Host.Run(0.5f);
+        Assert.Equal(saved, Inv._heldItems.Select(i => i._itemName + (i._isEquipped ? "*" : "") + (i._isAltWeapon ? "alt" : "")).OrderBy(n => n));
+        Assert.Equal(before._maxHealth - 10 + 5, Stats._statStruct._maxHealth);
+        Assert.DoesNotContain(Log, l => l.Contains("Exception"));
     }
 }

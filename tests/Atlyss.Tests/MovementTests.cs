@@ -84,7 +84,7 @@ public class MovementTests : GameTest
     }
 
     [Fact]
-    public void Swim_InTheWaterLayerGravityLowers_SwimJumpsHigher()
+    public void Swim_InTheWaterLayerGravityLowers_SwimJumpsHigherAndMoreOften()
     {
         Solo();
         var water = _p.GetComponentInChildren<PlayerWater>();
@@ -97,6 +97,13 @@ public class MovementTests : GameTest
         Assert.True(Move._underwaterGravityScaleMod < 0f);
         Assert.True(Move._currentRevUpSpeed < 0f);   // slower in water
         Assert.True(DoubleJumpPeak() > landPeak + 1f);   // the second jump is the stronger swim-up
+        Assert.True(water._isInWater);
+        Tap(KeyCode.Space);   // in the water a third jump is not refused: again at the top of the first, then as soon as the swim-up allows
+        float y = -1f;
+        Host.RunUntil(() => { bool top = Pos.y <= y; y = Pos.y; return top; }, 1f);
+        Tap(KeyCode.Space);
+        for (int i = 0; i < 40 && Move._currentJumps == 2; i++) Tap(KeyCode.Space);
+        Assert.Equal(3, Move._currentJumps);
         Assert.True(water._isInWater);
     }
 
