@@ -8,8 +8,9 @@ public static partial class Host
 {
     /// <summary>Layer of the damage colliders (hit boxes, projectiles); it meets neither the creeps' own body, sight and push colliders nor other hit boxes.</summary>
     public const int HitboxLayer = 13;
-    /// <summary>Where the field's slime spawner and arena stand (all maps share one physics scene: apart from the other maps' pieces).</summary>
-    public static readonly Vector3 CreepSpawnerPosition = new Vector3(0f, 0f, -150f), ArenaPosition = new Vector3(0f, 0f, 150f);
+    /// <summary>Where the field's slime spawner and arena stand, around the field's origin.</summary>
+    public static Vector3 CreepSpawnerPosition => FieldOrigin + new Vector3(0f, 0f, -150f);
+    public static Vector3 ArenaPosition => FieldOrigin + new Vector3(0f, 0f, 150f);
     static GameObject[] _effectPrefabs;
     static readonly string[] EffectPoolTags = { "blockHit", "critHit", "missHit", "deAggro" };
 
@@ -163,6 +164,7 @@ public static partial class Host
         var navBox = nav.AddComponent<BoxCollider>();
         navBox.isTrigger = true;
         navBox.size = new Vector3(400f, 0.1f, 400f);
+        nav.transform.position = FieldOrigin;
 
         var slime = Resources.Load<ScriptableCreep>("_creep/creep_slime");
         var spawner = Go("CreepSpawner_Slime");

@@ -4,7 +4,11 @@ using UnityEngine;
 
 public static partial class Host
 {
-    static MapInstance BuildMapScene(string mapName, ZoneType zone, bool isHub)
+    /// <summary>Where each map scene stands in the world: the game loads every map into the one 3D physics scene (MapInstancingManager, LocalPhysicsMode.Physics2D),
+    /// so each is built around an origin of its own, 1000 apart (a map's ground is 400 wide). The hub stands at the world's origin.</summary>
+    public static readonly Vector3 FieldOrigin = new Vector3(1000f, 0f, 0f), FieldZoneOrigin = new Vector3(2000f, 0f, 0f), DungeonOrigin = new Vector3(3000f, 0f, 0f);
+
+    static MapInstance BuildMapScene(string mapName, ZoneType zone, bool isHub, Vector3 origin)
     {
         var root = Go("_MapInstance");
         root.AddComponent<NetworkIdentity>();
@@ -22,13 +26,13 @@ public static partial class Host
         ground.layer = LayerMask.NameToLayer("Ground");
         var box = ground.AddComponent<BoxCollider>();
         box.size = new Vector3(400f, 1f, 400f);
-        ground.transform.position = new Vector3(0f, -0.5f, 0f);
+        ground.transform.position = origin + new Vector3(0f, -0.5f, 0f);
 
         foreach (var (tag, pos) in new[] { ("startPoint", new Vector3(0f, 0.1f, 0f)), ("respawnPoint", new Vector3(5f, 0.1f, 5f)) })
         {
             var sp = Child<SpawnPoint>(root.transform, "SpawnPoint_" + tag, false);
             sp._spawnPointTag = tag;
-            sp.transform.position = pos;
+            sp.transform.position = origin + pos;
             map._instanceSpawnPoints.Add(sp);
         }
 

@@ -6,9 +6,8 @@ using UnityEngine;
 public static partial class Host
 {
     public const string FieldZoneScene = "Assets/Scenes/map_effoldTerrace.unity", DungeonScene = "Assets/Scenes/map_catacombs.unity";
-    /// <summary>Where each scene's travel pieces stand (all maps share one physics scene, so they keep apart).</summary>
-    public static readonly Vector3 HubPortalPos = new Vector3(-12f, 0f, 12f), HubWorldPortalPos = new Vector3(12f, 0f, 12f),
-        DungeonOrigin = new Vector3(-80f, 0f, -80f);
+    /// <summary>Where the hub's portals stand (the hub is at the world's origin).</summary>
+    public static readonly Vector3 HubPortalPos = new Vector3(-12f, 0f, 12f), HubWorldPortalPos = new Vector3(12f, 0f, 12f);
 
     static void RegisterTravelScenes()
     {
@@ -55,11 +54,11 @@ public static partial class Host
     }
 
     // ---- field zone: two partitions, each with two portals (A0<->B0, A1<->B1), a podium session and a way back to the hub ----
-    public static Vector3 PartitionOrigin(int p) => new Vector3(60f + 60f * p, 0f, 60f);
+    public static Vector3 PartitionOrigin(int p) => FieldZoneOrigin + new Vector3(60f + 60f * p, 0f, 60f);
 
     static void BuildFieldZoneScene()
     {
-        var map = BuildMapScene("Effold Terrace", ZoneType.Explorable, false);
+        var map = BuildMapScene("Effold Terrace", ZoneType.Explorable, false, FieldZoneOrigin);
         var fzi = map.gameObject.AddComponent<FieldZoneInstance>();
         var parts = new MapPartition[2];
         for (int p = 0; p < 2; p++)
@@ -107,9 +106,8 @@ public static partial class Host
     // ---- dungeon: arrival, a Ruby key to the west, the locked door north, behind it a teleporter pad to the exit portal ----
     static void BuildDungeonScene()
     {
-        var map = BuildMapScene("Sanctum Catacombs", ZoneType.Dungeon, false);
+        BuildMapScene("Sanctum Catacombs", ZoneType.Dungeon, false, DungeonOrigin);
         var d = DungeonOrigin;
-        foreach (var sp in map._instanceSpawnPoints) sp.transform.position += d;
 
         var key = Interactable<DungeonKey>("DungeonKey_Ruby", d + new Vector3(-6f, 0f, 0f), null, new Vector3(0.5f, 1f, 0.5f));
         var keyTrigger = key.gameObject.AddComponent<InteractTrigger>();
