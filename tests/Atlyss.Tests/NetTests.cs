@@ -1,4 +1,5 @@
 // Issue 17: joining a game by address: this test process hosts, a second process of the built example joins "localhost" over TCP.
+// Issue 25: the maps stand apart in the one physics world, walked through and fought across by the host and a joiner.
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
@@ -68,6 +69,8 @@ public class NetTests : GameTest, IDisposable
         foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(f, f.Replace(from, to), true);
     }
 
+    static void Tap(KeyCode key) { Input.Press(key); EngineHost.Step(1); Input.Release(key); }
+
     static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return port; }
 
     [Fact]
@@ -118,6 +121,46 @@ public class NetTests : GameTest, IDisposable
         Assert.True(RunReal(() => !UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny"), 20));
         JoinerStatus(joiner, l => l.Contains("players:  |") && l.Contains("menu: MainMenu"), 20);
         Assert.True(host && host._currentGameCondition == GameCondition.In_Game);
+    }
+
+    [Fact]
+    public void Maps_StandApart_NothingOfTheHubInTheField_PvPHitsOnlyInTheSameMap()
+    {
+        int hostSlot = Play.CreateCharacter("Hosty", 0), joinSlot = Play.CreateCharacter("Joiny", 0);
+        Host.Get<InputField>(MainMenuManager._current, "_serverPortInput").text = FreePort().ToString();
+        var host = Play.StartHost(hostSlot);
+        CopyDir(DataPath, DataPath + "-join");
+        var joiner = Join(DataPath + "-join", "", joinSlot);
+        Player joined = null;
+        Assert.True(RunReal(() => (joined = UnityEngine.Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == "Joiny")) && joined._currentGameCondition == GameCondition.In_Game, 60));
+
+        // In Outer Sanctum the host walks back along the map's x=0 through the spot where the hub's lever stands in the hub, then forward again, flagged.
+        host.Cmd_SceneTransport(Host.FieldScene, "startPoint");
+        Assert.True(RunReal(() => host.gameObject.scene.path == Host.FieldScene && host._currentGameCondition == GameCondition.In_Game, 20));
+        Input.Press(KeyCode.S);
+        RunReal(() => host.transform.position.z < Host.FieldOrigin.z + Host.HubLeverPos.z - 1.5f, 3);
+        Input.Release(KeyCode.S);
+        Assert.True(host.transform.position.z < Host.FieldOrigin.z + Host.HubLeverPos.z - 1.5f, $"stopped at {host.transform.position}");
+        Assert.Equal(Host.FieldOrigin.x, host.transform.position.x, 2);
+        Input.Press(KeyCode.W);
+        RunReal(() => host.transform.position.z > Host.FieldOrigin.z - 2.2f, 3);
+        Input.Release(KeyCode.W);
+        Tap(KeyCode.C);
+
+        // The joiner, flagged, at the start point of the same map, then of the dungeon: the host's swings there reach it only in the same map.
+        int Health() => joined.GetComponent<StatusEntity>()._currentHealth;
+        bool Hurt(string scene)
+        {
+            joiner.StandardInput.WriteLine("travel " + scene);
+            Assert.True(RunReal(() => joined.gameObject.scene.path == scene && joined._currentGameCondition == GameCondition.In_Game && joined._currentPlayerCondition == PlayerCondition.Active, 40));
+            joined._currentVersusCondition = VersusCondition.Pvp;   // what its C key sends (Cmd_FlagPvp)
+            int hp = Health();
+            for (int i = 0; i < 5 && Health() >= hp; i++) { Tap(InputControlManager.current.attack); RunReal(() => Health() < hp, 0.6); }
+            return Health() < hp;
+        }
+        Assert.Equal(VersusCondition.Pvp, host._currentVersusCondition);
+        Assert.True(Hurt(Host.FieldScene));
+        Assert.False(Hurt(Host.DungeonScene));
     }
 
     void IDisposable.Dispose()
