@@ -1,4 +1,4 @@
-// Stand-in for Mirror's attributes: markers only; in-process there is no weaver, the game calls Cmd_/Rpc_/Target_ methods directly on the one shared object.
+// Stand-in for Mirror's attributes: markers, read by the weaver stand-in (weaver/): Cmd_/Rpc_/Target_ methods go through Mirror.RemoteCalls, [ServerCallback]/[ClientCallback] methods return at once where the server/client is inactive.
 using System;
 
 namespace Mirror
