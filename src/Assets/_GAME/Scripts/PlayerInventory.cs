@@ -38,6 +38,14 @@ public class PlayerInventory : NetworkBehaviour
         _syncInventory.Callback += OnInventoryUpdated;
     }
 
+    public override void OnStartClient()
+    {
+        base.OnStartClient();
+        // A copy spawned with items already held gets the list whole, without its callbacks: mirror those items now.
+        for (int i = _heldItems.Count; i < _syncInventory.Count; i++)
+            OnInventoryUpdated(SyncList<ItemStruct>.Operation.OP_ADD, i, default, _syncInventory[i]);
+    }
+
     private void Update()
     {
         if (_consumableBuffer > 0f) { _consumableBuffer -= Time.deltaTime; }
