@@ -1,8 +1,8 @@
 // The start's join path: `--join <address> [--password <pw>] [--slot <n>]` stands for the player's clicks: join mode, the character slot,
 // Enter Game (which opens the join prompt), the address and password typed in the prompt, then its Connect button.
 // While joined, lines on stdin stand for the player's keys: "say <text>" (Return, typing, Return), "attack", "leave" (F6), "travel <scene>"
-// (a portal), "near" (walking up to the nearest creep), and "status"
-// prints what this player sees: the players present, the last chat line, the menu state.
+// (a portal), "near" (walking up to the nearest creep), "walk" (the forward key held a second), "release" (the death prompt's Release Soul),
+// and "status" prints what this player sees: the players present, its own player's state, scene and position, the creeps, the last chat line, the menu state.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -46,6 +46,8 @@ public static partial class Host
             case "travel": Player._mainPlayer.Cmd_SceneTransport(arg, "startPoint"); break;   // a portal's travel
             case "near": StepUpToCreep(); break;
             case "status": Console.WriteLine(NetStatus()); break;
+            case "walk": _acting = Hold(InputControlManager.current.forward, 50); break;
+            case "release": UnityEngine.Object.FindObjectOfType<DeathPromptManager>().Init_ReleaseSoul(); break;   // the death prompt's button
         }
     }
 
@@ -62,6 +64,7 @@ public static partial class Host
     }
 
     static IEnumerator Tap(KeyCode key) { Input.Press(key); yield return null; Input.Release(key); }
+    static IEnumerator Hold(KeyCode key, int frames) { Input.Press(key); for (int i = 0; i < frames; i++) yield return null; Input.Release(key); }
 
     static IEnumerator Say(string text)
     {
@@ -73,7 +76,7 @@ public static partial class Host
         Input.Press(KeyCode.Return); yield return null; Input.Release(KeyCode.Return);
     }
 
-    /// <summary>One line: the players this process sees, its own player's state, the last chat line, the menu state.</summary>
+    /// <summary>One line: the players this process sees, its own player's state, scene and position, the menu state, the creeps (netId:health), the last chat line.</summary>
     public static string NetStatus()
     {
         var players = UnityEngine.Object.FindObjectsOfType<Player>().Where(p => p._nickname != "null").Select(p => p._nickname + (p.isLocalPlayer ? "*" : "")).OrderBy(n => n);
@@ -81,7 +84,7 @@ public static partial class Host
         string chat = me ? Get<Text>(me.GetComponent<ChatBehaviour>(), "_chatText").text : "";
         var mmm = MainMenuManager._current;
         var creeps = UnityEngine.Object.FindObjectsOfType<Creep>().Select(c => $"{c.netId}:{c.GetComponent<StatusEntity>()._currentHealth}").OrderBy(x => x);
-        return $"[net] players: {string.Join(",", players)} | me: {(me ? me._currentGameCondition + "/" + me._currentPlayerCondition : "-")}"
+        return $"[net] players: {string.Join(",", players)} | me: {(me ? $"{me._currentGameCondition}/{me._currentPlayerCondition} {me.gameObject.scene.name} {me.transform.position}" : "-")}"
             + $" | menu: {(mmm ? mmm._mainMenuCondition.ToString() : "-")} | creeps: {string.Join(",", creeps)} | chat: {chat.Split('\n').LastOrDefault()}";
     }
 }

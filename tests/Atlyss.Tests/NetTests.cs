@@ -1,8 +1,10 @@
 // Issue 17: joining a game by address: this test process hosts, a second process of the built example joins "localhost" over TCP.
+// Issue 24: the joiner holds only the server's creeps, sees the host's sword swing, respawns in the hub after death, all without an exception.
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -71,7 +73,7 @@ public class NetTests : GameTest, IDisposable
     static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return port; }
 
     [Fact]
-    public void TwoProcesses_JoinSeeEachOtherChat_WrongPasswordRefused_LeaveReturnsToMenu()
+    public void TwoProcesses_JoinSeeEachOtherChat_WrongPasswordRefused_FieldAndRespawn_LeaveReturnsToMenu()
     {
         int hostSlot = Play.CreateCharacter("Hosty", 0), joinSlot = Play.CreateCharacter("Joiny", 0);
         var mmm = MainMenuManager._current;
@@ -84,7 +86,8 @@ public class NetTests : GameTest, IDisposable
         // A wrong password: the server refuses and disconnects; the joiner is back at the menu.
         var wrong = Join(joinData, "guess", joinSlot);
         Assert.True(RunReal(() => Log.Any(l => l.Contains("disconnected, incorrect password was recieved.")), 40), string.Join("\n", _seen.Concat(_out)));
-        wrong.Kill(true);
+        wrong.Kill(true); wrong.WaitForExit();
+        _out.Clear();
 
         // The right one: both processes see both players in the hub.
         var joiner = Join(joinData, "sesame", joinSlot);
@@ -111,7 +114,32 @@ public class NetTests : GameTest, IDisposable
             RunReal(() => (hit = full.Keys.FirstOrDefault(c => c && c.GetComponent<StatusEntity>()._currentHealth < full[c])) != null, 0.6);
         }
         Assert.True(hit != null, $"joiner at {joined.transform.position} creeps " + string.Join(" ", full.Keys.Where(c => c).Select(c => $"{c.netId}:{c.transform.position}:{c._currentCreepCondition}")) + "\n" + string.Join("\n", _out.Concat(Log.TakeLast(40))));
-        JoinerStatus(joiner, l => l.Contains($"{hit.netId}:{hit.GetComponent<StatusEntity>()._currentHealth}"), 10);
+        // The joiner holds exactly the creeps the server has, with their health.
+        JoinerStatus(joiner, l => l.Contains("creeps: " + string.Join(",", UnityEngine.Object.FindObjectsOfType<Creep>().Select(c => $"{c.netId}:{c.GetComponent<StatusEntity>()._currentHealth}").OrderBy(x => x)) + " |"), 10);
+
+        // The host's player comes to the field and swings its sword at the slime: the joiner's copy of it swings that sword too.
+        host.Cmd_SceneTransport(Host.FieldScene, "startPoint");
+        Assert.True(RunReal(() => host.gameObject.scene.path == Host.FieldScene && host._currentGameCondition == GameCondition.In_Game, 30));
+        for (int i = 0; i < 3; i++)
+        {
+            var at = hit.transform.position; at.y = 0f;
+            host.transform.SetPositionAndRotation(at + Vector3.back * 2.5f, Quaternion.LookRotation(Vector3.forward));
+            Input.Press(InputControlManager.current.attack); EngineHost.Step(1); Input.Release(InputControlManager.current.attack);
+            RunReal(() => false, 0.6);
+        }
+        Assert.Equal(WeaponSheatheCondition.TakenOut, host.GetComponent<PlayerCombat>()._currentSheathCondition);
+
+        // Killed in the field, the joiner releases its soul: on its own side it stands in the hub where the server has it, and walks there.
+        var life = joined.GetComponent<StatusEntity>();
+        life.Subtract_health(life._currentHealth);
+        JoinerStatus(joiner, l => l.Contains("me: In_Game/Dead"), 10);
+        joiner.StandardInput.WriteLine("release");
+        Assert.True(RunReal(() => joined.gameObject.scene.path == Host.HubScene && joined._currentPlayerCondition == PlayerCondition.Active, 30));
+        JoinerStatus(joiner, l => Regex.IsMatch(l, @"me: In_Game/Active map_hub \(5\.00, -?0\.00, 5\.00\)"), 15);
+        Assert.True(Vector3.Distance(joined.transform.position, new Vector3(5f, 0f, 5f)) < 0.2f, joined.transform.position.ToString());
+        joiner.StandardInput.WriteLine("walk");
+        JoinerStatus(joiner, l => Regex.IsMatch(l, @"me: In_Game/Active map_hub \(5\.00, -?0\.00, \d\d+\.\d\d\)"), 10);
+        Assert.DoesNotContain(_seen.Concat(_out), l => l.Contains("[Exception]"));
 
         // Leaving: the joiner is back at the main menu, the host goes on without its player.
         joiner.StandardInput.WriteLine("leave");
