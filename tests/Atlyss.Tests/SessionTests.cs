@@ -94,7 +94,7 @@ public class SessionTests : GameTest
             Assert.True(RunReal(() => Printed("incorrect password was recieved"), 10f));
             Host.Run(1f);
             Host.Join("localhost", "sesame", slot);
-            Assert.True(RunReal(() => Player._mainPlayer && Player._mainPlayer._currentGameCondition == GameCondition.In_Game, 40f));
+            Assert.True(RunReal(() => Player._mainPlayer && Player._mainPlayer._currentGameCondition == GameCondition.In_Game && Player._mainPlayer.gameObject.scene.path == Host.HubScene, 40f));
             var chat = Player._mainPlayer.GetComponent<ChatBehaviour>();
             chat.Cmd_SendMessage("hello server");
             Assert.True(RunReal(() => Printed("Joiny: hello server"), 10f));
