@@ -266,7 +266,6 @@ public class Player : NetworkBehaviour {
 
     [ServerCallback]
     private void Handle_ServerConditions() {
-        if (!NetworkServer.active) return; // [ServerCallback]: skipped off the server (Mirror's weaver adds this check)
         this.gameObject.name = $"[connID: {connectionToClient.connectionId}] _player({_nickname})";
         
         if (_currentPlayerCondition == PlayerCondition.Dead || _playerZoneType == ZoneType.Safe) { 
