@@ -3,8 +3,6 @@
 // Issue 24: the joiner holds only the server's creeps, sees the host's sword swing, respawns in the hub after death, all without an exception.
 using System.Collections.Concurrent;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,19 +12,6 @@ public class NetTests : GameTest, IDisposable
     readonly List<Process> _peers = new List<Process>();
     readonly ConcurrentQueue<string> _out = new ConcurrentQueue<string>();
     readonly List<string> _seen = new List<string>();
-
-    /// <summary>Runs frames paced to real time (the other process runs in real time) until the condition holds.</summary>
-    static bool RunReal(Func<bool> condition, double seconds)
-    {
-        var clock = Stopwatch.StartNew();
-        while (clock.Elapsed.TotalSeconds < seconds)
-        {
-            if (condition()) return true;
-            EngineHost.Step(1);
-            Thread.Sleep(10);
-        }
-        return condition();
-    }
 
     Process Join(string data, string password, int slot)
     {
@@ -46,7 +31,7 @@ public class NetTests : GameTest, IDisposable
     {
         string found = null;
         var ask = Stopwatch.StartNew();
-        RunReal(() =>
+        Play.RunReal(() =>
         {
             while (_out.TryDequeue(out string l)) { _seen.Add(l); if (l.StartsWith("[net]") && match(l)) found = l; }
             if (found == null && ask.ElapsedMilliseconds > 300) { p.StandardInput.WriteLine("status"); ask.Restart(); }
@@ -73,14 +58,12 @@ public class NetTests : GameTest, IDisposable
 
     static void Tap(KeyCode key) { Input.Press(key); EngineHost.Step(1); Input.Release(key); }
 
-    static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return port; }
-
     [Fact]
     public void TwoProcesses_JoinSeeEachOtherChat_WrongPasswordRefused_FieldAndRespawn_LeaveReturnsToMenu()
     {
         int hostSlot = Play.CreateCharacter("Hosty", 0), joinSlot = Play.CreateCharacter("Joiny", 0);
         var mmm = MainMenuManager._current;
-        Host.Get<InputField>(mmm, "_serverPortInput").text = FreePort().ToString();
+        Host.Get<InputField>(mmm, "_serverPortInput").text = Play.FreePort().ToString();
         Host.Get<InputField>(mmm, "_serverPasswordInput").text = "sesame";
         var host = Play.StartHost(hostSlot);
         string joinData = DataPath + "-join";
@@ -88,13 +71,13 @@ public class NetTests : GameTest, IDisposable
 
         // A wrong password: the server refuses and disconnects; the joiner is back at the menu.
         var wrong = Join(joinData, "guess", joinSlot);
-        Assert.True(RunReal(() => Log.Any(l => l.Contains("disconnected, incorrect password was recieved.")), 40), string.Join("\n", _seen.Concat(_out)));
+        Assert.True(Play.RunReal(() => Log.Any(l => l.Contains("disconnected, incorrect password was recieved.")), 40), string.Join("\n", _seen.Concat(_out)));
         wrong.Kill(true); wrong.WaitForExit();
         _out.Clear();
 
         // The right one: both processes see both players in the hub.
         var joiner = Join(joinData, "sesame", joinSlot);
-        Assert.True(RunReal(() => UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny" && p._currentGameCondition == GameCondition.In_Game), 60),
+        Assert.True(Play.RunReal(() => UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny" && p._currentGameCondition == GameCondition.In_Game), 60),
             string.Join("\n", _out.Concat(Log.TakeLast(30))));
         JoinerStatus(joiner, l => l.Contains("players: Hosty,Joiny*") && l.Contains("me: In_Game/Active"), 30);
 
@@ -102,19 +85,19 @@ public class NetTests : GameTest, IDisposable
         Say(host.GetComponent<ChatBehaviour>(), "hello from the host");
         JoinerStatus(joiner, l => l.Contains("Hosty: <color=yellow>hello from the host"), 15);
         joiner.StandardInput.WriteLine("say hi from the joiner");
-        Assert.True(RunReal(() => Host.Get<Text>(host.GetComponent<ChatBehaviour>(), "_chatText").text.Contains("hi from the joiner"), 15));
+        Assert.True(Play.RunReal(() => Host.Get<Text>(host.GetComponent<ChatBehaviour>(), "_chatText").text.Contains("hi from the joiner"), 15));
 
         // A hit: the joiner travels to the field and strikes a creep; the server's creep loses health and the joiner sees the same value.
         var joined = UnityEngine.Object.FindObjectsOfType<Player>().First(p => p._nickname == "Joiny");
         joiner.StandardInput.WriteLine("travel " + Host.FieldScene);
-        Assert.True(RunReal(() => joined.gameObject.scene.path == Host.FieldScene && joined._currentGameCondition == GameCondition.In_Game
+        Assert.True(Play.RunReal(() => joined.gameObject.scene.path == Host.FieldScene && joined._currentGameCondition == GameCondition.In_Game
             && UnityEngine.Object.FindObjectsOfType<Creep>().Any(c => c._currentCreepCondition == CreepCondition.Active), 40));
         var full = UnityEngine.Object.FindObjectsOfType<Creep>().ToDictionary(c => c, c => c.GetComponent<StatusEntity>()._currentHealth);
         Creep hit = null;
         for (int i = 0; i < 20 && hit == null; i++)
         {
             joiner.StandardInput.WriteLine("near"); joiner.StandardInput.WriteLine("attack");
-            RunReal(() => (hit = full.Keys.FirstOrDefault(c => c && c.GetComponent<StatusEntity>()._currentHealth < full[c])) != null, 0.6);
+            Play.RunReal(() => (hit = full.Keys.FirstOrDefault(c => c && c.GetComponent<StatusEntity>()._currentHealth < full[c])) != null, 0.6);
         }
         Assert.True(hit != null, $"joiner at {joined.transform.position} creeps " + string.Join(" ", full.Keys.Where(c => c).Select(c => $"{c.netId}:{c.transform.position}:{c._currentCreepCondition}")) + "\n" + string.Join("\n", _out.Concat(Log.TakeLast(40))));
         // The joiner holds exactly the creeps the server has, with their health.
@@ -122,13 +105,13 @@ public class NetTests : GameTest, IDisposable
 
         // The host's player comes to the field and swings its sword at the slime: the joiner's copy of it swings that sword too.
         host.Cmd_SceneTransport(Host.FieldScene, "startPoint");
-        Assert.True(RunReal(() => host.gameObject.scene.path == Host.FieldScene && host._currentGameCondition == GameCondition.In_Game, 30));
+        Assert.True(Play.RunReal(() => host.gameObject.scene.path == Host.FieldScene && host._currentGameCondition == GameCondition.In_Game, 30));
         for (int i = 0; i < 3; i++)
         {
             var at = hit.transform.position; at.y = 0f;
             host.transform.SetPositionAndRotation(at + Vector3.back * 2.5f, Quaternion.LookRotation(Vector3.forward));
-            Input.Press(InputControlManager.current.attack); EngineHost.Step(1); Input.Release(InputControlManager.current.attack);
-            RunReal(() => false, 0.6);
+            Tap(InputControlManager.current.attack);
+            Play.RunReal(() => false, 0.6);
         }
         Assert.Equal(WeaponSheatheCondition.TakenOut, host.GetComponent<PlayerCombat>()._currentSheathCondition);
 
@@ -137,7 +120,7 @@ public class NetTests : GameTest, IDisposable
         life.Subtract_health(life._currentHealth);
         JoinerStatus(joiner, l => l.Contains("me: In_Game/Dead"), 10);
         joiner.StandardInput.WriteLine("release");
-        Assert.True(RunReal(() => joined.gameObject.scene.path == Host.HubScene && joined._currentPlayerCondition == PlayerCondition.Active, 30));
+        Assert.True(Play.RunReal(() => joined.gameObject.scene.path == Host.HubScene && joined._currentPlayerCondition == PlayerCondition.Active, 30));
         JoinerStatus(joiner, l => Regex.IsMatch(l, @"me: In_Game/Active map_hub \(5\.00, -?0\.00, 5\.00\)"), 15);
         Assert.True(Vector3.Distance(joined.transform.position, new Vector3(5f, 0f, 5f)) < 0.2f, joined.transform.position.ToString());
         joiner.StandardInput.WriteLine("walk");
@@ -146,7 +129,7 @@ public class NetTests : GameTest, IDisposable
 
         // Leaving: the joiner is back at the main menu, the host goes on without its player.
         joiner.StandardInput.WriteLine("leave");
-        Assert.True(RunReal(() => !UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny"), 20));
+        Assert.True(Play.RunReal(() => !UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny"), 20));
         JoinerStatus(joiner, l => l.Contains("players:  |") && l.Contains("menu: MainMenu"), 20);
         Assert.True(host && host._currentGameCondition == GameCondition.In_Game);
     }
@@ -155,23 +138,23 @@ public class NetTests : GameTest, IDisposable
     public void Maps_StandApart_NothingOfTheHubInTheField_PvPHitsOnlyInTheSameMap()
     {
         int hostSlot = Play.CreateCharacter("Hosty", 0), joinSlot = Play.CreateCharacter("Joiny", 0);
-        Host.Get<InputField>(MainMenuManager._current, "_serverPortInput").text = FreePort().ToString();
+        Host.Get<InputField>(MainMenuManager._current, "_serverPortInput").text = Play.FreePort().ToString();
         var host = Play.StartHost(hostSlot);
         CopyDir(DataPath, DataPath + "-join");
         var joiner = Join(DataPath + "-join", "", joinSlot);
         Player joined = null;
-        Assert.True(RunReal(() => (joined = UnityEngine.Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == "Joiny")) && joined._currentGameCondition == GameCondition.In_Game, 60));
+        Assert.True(Play.RunReal(() => (joined = UnityEngine.Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == "Joiny")) && joined._currentGameCondition == GameCondition.In_Game, 60));
 
         // In Outer Sanctum the host walks back along the map's x=0 through the spot where the hub's lever stands in the hub, then forward again, flagged.
         host.Cmd_SceneTransport(Host.FieldScene, "startPoint");
-        Assert.True(RunReal(() => host.gameObject.scene.path == Host.FieldScene && host._currentGameCondition == GameCondition.In_Game, 20));
+        Assert.True(Play.RunReal(() => host.gameObject.scene.path == Host.FieldScene && host._currentGameCondition == GameCondition.In_Game, 20));
         Input.Press(KeyCode.S);
-        RunReal(() => host.transform.position.z < Host.FieldOrigin.z + Host.HubLeverPos.z - 1.5f, 3);
+        Play.RunReal(() => host.transform.position.z < Host.FieldOrigin.z + Host.HubLeverPos.z - 1.5f, 3);
         Input.Release(KeyCode.S);
         Assert.True(host.transform.position.z < Host.FieldOrigin.z + Host.HubLeverPos.z - 1.5f, $"stopped at {host.transform.position}");
         Assert.Equal(Host.FieldOrigin.x, host.transform.position.x, 2);
         Input.Press(KeyCode.W);
-        RunReal(() => host.transform.position.z > Host.FieldOrigin.z - 2.2f, 3);
+        Play.RunReal(() => host.transform.position.z > Host.FieldOrigin.z - 2.2f, 3);
         Input.Release(KeyCode.W);
         Tap(KeyCode.C);
 
@@ -180,10 +163,10 @@ public class NetTests : GameTest, IDisposable
         bool Hurt(string scene)
         {
             joiner.StandardInput.WriteLine("travel " + scene);
-            Assert.True(RunReal(() => joined.gameObject.scene.path == scene && joined._currentGameCondition == GameCondition.In_Game && joined._currentPlayerCondition == PlayerCondition.Active, 40));
+            Assert.True(Play.RunReal(() => joined.gameObject.scene.path == scene && joined._currentGameCondition == GameCondition.In_Game && joined._currentPlayerCondition == PlayerCondition.Active, 40));
             joined._currentVersusCondition = VersusCondition.Pvp;   // what its C key sends (Cmd_FlagPvp)
             int hp = Health();
-            for (int i = 0; i < 5 && Health() >= hp; i++) { Tap(InputControlManager.current.attack); RunReal(() => Health() < hp, 0.6); }
+            for (int i = 0; i < 5 && Health() >= hp; i++) { Tap(InputControlManager.current.attack); Play.RunReal(() => Health() < hp, 0.6); }
             return Health() < hp;
         }
         Assert.Equal(VersusCondition.Pvp, host._currentVersusCondition);

@@ -1,6 +1,10 @@
-// Player actions several test files need, done as a player does them through the menus' own buttons.
+// Player actions several test files need, done as a player does them through the menus' own buttons; pacing frames to another process's real time.
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.UI;
 
 public static class Play
@@ -50,4 +54,20 @@ public static class Play
             && Player._mainPlayer._currentPlayerCondition == PlayerCondition.Active, 30f);
         return Player._mainPlayer;
     }
+
+    /// <summary>Runs frames paced to real time (the other process runs in real time) until the condition holds.</summary>
+    public static bool RunReal(Func<bool> condition, double seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            if (condition()) return true;
+            EngineHost.Step(1);
+            Thread.Sleep(10);
+        }
+        return condition();
+    }
+
+    /// <summary>A port nobody listens on now, for a server's host settings.</summary>
+    public static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return port; }
 }

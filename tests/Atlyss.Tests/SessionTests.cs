@@ -68,10 +68,7 @@ public class SessionTests : GameTest
     {
         int slot = Play.CreateCharacter("Joiny", 0);
         var mmm = MainMenuManager._current;
-        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        port.Start();
-        Host.Get<UnityEngine.UI.InputField>(mmm, "_serverPortInput").text = ((System.Net.IPEndPoint)port.LocalEndpoint).Port.ToString();
-        port.Stop();
+        Host.Get<UnityEngine.UI.InputField>(mmm, "_serverPortInput").text = Play.FreePort().ToString();
         Host.Get<UnityEngine.UI.InputField>(mmm, "_serverPasswordInput").text = "sesame";
         mmm.Save_HostSettingsToProfile();
 
@@ -86,21 +83,20 @@ public class SessionTests : GameTest
         server.OutputDataReceived += (_, e) => { lock (output) output.Add(e.Data); };
         server.BeginOutputReadLine();
         bool Printed(string text) { lock (output) return output.Any(l => l != null && l.Contains(text)); }
-        bool RunReal(Func<bool> condition, float seconds) => Host.RunUntil(() => { Thread.Sleep(20); return condition(); }, seconds);   // frames paced to the server's real time
         try
         {
-            Assert.True(RunReal(() => Printed("ATLYSS Server successfully hosted!"), 30f));
+            Assert.True(Play.RunReal(() => Printed("ATLYSS Server successfully hosted!"), 30f));
             Host.Join("localhost", "guess", slot);   // refused at once
-            Assert.True(RunReal(() => Printed("incorrect password was recieved"), 10f));
+            Assert.True(Play.RunReal(() => Printed("incorrect password was recieved"), 10f));
             Host.Run(1f);
             Host.Join("localhost", "sesame", slot);
-            Assert.True(RunReal(() => Player._mainPlayer && Player._mainPlayer._currentGameCondition == GameCondition.In_Game && Player._mainPlayer.gameObject.scene.path == Host.HubScene, 40f));
+            Assert.True(Play.RunReal(() => Player._mainPlayer && Player._mainPlayer._currentGameCondition == GameCondition.In_Game && Player._mainPlayer.gameObject.scene.path == Host.HubScene, 40f));
             var chat = Player._mainPlayer.GetComponent<ChatBehaviour>();
             chat.Cmd_SendMessage("hello server");
-            Assert.True(RunReal(() => Printed("Joiny: hello server"), 10f));
+            Assert.True(Play.RunReal(() => Printed("Joiny: hello server"), 10f));
             server.StandardInput.WriteLine("hello everyone");   // typed later: logged, and sent to the joined player
             server.StandardInput.Flush();
-            Assert.True(RunReal(() => Printed("[SERVER]: hello everyone") && chat._chatMessages.Any(m => m.Contains("hello everyone")), 10f));
+            Assert.True(Play.RunReal(() => Printed("[SERVER]: hello everyone") && chat._chatMessages.Any(m => m.Contains("hello everyone")), 10f));
         }
         finally { server.Kill(); server.WaitForExit(); }
     }
