@@ -292,7 +292,7 @@ public class Player : NetworkBehaviour {
 
         // DEBUG STUFF!
         if(Input.GetKeyDown(_debugMapKey)) {
-            Cmd_SceneTransport(_debugMapTeleport, "startPoint");
+            Server_SceneTransport(_debugMapTeleport, "startPoint");
         }
     }
 
@@ -348,6 +348,12 @@ public class Player : NetworkBehaviour {
 
     [Command]
     public void Cmd_SceneTransport(string _subScene, string _spawnTag) {
+        // Only where the game sends a player: the hub's respawn point once released on death, or a slot of a world portal.
+        MapInstancingManager _mapInstanceManager = AtlyssNetworkManager._current._mapInstanceManager;
+        bool _isRespawn = _allowedToSceneTransport && _subScene == _mapInstanceManager._hubMap && _spawnTag == _mapInstanceManager._hubRespawnPointTag;
+        if (!_isRespawn && !System.Array.Exists(FindObjectsOfType<WorldPortal>(), _portal => System.Array.Exists(_portal._worldPortalSlots, _slot => _slot._subScene == _subScene && _slot._spawnPointTag == _spawnTag))) {
+            return; }
+
         Server_SceneTransport(_subScene, _spawnTag);
     }
 
