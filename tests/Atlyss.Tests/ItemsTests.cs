@@ -121,6 +121,25 @@ public class ItemsTests : GameTest
     }
 
     [Fact]
+    public void Buy_WhileTheCategoryIsFull_PaysOnlyForWhatWasAdded()
+    {
+        StartGame();
+        OnGround("", 0, 50);
+        OnGround("Health Potion", 99 * 24 - 2);   // with the one it starts with, every consumable slot is full but for room for one potion
+        PickUp(3f);
+        int price = GameManager._current.LocateItem("Health Potion")._vendorCost;
+        var potions = new ItemStruct { _itemName = "Health Potion", _quantity = 2, _modifierIndex = -1 };
+        Inv.Cmd_GetItem(potions, 2 * price, true);   // a purchase of two at their price
+        Host.Run(0.1f);
+        Assert.Equal(99 * 24, Inv._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity));
+        Assert.Equal(50 - price, Inv._currentCurrency);
+        potions._quantity = 1;
+        Inv.Cmd_GetItem(potions, price, true);       // no room left: nothing bought, nothing paid
+        Host.Run(0.1f);
+        Assert.Equal(50 - price, Inv._currentCurrency);
+    }
+
+    [Fact]
     public void Drop_ItemsAndCurrency_LieOnTheGroundAndArePickedUpAgain()
     {
         StartGame();

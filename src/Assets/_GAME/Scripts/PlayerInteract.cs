@@ -325,7 +325,7 @@ public class PlayerInteract : NetworkBehaviour
     private void Cmd_InteractWithPortal(NetworkIdentity _playerID, Portal _portal)
     {
         _pCombat._currentSheathCondition = WeaponSheatheCondition.PutAway;
-        _portal.OnInteract(_playerID);
+        _portal.OnInteract(netIdentity);
         _currentCommandBuffer = 2.35f;
     }
 
@@ -418,6 +418,9 @@ public class PlayerInteract : NetworkBehaviour
 
         if (_itemObj._isPickedUp) return;
         if (!_itemObj._canPickUp) return;
+        // Only an item left to this player or to anyone, within its reach (the interact sphere, the item's size and the client's lead).
+        if (_itemObj._taggedID && _itemObj._taggedID != netIdentity) return;
+        if (_itemObj.gameObject.scene != gameObject.scene || Vector3.Distance(_itemObj.transform.position, transform.position) > 3.5f) return;
 
         if (_itemObj._currencyDropAmount > 0)
         {
@@ -425,10 +428,14 @@ public class PlayerInteract : NetworkBehaviour
             GetComponent<ChatBehaviour>().Target_GameLogicMessage(_msg);
             _pInventory.AddCurrency(_itemObj._currencyDropAmount);
         }
+        else
+        {
+            _pInventory._pickedUpItems.Add(_itemObj._itemStruct);
+        }
 
         Target_PickupItem(_itemObj);
 
-        _itemObj.OnInteract(_playerID);
+        _itemObj.OnInteract(netIdentity);
         _itemObj._isPickedUp = true;
 
         _currentCommandBuffer = 0.25f;

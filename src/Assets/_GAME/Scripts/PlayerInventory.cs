@@ -18,6 +18,7 @@ public class PlayerInventory : NetworkBehaviour
     public readonly SyncList<ItemStruct> _syncInventory = new SyncList<ItemStruct>();
     public List<ItemData> _heldItems = new List<ItemData>();
     public List<ScriptableItem> _scriptableItems = new List<ScriptableItem>();
+    [HideInInspector] public List<ItemStruct> _pickedUpItems = new List<ItemStruct>(); // Server: items this player picked up, until its client gets them (Cmd_GetItem).
 
     [Header("Used Slots")]
     public int _usedEquipmentSlots = 0;
@@ -166,15 +167,23 @@ public class PlayerInventory : NetworkBehaviour
     {
         ScriptableItem _item = GameManager._current.LocateItem(_itemStruct._itemName);
         if (!_item) { return; }
-        if (_isPurchase && _currentCurrency < _currencyCost) { return; }
+
+        // A pickup gets the item the server handed this player; a purchase is priced from the item's own data.
+        int _pickup = _pickedUpItems.FindIndex(_picked => _picked._itemName == _itemStruct._itemName);
+        if (!_isPurchase && _pickup < 0) { return; }
+        if (!_isPurchase) { _itemStruct = _pickedUpItems[_pickup]; _pickedUpItems.RemoveAt(_pickup); }
+        int _wanted = _item._isEquipmentItem ? 1 : Mathf.Max(_itemStruct._quantity, 1);
+        _currencyCost = _item._vendorCost;
+        if (_isPurchase && _currentCurrency < _currencyCost * _wanted) { return; }
 
         int _remaining = _itemStruct._quantity > 0 ? _itemStruct._quantity : 1;
         _itemStruct._isEquipped = false;
         _itemStruct._isAltWeapon = false;
 
-        // -1 is no modifier; an index the equipment has no modifier slot for counts as none.
+        // Stats are the item's own; -1 is no modifier (a purchase is the plain item); an index the equipment has no modifier slot for counts as none.
         ScriptableEquipment _equip = _item as ScriptableEquipment;
-        if (!_equip || _equip._equipModifierSlots == null || _itemStruct._modifierIndex >= _equip._equipModifierSlots.Length) { _itemStruct._modifierIndex = -1; }
+        _itemStruct._statStruct = _equip ? _equip._statArray : default;
+        if (_isPurchase || !_equip || _equip._equipModifierSlots == null || _itemStruct._modifierIndex >= _equip._equipModifierSlots.Length) { _itemStruct._modifierIndex = -1; }
 
         if (_item._isEquipmentItem)
         {
@@ -206,7 +215,7 @@ public class PlayerInventory : NetworkBehaviour
             _syncInventory.Add(_newStruct);
         }
 
-        if (_isPurchase) { _currentCurrency -= _currencyCost; }
+        if (_isPurchase) { _currentCurrency -= _currencyCost * (_wanted - _remaining); } // only what was added
     }
 
     [Command]
