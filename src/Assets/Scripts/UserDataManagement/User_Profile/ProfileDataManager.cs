@@ -152,13 +152,47 @@ public class ProfileDataManager : MonoBehaviour
         }
         else
         {
-            // Create a new deserialized file.
-            IFormatter _formatter = new BinaryFormatter();
-            Stream _stream = new FileStream(_dataPath + string.Format("/characterProfile_{0}", _index), FileMode.Open, FileAccess.Read);
+            // Create a new deserialized file; it may hold only the profile's own types.
+            IFormatter _formatter = new BinaryFormatter { Binder = new CharacterFileBinder() };
 
-            // Set our loaded file format as our character info.
-            _characterFiles[_index] = ((CharacterFile)_formatter.Deserialize(_stream));
-            _stream.Close();
+            // Set our loaded file format as our character info. A file that can't be read counts as an empty slot.
+            try
+            {
+                using (Stream _stream = new FileStream(_dataPath + string.Format("/characterProfile_{0}", _index), FileMode.Open, FileAccess.Read))
+                    _characterFiles[_index] = ((CharacterFile)_formatter.Deserialize(_stream));
+            }
+            catch (System.Exception _e)
+            {
+                Debug.LogException(_e);
+                _characterFiles[_index]._isEmptySlot = true;
+            }
+        }
+    }
+
+    // Binds the types a character file names: only CharacterFile and the types its fields hold, all the way down; any other type is refused, never built.
+    sealed class CharacterFileBinder : SerializationBinder
+    {
+        static readonly System.Collections.Generic.Dictionary<string, System.Type> _profileTypes = new System.Collections.Generic.Dictionary<string, System.Type>();
+
+        static CharacterFileBinder() => Add_ProfileType(typeof(CharacterFile));
+
+        static void Add_ProfileType(System.Type _type)
+        {
+            if (_type.IsArray) { _type = _type.GetElementType(); }
+            if (_type.IsPrimitive || _type == typeof(string) || _profileTypes.ContainsKey(_type.FullName)) { return; }
+
+            _profileTypes[_type.FullName] = _type;
+            _profileTypes[_type.FullName + "[]"] = _type.MakeArrayType();
+            foreach (System.Reflection.FieldInfo _field in _type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+            {
+                Add_ProfileType(_field.FieldType);
+            }
+        }
+
+        public override System.Type BindToType(string assemblyName, string typeName)
+        {
+            if (_profileTypes.TryGetValue(typeName, out System.Type _type)) { return _type; }
+            throw new SerializationException($"A character file can't hold {typeName}.");
         }
     }
 
