@@ -482,9 +482,9 @@ public class CharacterSelectManager : MonoBehaviour
             return;
         }
 
-        this.StartCoroutine(this.Process_SendCharacterFile());
-
         this._isSendingCharacterFile = true; // Declare that the manager is sending the character data.
+
+        this.StartCoroutine(this.Process_SendCharacterFile());
     }
 
     // Sends the client's selected character file to the server. A short delay is needed to not cause any errors.
@@ -493,6 +493,7 @@ public class CharacterSelectManager : MonoBehaviour
     {
         if (!NetworkClient.isConnected)
         {
+            this._isSendingCharacterFile = false; // Nothing was sent.
             yield break;
         }
 
