@@ -99,4 +99,15 @@ public class MenusTests : GameTest
         var net = AtlyssNetworkManager._current;
         Assert.Equal(("Nibbs' Den", "secret", 8, "Welcome", "Be kind", "Have fun"), (net._serverName, net._serverPassword, net.maxConnections, net._serverMotd1, net._serverMotd2, net._serverMotd3));
     }
+
+    [Fact]
+    public void HostSettings_BlankOrNotANumber_TheGameStillStarts()
+    {
+        int slot = Play.CreateCharacter("Nibbs", 0);
+        Host.Get<InputField>(Menu, "_serverMaxConnectionsInput").text = "";
+        Host.Get<InputField>(Menu, "_serverPortInput").text = "port";
+        var player = Play.StartSolo(slot);   // Enter Game saves the host settings first
+        Assert.True(player && player._currentGameCondition == GameCondition.In_Game);
+        Assert.True(File.Exists(Path.Combine(Host.DataPath, "profileCollections", "hostSettings.json")));
+    }
 }

@@ -185,8 +185,9 @@ public class MainMenuManager : MonoBehaviour
         {
             _serverName = this._serverNameInput.text,
             _serverPassword = this._serverPasswordInput.text,
-            _maxAllowedConnections = int.Parse(this._serverMaxConnectionsInput.text),
-            _serverPort = int.Parse(this._serverPortInput.text),
+            // A field left empty or not holding a number keeps the value in use.
+            _maxAllowedConnections = int.TryParse(this._serverMaxConnectionsInput.text, out int _maxConnections) ? _maxConnections : AtlyssNetworkManager._current.maxConnections,
+            _serverPort = int.TryParse(this._serverPortInput.text, out int _port) ? _port : (Transport.active is PortTransport _portTransport ? _portTransport.Port : 0),
             _motd_1 = this._serverMotd1Input.text,
             _motd_2 = this._serverMotd2Input.text,
             _motd_3 = this._serverMotd3Input.text
