@@ -59,6 +59,25 @@ public class MovementTests : GameTest
     }
 
     [Fact]
+    public void Slope_SteeperThanTheSlideLimit_SlidesThePlayerDownIt()
+    {
+        Solo();
+        Host.Set(Move, "defaultSlopeOffset", 40f);   // the slide limit: slopes steeper than 40 degrees slide
+        Ground(new Vector3(-40f, 20f, 0f), new Vector3(40f, 1f, 10f), 50f);      // a 50-degree slope rising toward +x, high above the hub
+        Ground(new Vector3(-41.7f, 21.3f, 0f), new Vector3(1.5f, 0.2f, 1.5f), 0f);   // a step standing out just above it
+        _p.transform.position = new Vector3(-41.7f, 21.4f, 0f);
+        Host.Run(0.5f);
+        Assert.True(Pos.x < -42.2f, $"at {Pos}");   // pushed down the slope (toward -x), not up it
+    }
+
+    static void Ground(Vector3 pos, Vector3 size, float tilt)
+    {
+        var go = new GameObject("Ground") { layer = LayerMask.NameToLayer("Ground") };
+        go.AddComponent<BoxCollider>().size = size;
+        go.transform.SetPositionAndRotation(pos, Quaternion.Euler(0f, 0f, tilt));
+    }
+
+    [Fact]
     public void Dash_CostsStaminaGivesIFrames_FatiguedRefused()
     {
         Solo();

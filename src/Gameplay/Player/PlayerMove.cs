@@ -76,7 +76,7 @@ public class PlayerMove : NetworkBehaviour
                 Vector3.down, out RaycastHit hit, _slopeDetectDistance, LayerMask.GetMask("Default", "Ground"), QueryTriggerInteraction.Ignore))
             {
                 _hitPointNormal = hit.normal;
-                slopeSlideVelocity = Vector3.ProjectOnPlane(new Vector3(0f, _slideVelocity, 0f), hit.normal);
+                slopeSlideVelocity = Vector3.ProjectOnPlane(new Vector3(0f, -_slideVelocity, 0f), hit.normal);
                 return Vector3.Angle(_hitPointNormal, Vector3.up) > defaultSlopeOffset;
             }
             else
