@@ -35,6 +35,7 @@ public class PlayerMove : NetworkBehaviour
     public float slopeForce = 4f;
     bool _isLookDirection = true;
     bool lockDirectionToggle = false;
+    bool lockDirectionKeyToggle = false;
     #endregion
 
     #region Gravity
@@ -319,6 +320,7 @@ public class PlayerMove : NetworkBehaviour
                 }
                 else
                 {
+                    lockDirectionToggle = lockDirectionKeyToggle; // the key's own toggle, not the overrides below
                     if (Input.GetKeyDown(InputControlManager.current.lockDirection))
                     {
                         if (!lockDirectionToggle)
@@ -330,6 +332,7 @@ public class PlayerMove : NetworkBehaviour
                             lockDirectionToggle = false;
                         }
                     }
+                    lockDirectionKeyToggle = lockDirectionToggle;
                 }
                 //--- Overrides
                 if(_pCombat._currentSheathCondition == WeaponSheatheCondition.TakenOut && SettingsManager._current._inputStrafeWhileHoldingWeapon.isOn)
