@@ -74,6 +74,7 @@ public class PlayerWater : MonoBehaviour
             _pVisual._movementAnimSpeedMod = _pVisual._movementAnimSpeedMod - 0.55f;
 
         _pSound._aSrcGeneral.PlayOneShot(_pSound._waterEnter, 0.45f);
+        _isInWater = true;
     }
 
     private void OnTriggerStay(Collider other)
@@ -87,6 +88,9 @@ public class PlayerWater : MonoBehaviour
 
         if(_pMove.isLocalPlayer)
             _pMove._currentRevUpSpeed = -3.5f;
+
+        if (!_isInWater && _pVisual.isServer) // In the water with no enter counted (spawned or loaded in it): its slowdown.
+            _pVisual._movementAnimSpeedMod = _pVisual._movementAnimSpeedMod - 0.55f;
 
         _isInWater = true;
     }
