@@ -206,7 +206,7 @@ public class ProfileDataSender : MonoBehaviour
         _pCast.Init_SkillLibrary(_replicatedRace, _baseClass, _message._statsProfile._classTier);
         if (!_player._isHostPlayer)
         {
-            _pCast.Target_Client_InitSkillLibrary(_replicatedRace._raceName, _currentClassName, _message._statsProfile._classTier);
+            _pCast.Target_Client_InitSkillLibrary(_replicatedRace ? _replicatedRace._raceName : string.Empty, _currentClassName, _message._statsProfile._classTier);
         }
         
         // Initialize skills.
@@ -224,7 +224,7 @@ public class ProfileDataSender : MonoBehaviour
         
         // Modify our skill objects with all of our skill data.
         PlayerCasting_SkillsProfile _sProfile = _message._skillsProfile;
-        for (int i = 0; i < _sProfile._skillStructs.Length; i++)
+        for (int i = 0; i < _sProfile._skillStructs.Length && i < _pCast._syncSkills.Count; i++)
         {
             _pCast._syncSkills[i] = _sProfile._skillStructs[i];
         }
