@@ -117,7 +117,7 @@ public class AtlyssNetworkManager : NetworkManager
 
         char _c = System.Console.IsInputRedirected ? (char)_pipedInputRead.Result : '\0'; // piped terminal: one character, no key info
         _pipedInputRead = null;
-        System.ConsoleKeyInfo key = System.Console.IsInputRedirected ? new System.ConsoleKeyInfo(_c, _c == '\n' || _c == '\r' ? System.ConsoleKey.Enter : _c == '\b' ? System.ConsoleKey.Backspace : 0, false, false, false) : System.Console.ReadKey();
+        System.ConsoleKeyInfo key = System.Console.IsInputRedirected ? new System.ConsoleKeyInfo(_c, _c == '\n' || _c == '\r' ? System.ConsoleKey.Enter : _c == '\b' ? System.ConsoleKey.Backspace : 0, false, false, false) : System.Console.ReadKey(true); // not echoed: the cases below write what the buffer takes
 
         switch (key.Key)
         {
