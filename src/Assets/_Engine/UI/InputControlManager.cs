@@ -77,8 +77,8 @@ public class InputControlManager : MonoBehaviour
     }
 
 	private void Start() {
-		if(Directory.Exists(dataPath) == false) {
-			Debug.Log("Directory 'profileCollections/inputControl' not found. Creating directory...");
+		if(File.Exists(dataPath + "/inputProfile.json") == false) {
+			Debug.Log("Directory 'profileCollections/inputControl' or its input profile not found. Creating them...");
             Directory.CreateDirectory(dataPath);
 
 			InputProfile_NewProfile(); // If inputs are not set, assign default keys.
