@@ -165,6 +165,29 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void Spawners_ADistanceSpawnerBringsItsCreepBack_AnArenaWithNoSlotsStartsNothing()
+    {
+        EnterField();
+        var c = FieldSlime();
+        var spawner = c._parentCreepSpawner;
+
+        // Spawn by distance: the slime goes while no player is near and comes back when one is.
+        Host.Set(spawner, "_spawnByDistance", true);
+        Host.Set(spawner, "_distanceDetectionRadius", 30f);   // the player stands 150 away, at the field's start
+        Assert.True(Host.RunUntil(() => !c, 1f));
+        P.transform.position = Host.CreepSpawnerPosition + Vector3.forward * 10f;
+        Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Creep>().Any(x => x._parentCreepSpawner == spawner && x._currentCreepCondition == CreepCondition.Active), 5f));
+
+        // An arena with no slots set: entering it starts no session and spawns nothing.
+        var arena = Object.FindObjectOfType<CreepArena>();
+        Host.Set(arena, "_creepArenaSlots", System.Array.CreateInstance(typeof(CreepArena).Assembly.GetType("CreepArenaSlot"), 0));
+        P.transform.position = Host.ArenaPosition;
+        Host.Run(1f);
+        Assert.False(arena._arenaEnabled);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Creep>(), x => x._parentCreepSpawner == arena.GetComponent<CreepSpawner>());
+    }
+
+    [Fact]
     public void Block_DrainsStamina_ABlockedHitCostsStaminaNotHealth()
     {
         EnterField();

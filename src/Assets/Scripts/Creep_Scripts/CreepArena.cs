@@ -122,7 +122,7 @@ public class CreepArena : NetworkBehaviour // GENERIC SCRIPT! will be used for b
         
         // If previously unassigned, begin arena session.
         Init_ArenaSession();
-        _arenaEnabled = true;
+        _arenaEnabled = _setArenaSlot != null; // No slot could be set: no session.
         _arenaWasEnabled = true;
     }
 
@@ -147,7 +147,7 @@ public class CreepArena : NetworkBehaviour // GENERIC SCRIPT! will be used for b
 
         // setup the creep params for the arena.
         for (int i = 0; i < _creepArenaSlots.Length; i++) {
-            int _arenaChance = Random.Range(0, 101);
+            int _arenaChance = Random.Range(1, 101);
             if (_arenaChance <= _creepArenaSlots[i]._creepArenaChance) {
                 _setArenaSlot = _creepArenaSlots[i];
                 break;
@@ -155,7 +155,7 @@ public class CreepArena : NetworkBehaviour // GENERIC SCRIPT! will be used for b
         }
 
         if (_setArenaSlot == null) {
-            Init_ArenaSession();
+            if (System.Array.Exists(_creepArenaSlots, _slot => _slot._creepArenaChance > 0)) Init_ArenaSession(); // Roll again while any slot can be set.
         }
         else _creepSpawnerObject.Init_Trigger();
     }

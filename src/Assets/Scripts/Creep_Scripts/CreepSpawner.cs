@@ -85,6 +85,7 @@ public class CreepSpawner : NetworkBehaviour {
             if (plrCollider[0] == null) {
                 if (IsInvoking("Init_SpawnCreep")) {CancelInvoke("Init_SpawnCreep");}
                 Remove_AllSpawnedCreeps();
+                _spawnedSingleCreep = false; // Spawn the single creep again once a player is back in range.
             }
         }
         
@@ -197,6 +198,7 @@ public class CreepSpawner : NetworkBehaviour {
                 _creepComponent._aggroedNetObj = _creepArena._peersInArenaTrigger[Random.Range(0, _creepArena._peersInArenaTrigger.Count)];
             }
         }
+        else _spawnedSingleCreep = false; // No floor here: the single creep tries again.
     }
     
     [ServerCallback]
