@@ -164,6 +164,55 @@ public class CombatTests : GameTest
         Assert.True(Host.RunUntil(() => se._currentHealth < hp, 5f));
     }
 
+    /// <summary>Holds the slime where it stands, looking north (+z), with no wander target; returns its position on the ground.</summary>
+    static Vector3 HoldNorth(Creep c)
+    {
+        c._suppressWandererBehavior = true;
+        c._pathFindCtrl._target = null;
+        c.transform.rotation = Quaternion.identity;
+        var at = c.transform.position; at.y = 0f;
+        return at;
+    }
+
+    /// <summary>An object of the creep's scene at `at`: a Ground-layer block of `size` (a wall), or with no size a bare mark.</summary>
+    static GameObject Place(Creep c, Vector3 at, Vector3? size = null)
+    {
+        var go = new GameObject("Placed");
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(go, c.gameObject.scene);
+        go.transform.position = at;
+        if (size.HasValue) { go.layer = LayerMask.NameToLayer("Ground"); go.AddComponent<BoxCollider>().size = size.Value; }
+        return go;
+    }
+
+    [Fact]
+    public void Slime_SeesOnlyAPlayerInClearView_SwingsOnlyAsManyClipsAsSet()
+    {
+        EnterField();
+        var c = FieldSlime();
+        var at = HoldNorth(c);
+
+        // Sight: a player in its cone but off to its side goes unseen behind a wall, and is seen with the wall moved to just before the slime.
+        P.transform.position = at + new Vector3(6f, 0f, 12f);
+        var wall = Place(c, at + new Vector3(3f, 1.5f, 6f), new Vector3(3f, 3f, 1f));
+        Assert.False(Host.RunUntil(() => c._aggroedNetObj, 1f));
+        wall.transform.position = at + new Vector3(0f, 1.5f, 6f);
+        Assert.True(Host.RunUntil(() => c._aggroedNetObj == P.netIdentity, 1f));
+
+        // Swings: set to one swing, it plays only its first attack clip.
+        Object.Destroy(wall);
+        Host.Set(c._creepBehavior, "_maxAttackSwings", 1);
+        Host.Set(c._creepBehavior, "_attackRate", 0.5f);
+        P.GetComponent<PlayerStats>()._statStruct._evasion = 1f;   // its hits all miss: the player lives
+        StandBefore(c);
+        var played = new System.Collections.Generic.HashSet<string>();
+        for (int f = 0; f < 250; f++)
+        {
+            EngineHost.Step(1);
+            played.UnionWith(new[] { "Attack01", "Attack02", "Attack03" }.Where(n => c._creepAnim.GetCurrentAnimatorStateInfo(1).IsName(n)));
+        }
+        Assert.Equal(new[] { "Attack01" }, played);
+    }
+
     [Fact]
     public void Spawners_ADistanceSpawnerBringsItsCreepBack_AnArenaWithNoSlotsStartsNothing()
     {

@@ -37,7 +37,7 @@ public class CreepLineOfSight : MonoBehaviour {
         // Do something with PLAYER objects!!!
         if (other.gameObject.GetComponent<Player>()) {
             
-            if (gameObject.scene.GetPhysicsScene().Raycast(transform.position, transform.forward, out var hit, Mathf.Infinity, _layerMask, QueryTriggerInteraction.Ignore)) { // The enemy minimum distance for higher lvl enemies don't aggro when a lower level player is hidden behind a wall (to prevent exploiting).
+            if (gameObject.scene.GetPhysicsScene().Raycast(transform.position, other.bounds.center - transform.position, out var hit, Mathf.Infinity, _layerMask, QueryTriggerInteraction.Ignore)) { // The enemy minimum distance for higher lvl enemies don't aggro when a lower level player is hidden behind a wall (to prevent exploiting).
                 if (hit.collider.gameObject != other.gameObject) {return;}
             }
             

@@ -80,7 +80,7 @@ public class CombatCreep : CreepBehavior
 
             // ~~~~ visual anims
             if (_randomizeSwingState)
-                _baseCreep.Server_CrossFadeAnim($"Attack0{Random.Range(1, 4)}", 0.1f, 1);
+                _baseCreep.Server_CrossFadeAnim($"Attack0{Random.Range(1, _maxAttackSwings + 1)}", 0.1f, 1);
             else
             {
                 _baseCreep.Server_CrossFadeAnim($"Attack0{_currentSwingState + 1}", 0.1f, 1);
