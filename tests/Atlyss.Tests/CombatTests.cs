@@ -214,6 +214,34 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void Pathing_ACreepFacesATargetItStopsBy_APathIsWorkedOutOnceASecond()
+    {
+        EnterField();
+        var c = FieldSlime();
+        var at = HoldNorth(c);
+
+        // A target east of it within its stopping distance: it stops there and turns to face it.
+        c._pathFindCtrl._target = Place(c, c.transform.position + Vector3.right * 2f).transform;
+        Assert.True(Host.RunUntil(() => c._pathFindCtrl._isStoppedAndNearTarget && Vector3.Dot(c.transform.forward, Vector3.right) > 0.95f, 2f));
+
+        // A path entity (PathfindController) on the server works its path out again each second, not each frame.
+        var go = Place(c, at + new Vector3(-20f, 0.5f, 0f));
+        go.AddComponent<Mirror.NetworkIdentity>();
+        var pather = go.AddComponent<PathfindController>();
+        pather._rb = go.GetComponent<Rigidbody>();
+        pather._rb.useGravity = false;
+        Host.Set(pather, "_rayCaster_jumpCheck", go.transform);
+        pather._setPos = go.transform.position + Vector3.forward * 30f;
+        Mirror.NetworkServer.Spawn(go);
+        Assert.True(Host.RunUntil(() => pather._foundCorners.Length > 0, 1.5f));
+        Host.Run(0.2f);
+        var path = pather._foundCorners;
+        Host.Run(0.3f);
+        Assert.Same(path, pather._foundCorners);
+        Assert.True(Host.RunUntil(() => pather._foundCorners != path, 1f));
+    }
+
+    [Fact]
     public void Spawners_ADistanceSpawnerBringsItsCreepBack_AnArenaWithNoSlotsStartsNothing()
     {
         EnterField();

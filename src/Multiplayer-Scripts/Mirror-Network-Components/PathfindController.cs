@@ -99,7 +99,7 @@ public class PathfindController : NetworkBehaviour
             _elapsedPathReset += Time.deltaTime;
             if (_elapsedPathReset > 1f)
             {
-                _elapsedPathReset -= 1f * Time.deltaTime;
+                _elapsedPathReset -= 1f;
 
                 if (_target && _target.gameObject.scene != gameObject.scene) { _target = null; }
 
@@ -209,8 +209,8 @@ public class PathfindController : NetworkBehaviour
             OffMeshLink _offLink = _jmpCheck.collider.GetComponentInParent<OffMeshLink>();
             if (_offLink != null)
             {
-                Collider[] _col = Physics.OverlapSphere(_foundCorners[_setDestinationQuery], 0.035f, LayerMask.GetMask("OffMeshLink"));
-                if (_col.Length > 0)
+                Collider[] _col = new Collider[1];
+                if (physicsScene.OverlapSphere(_foundCorners[_setDestinationQuery], 0.035f, _col, LayerMask.GetMask("OffMeshLink"), QueryTriggerInteraction.UseGlobal) > 0)
                 {
                     if (_canJump && _offMeshTransform == null)
                     {
@@ -244,7 +244,7 @@ public class PathfindController : NetworkBehaviour
         #endregion
 
         RaycastHit _targetCheck;
-        bool _hasHitAnything = Physics.SphereCast(_rayCaster_jumpCheck.position, 3.5f, Vector3.up, out _targetCheck, Mathf.Infinity, LayerMask.GetMask("PlayerObject"));
+        bool _hasHitAnything = physicsScene.SphereCast(_rayCaster_jumpCheck.position, 3.5f, Vector3.up, out _targetCheck, Mathf.Infinity, LayerMask.GetMask("PlayerObject"));
         if (_hasHitAnything) { return; }
 
 
@@ -305,6 +305,7 @@ public class PathfindController : NetworkBehaviour
         if (!_isJumping && !_initJump)
         {
             _initJump = true;
+            _canJump = false;
             _rb.AddRelativeForce(0, _force, _forwardForce, ForceMode.Impulse);
             Invoke("Refresh_JumpAction", 0.65f);
             Invoke("Refresh_InitJump", 0.35f);

@@ -192,7 +192,7 @@ public class RaycastPathFinder : NetworkBehaviour
 
     private void FixLookRotation()
     {
-        if (_target.position != Vector3.zero)
+        if (_target.position == Vector3.zero)
         {
             return;
         }
@@ -284,7 +284,7 @@ public class RaycastPathFinder : NetworkBehaviour
         #region blocked, check freeRoute
         else
         {
-            if (_physicsScene.Raycast(_start, target.position, out _hit, Mathf.Infinity, _layer))
+            if (_physicsScene.Raycast(_start, _direction, out _hit, Mathf.Infinity, _layer))
             {
                 if (_hit.transform == target)
                 {
@@ -355,7 +355,7 @@ public class RaycastPathFinder : NetworkBehaviour
                         _dir = (transform.position - collision.gameObject.transform.position).normalized;
                     }
 
-                    _rb.AddRelativeForce(45.5f * _dir, ForceMode.VelocityChange);
+                    _rb.AddForce(45.5f * _dir, ForceMode.VelocityChange);
                 }
             }
         }
@@ -486,6 +486,7 @@ public class RaycastPathFinder : NetworkBehaviour
         }
 
         _initJump = true;
+        _canJump = false;
         _rb.AddRelativeForce(0, _force, _forwardForce, ForceMode.Impulse);
 
         Invoke(nameof(Refresh_JumpAction), 0.65f);
