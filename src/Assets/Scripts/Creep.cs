@@ -273,13 +273,13 @@ public class Creep : NetworkBehaviour
         for (int a = 0; a < _creepThreatSlots.Count; a++) {
             // If null, remove
             if (_creepThreatSlots[a]._netObj == null) {
-                _creepThreatSlots.RemoveAt(a);
+                _creepThreatSlots.RemoveAt(a--);
                 continue;
             }
 
             // If a player, but they're dead or downed, remove.
             if (_creepThreatSlots[a]._netObj.GetComponent<Player>() && _creepThreatSlots[a]._netObj.GetComponent<Player>()._currentPlayerCondition != PlayerCondition.Active) {
-                _creepThreatSlots.RemoveAt(a);
+                _creepThreatSlots.RemoveAt(a--);
                 continue;
             }
 
@@ -380,6 +380,7 @@ public class Creep : NetworkBehaviour
                 _currentThreat = _value
             };
             _creepThreatSlots.Add(newThreatSlot);
+            return;
         }
         else {
             for (int b = 0; b < _creepThreatSlots.Count; b++) {                 // Set all other values in the list back by _value, as a penalty.
@@ -403,6 +404,7 @@ public class Creep : NetworkBehaviour
                     _currentThreat = _value
                 };
                 _creepThreatSlots.Add(newThreatSlot);
+                return;
             }
         }
     }

@@ -49,7 +49,7 @@ public class JumperCreep : CreepBehavior
         _baseCreep._pathFindCtrl._disablePathing = false;
 
         // ~~~~ cooldown
-        _currentCooldownRate = _jumpAtTargetCooldown_time += Random.Range(0, _jumpAtTargetCooldown_range);
+        _currentCooldownRate = _jumpAtTargetCooldown_time + Random.Range(0, _jumpAtTargetCooldown_range);
 
         // ~~~~ reset refs rather quickly
         StopAllCoroutines();
