@@ -164,6 +164,106 @@ public class CombatTests : GameTest
         Assert.True(Host.RunUntil(() => se._currentHealth < hp, 5f));
     }
 
+    /// <summary>Holds the slime where it stands, looking north (+z), with no wander target; returns its position on the ground.</summary>
+    static Vector3 HoldNorth(Creep c)
+    {
+        c._suppressWandererBehavior = true;
+        c._pathFindCtrl._target = null;
+        c.transform.rotation = Quaternion.identity;
+        var at = c.transform.position; at.y = 0f;
+        return at;
+    }
+
+    /// <summary>An object of the creep's scene at `at`: a Ground-layer block of `size` (a wall), or with no size a bare mark.</summary>
+    static GameObject Place(Creep c, Vector3 at, Vector3? size = null)
+    {
+        var go = new GameObject("Placed");
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(go, c.gameObject.scene);
+        go.transform.position = at;
+        if (size.HasValue) { go.layer = LayerMask.NameToLayer("Ground"); go.AddComponent<BoxCollider>().size = size.Value; }
+        return go;
+    }
+
+    [Fact]
+    public void Slime_SeesOnlyAPlayerInClearView_SwingsOnlyAsManyClipsAsSet()
+    {
+        EnterField();
+        var c = FieldSlime();
+        var at = HoldNorth(c);
+
+        // Sight: a player in its cone but off to its side goes unseen behind a wall, and is seen with the wall moved to just before the slime.
+        P.transform.position = at + new Vector3(6f, 0f, 12f);
+        var wall = Place(c, at + new Vector3(3f, 1.5f, 6f), new Vector3(3f, 3f, 1f));
+        Assert.False(Host.RunUntil(() => c._aggroedNetObj, 1f));
+        wall.transform.position = at + new Vector3(0f, 1.5f, 6f);
+        Assert.True(Host.RunUntil(() => c._aggroedNetObj == P.netIdentity, 1f));
+
+        // Swings: set to one swing, it plays only its first attack clip.
+        Object.Destroy(wall);
+        Host.Set(c._creepBehavior, "_maxAttackSwings", 1);
+        Host.Set(c._creepBehavior, "_attackRate", 0.5f);
+        P.GetComponent<PlayerStats>()._statStruct._evasion = 1f;   // its hits all miss: the player lives
+        StandBefore(c);
+        var played = new System.Collections.Generic.HashSet<string>();
+        for (int f = 0; f < 250; f++)
+        {
+            EngineHost.Step(1);
+            played.UnionWith(new[] { "Attack01", "Attack02", "Attack03" }.Where(n => c._creepAnim.GetCurrentAnimatorStateInfo(1).IsName(n)));
+        }
+        Assert.Equal(new[] { "Attack01" }, played);
+    }
+
+    [Fact]
+    public void Pathing_ACreepFacesATargetItStopsBy_APathIsWorkedOutOnceASecond()
+    {
+        EnterField();
+        var c = FieldSlime();
+        var at = HoldNorth(c);
+
+        // A target east of it within its stopping distance: it stops there and turns to face it.
+        c._pathFindCtrl._target = Place(c, c.transform.position + Vector3.right * 2f).transform;
+        Assert.True(Host.RunUntil(() => c._pathFindCtrl._isStoppedAndNearTarget && Vector3.Dot(c.transform.forward, Vector3.right) > 0.95f, 2f));
+
+        // A path entity (PathfindController) on the server works its path out again each second, not each frame.
+        var go = Place(c, at + new Vector3(-20f, 0.5f, 0f));
+        go.AddComponent<Mirror.NetworkIdentity>();
+        var pather = go.AddComponent<PathfindController>();
+        pather._rb = go.GetComponent<Rigidbody>();
+        pather._rb.useGravity = false;
+        Host.Set(pather, "_rayCaster_jumpCheck", go.transform);
+        pather._setPos = go.transform.position + Vector3.forward * 30f;
+        Mirror.NetworkServer.Spawn(go);
+        Assert.True(Host.RunUntil(() => pather._foundCorners.Length > 0, 1.5f));
+        Host.Run(0.2f);
+        var path = pather._foundCorners;
+        Host.Run(0.3f);
+        Assert.Same(path, pather._foundCorners);
+        Assert.True(Host.RunUntil(() => pather._foundCorners != path, 1f));
+    }
+
+    [Fact]
+    public void Spawners_ADistanceSpawnerBringsItsCreepBack_AnArenaWithNoSlotsStartsNothing()
+    {
+        EnterField();
+        var c = FieldSlime();
+        var spawner = c._parentCreepSpawner;
+
+        // Spawn by distance: the slime goes while no player is near and comes back when one is.
+        Host.Set(spawner, "_spawnByDistance", true);
+        Host.Set(spawner, "_distanceDetectionRadius", 30f);   // the player stands 150 away, at the field's start
+        Assert.True(Host.RunUntil(() => !c, 1f));
+        P.transform.position = Host.CreepSpawnerPosition + Vector3.forward * 10f;
+        Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Creep>().Any(x => x._parentCreepSpawner == spawner && x._currentCreepCondition == CreepCondition.Active), 5f));
+
+        // An arena with no slots set: entering it starts no session and spawns nothing.
+        var arena = Object.FindObjectOfType<CreepArena>();
+        Host.Set(arena, "_creepArenaSlots", System.Array.CreateInstance(typeof(CreepArena).Assembly.GetType("CreepArenaSlot"), 0));
+        P.transform.position = Host.ArenaPosition;
+        Host.Run(1f);
+        Assert.False(arena._arenaEnabled);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Creep>(), x => x._parentCreepSpawner == arena.GetComponent<CreepSpawner>());
+    }
+
     [Fact]
     public void Block_DrainsStamina_ABlockedHitCostsStaminaNotHealth()
     {
