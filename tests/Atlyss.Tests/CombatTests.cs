@@ -201,6 +201,35 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void HitBoxes_ACreepsGivenAWeapon_AndOneReusedAfterItsHitLimit_StillDealDamage()
+    {
+        EnterField();
+        var c = FieldSlime();
+        var se = P.GetComponent<StatusEntity>();
+        P.GetComponent<PlayerStats>()._statStruct._evasion = 0f;   // its hits always land
+        c._creepBehavior.GetComponentInChildren<DamageCollider>(true)._scriptWeapon = Resources.Load<ScriptableWeapon>("_item/weapon_woodenSword");
+        StandBefore(c);
+        c.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        int hp = se._currentHealth;
+        Assert.True(Host.RunUntil(() => se._currentHealth < hp, 6f));
+
+        // The player's hit box, done after one hit, is taken off and put back as a pool reuses one: it hits again.
+        c._creepBehavior.enabled = false;
+        var box = Host.Get<DamageCollider>(P.GetComponent<PlayerCombat>(), "_meleeDamageCollider");
+        box._hitsToDisable = 1;
+        for (int i = 0; i < 2; i++)
+        {
+            hp = Health(c);
+            StandBefore(c);
+            Tap(Keys.attack);   // the first takes the sword out too
+            Assert.True(Host.RunUntil(() => Health(c) < hp, 1f), "hit " + i);
+            Host.Run(0.6f);
+            box.gameObject.SetActive(false);
+            box.gameObject.SetActive(true);
+        }
+    }
+
+    [Fact]
     public void DamageRule_Defense_Critical_Evasion_AndNoWeaponNoAttack()
     {
         EnterField();

@@ -61,11 +61,12 @@ public class DamageCollider : MonoBehaviour
 
     #region Engine Callbacks
     /// <summary>
-    /// Reset currentHits on reactivation of this object.
+    /// Reset currentHits and the disable flag on reactivation of this object.
     /// </summary>
     void OnEnable()
     {
         _currentHitsApplied = 0;
+        _disableCollider = false;
     }
 
     private void Start()
@@ -160,6 +161,8 @@ public class DamageCollider : MonoBehaviour
         if (_disableCollider)
             return;
 
+        _hitPlayer = null;
+        _hitCreep = null;
         int recieverLevel = 0;
         int recieverDefense = 0;
         int recieverMagicDefense = 0;
@@ -466,7 +469,7 @@ public class DamageCollider : MonoBehaviour
         }
 
         int _strAttribute = 0;
-        for(int i = 0; i < _isParentPlayer._syncAttributes.Count; i++)
+        for(int i = 0; _isParentPlayer && i < _isParentPlayer._syncAttributes.Count; i++)
         {
             //Checks for the weapon attributeFocusPercent -- EX: Attribute Strength at 50% damage output...
             if (_isParentPlayer._syncAttributes[i]._attributeName == _scriptWeapon.weaponType._attributePercentFocus._attributeName)
