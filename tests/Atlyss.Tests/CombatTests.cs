@@ -230,6 +230,30 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void Arrow_StoppedBeforeItsMovementDelay_StaysPut_ItsDelayedSpawnIsPlacedWithoutAParent()
+    {
+        EnterField(weapon: 1);
+        var c = FieldSlime();
+        c._creepBehavior.enabled = false;
+        var arrowPrefab = P.GetComponent<PlayerCombat>()._equippedWeapon._weaponProjectiles[0].GetComponent<ProjectileObject>();
+        var spark = new GameObject("Spark");
+        spark.AddComponent<DamageCollider>();
+        Host.Set(arrowPrefab, "_timeBeforeMovement", 0.3f);
+        arrowPrefab._parentTransform = null;   // a weapon's arrow has none (a skill's projectile gets its caster)
+        arrowPrefab._delaySpawns = new[] { new DelaySpawn { _objectToSpawn = spark, _timeDelay = 0.1f } };
+
+        StandBefore(c, 1.5f);
+        Tap(Keys.attack);
+        ProjectileObject arrow = null;
+        Assert.True(Host.RunUntil(() => arrow = Object.FindObjectOfType<ProjectileObject>(), 1f));
+        Assert.True(Host.RunUntil(() => Health(c) < c._statStruct._maxHealth, 0.2f));   // it hits the slime before it moves, and stops
+        Host.Run(0.5f);
+        Assert.Equal(0f, Vector3.ProjectOnPlane(arrow.GetComponent<Rigidbody>().velocity, Vector3.up).magnitude);   // and is not launched after
+        var spawned = Object.FindObjectsOfType<DamageCollider>().Single(d => d.name == "Spark" && d.gameObject != spark);
+        Assert.Null(spawned.transform.parent);   // taken out of its pool as the spawn ends
+    }
+
+    [Fact]
     public void DamageRule_Defense_Critical_Evasion_AndNoWeaponNoAttack()
     {
         EnterField();

@@ -196,7 +196,7 @@ public class ProjectileObject : MonoBehaviour
         }
 
         DamageCollider _subDmgCollider = _newObj.GetComponentInChildren<DamageCollider>();
-        if (_subDmgCollider)
+        if (_subDmgCollider && _parentTransform)
         {
             _subDmgCollider._parentObject = _parentTransform.gameObject;
             _subDmgCollider.Get_ParentObjectInfo(_parentTransform.gameObject);
@@ -386,6 +386,7 @@ public class ProjectileObject : MonoBehaviour
         else _rb.isKinematic = true;
         _rb.velocity = Vector3.zero;
         _isStopped = true;
+        CancelInvoke("Init_Movement");
 
         if (_disableDamageColliderOnStop && _dmgCollider)
         {
