@@ -33,7 +33,7 @@ public class ScriptableCombatStatCondition : ScriptableCondition
         //For creeps.
         if(_targetEntity._isCreep)
         {
-            StatStruct addStruct = new StatStruct
+            StatStruct addStruct = _targetEntity._isCreep._statStruct with
             {
                 _maxHealth = _targetEntity._isCreep._statStruct._maxHealth += _statStructAddition._maxHealth,
                 _maxMana = _targetEntity._isCreep._statStruct._maxMana += _statStructAddition._maxMana,
@@ -68,7 +68,16 @@ public class ScriptableCombatStatCondition : ScriptableCondition
         //For creeps.
         if(_targetEntity._isCreep)
         {
-            _targetEntity._isCreep._statStruct = _targetEntity._isCreep._scriptCreep._creepStatStruct;
+            StatStruct addStruct = _targetEntity._isCreep._statStruct with
+            {
+                _maxHealth = _targetEntity._isCreep._statStruct._maxHealth -= _statStructAddition._maxHealth,
+                _maxMana = _targetEntity._isCreep._statStruct._maxMana -= _statStructAddition._maxMana,
+                _attack = _targetEntity._isCreep._statStruct._attack -= _statStructAddition._attack,
+                _magicPower = _targetEntity._isCreep._statStruct._magicPower -= _statStructAddition._magicPower,
+                _defense = _targetEntity._isCreep._statStruct._defense -= _statStructAddition._defense
+            };
+
+            _targetEntity._isCreep._statStruct = addStruct;
         }
     }
 }

@@ -17,6 +17,16 @@ public class ConditionsTests : GameTest
 
     void StartSolo() => _player = Play.StartSolo(Play.CreateCharacter("Nibbs", 0));
 
+    /// <summary>Sent to the field as its portal does; its first active creep.</summary>
+    Creep EnterField()
+    {
+        _player.Cmd_SceneTransport(Host.FieldScene, "startPoint");
+        Assert.True(Host.RunUntil(() => _player.gameObject.scene.path == Host.FieldScene && _player._currentGameCondition == GameCondition.In_Game, 20f));
+        Creep slime = null;
+        Assert.True(Host.RunUntil(() => (slime = Object.FindObjectsOfType<Creep>().FirstOrDefault(c => c._currentCreepCondition == CreepCondition.Active)) != null, 10f));
+        return slime;
+    }
+
     /// <summary>The item dropped at the player's feet (as a creep's drop lands), picked up with the interact key.</summary>
     void PickUp(string item)
     {
@@ -127,10 +137,7 @@ public class ConditionsTests : GameTest
     {
         StartSolo();
         PickUp("Recall Scroll");
-        _player.Cmd_SceneTransport(Host.FieldScene, "startPoint");   // what the field's portal sends
-        Assert.True(Host.RunUntil(() => _player.gameObject.scene.path == Host.FieldScene && _player._currentGameCondition == GameCondition.In_Game, 20f));
-        Creep slime = null;
-        Assert.True(Host.RunUntil(() => (slime = Object.FindObjectsOfType<Creep>().FirstOrDefault(c => c._currentCreepCondition == CreepCondition.Active)) != null, 10f));
+        var slime = EnterField();
         _player.transform.position = slime.transform.position + new Vector3(-6f, 0f, -6f);
         Host.Run(1.5f);                                 // the camera catches up
 
@@ -159,5 +166,24 @@ public class ConditionsTests : GameTest
         Assert.Null(targeting._syncSelectedEntity);     // the target is left behind
         Assert.Null(info._setStatusEntityTarget);
         Assert.Equal(0f, Host.Get<CanvasGroup>(info, "_displayGroup").alpha);
+    }
+
+    [Fact]
+    public void StatConditions_OnACreep_OneEnding_LeavesTheOthersBonusAndTheCreepsOwnStats()
+    {
+        StartSolo();
+        var slime = EnterField();
+        var status = slime.GetComponent<StatusEntity>();
+        var might = Resources.Load<ScriptableCondition>("_condition/condition_might");   // +5 attack for 10 s
+        might._isStackable = true;
+        might._isRefreshable = false;
+        var stats = slime._statStruct;
+        might.Apply_ConditionToEntity(status);
+        Host.Run(1f);
+        might.Apply_ConditionToEntity(status);          // a second Might, a second later
+        Assert.Equal(stats._attack + 10, slime._statStruct._attack);
+        Assert.True(Host.RunUntil(() => status._appliedConditions.Count == 1, 10f));
+        stats._attack += 5;
+        Assert.Equal(stats, slime._statStruct);         // the second's bonus stays, on the slime's level-grown health and the rest
     }
 }
