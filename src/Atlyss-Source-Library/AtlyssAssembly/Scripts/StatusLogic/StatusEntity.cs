@@ -337,7 +337,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 			lvlDiff = _pStats._currentLevel - mainStats._currentLevel;
 			lvl = _pStats._currentLevel;
 
-			if (_isPlayer._isHostPlayer && SettingsManager._current._networkDisplayHostTag != null && !AtlyssNetworkManager._current._inSoloMode)
+			if (_isPlayer._isHostPlayer && SettingsManager._current._networkDisplayHostTag.isOn && !AtlyssNetworkManager._current._inSoloMode)
 			{
 				hostDisplay = "[HOST] ";
 			}
@@ -583,7 +583,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 
 		if (_currentHealth <= 0)
 		{
-			for (int i = 0; i < _appliedConditions.Count; i++)
+			for (int i = _appliedConditions.Count - 1; i >= 0; i--)
 			{
 				ConditionData _data = _appliedConditions[i];
 				_data._scriptableCondition.Init_ConditionEffect(this);
@@ -1100,7 +1100,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 			}
 
 			//remove conditions that are cancelled on hit
-			for (int i = 0; i < _appliedConditions.Count; i++)
+			for (int i = _appliedConditions.Count - 1; i >= 0; i--)
 			{
 				ConditionData _data = _appliedConditions[i];
 
