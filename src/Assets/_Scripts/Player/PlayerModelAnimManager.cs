@@ -113,7 +113,7 @@ public class PlayerModelAnimManager : MonoBehaviour
     {
         _pCombat._meleeHitBox.enabled = true;
         StopCoroutine("Reset_Hitboxes");
-        StartCoroutine(Reset_Hitboxes());
+        StartCoroutine("Reset_Hitboxes");
     }
 
     public void Init_JumpHitboxCollider()
