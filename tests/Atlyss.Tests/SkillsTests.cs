@@ -22,13 +22,13 @@ public class SkillsTests : GameTest
     void LeaveAndRestart() { UnityEngine.Object.FindObjectOfType<InGameUI>().Disonnect_Game(); Host.Run(0.1f); Restart(true); }
     static void Key(KeyCode key) { Input.Press(key); Host.Run(0.02f); Input.Release(key); Host.Run(0.02f); }
 
-    /// <summary>Picks the skill entry up, holds it over an action bar slot and lets go.</summary>
+    /// <summary>Picks the skill entry up, holds it over an action bar slot (-1: off the bar) and lets go.</summary>
     static void DragToSlot(SkillListDataEntry entry, int slot)
     {
         entry.OnPointerDown(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
         Input.Press(KeyCode.Mouse0);
         Host.Run(0.04f);
-        Bar.Init_SkillToolTip(slot);
+        if (slot >= 0) Bar.Init_SkillToolTip(slot);
         Input.Release(KeyCode.Mouse0);
         Host.Run(0.04f);
         Bar.Disable_SkillToolTip();
@@ -84,16 +84,17 @@ public class SkillsTests : GameTest
         var before = Stats._statStruct;
         var attackText = Host.Get<Text>(StatsCell, "_statsCell_attackCounter");
 
-        // Holding the button repeats it past the 2 points there are: the server refuses the lot.
+        // Holding the button repeats it up to the 2 points there are, and no further; the minus button takes them back.
         Input.Press(KeyCode.Mouse0);
         Host.Run(0.02f);
         strength.Init_ApplyAttributePoint();
         Host.Run(0.6f);
         Input.Release(KeyCode.Mouse0);
-        Assert.True(strength._pointsPutIn > 2);
-        StatsCell.Apply_AttributePoints();
+        Assert.Equal((2, value + 2, 0), (strength._pointsPutIn, strength._heldAttributeValue, StatsCell._phantomAtbPoints));
+        strength.Init_RemoveAttributePoint();
+        strength.Init_RemoveAttributePoint();
         Host.Run(0.1f);
-        Assert.Equal((value, 2), (Stats._playerAttributes[0]._attributeValue, Stats._currentAttributePoints));
+        Assert.Equal((0, false, 2), (strength._pointsPutIn, strength._isApplyingAttributePoints, StatsCell._phantomAtbPoints));
 
         // One point placed: the menu projects the stats it would give.
         strength.Init_ApplyAttributePoint();
@@ -175,6 +176,10 @@ public class SkillsTests : GameTest
         Key(InputControlManager.current.actionBar_0);
         Assert.False(Casting._isCasting);
         Assert.InRange(Casting._skillCoolDowns[0], 4f, cooldown - 0.5f);
+
+        Key(InputControlManager.current.statMenu);      // the skill's icon dragged and let go off the bar: the cooldown runs on
+        DragToSlot(mend, -1);
+        Assert.InRange(Casting._skillCoolDowns[0], 3.5f, cooldown - 0.5f);
     }
 
     [Fact]

@@ -100,8 +100,6 @@ public class SkillsMenuCell : TabMenuCell
 
 			if(Input.GetMouseButton(0)){return;}
 
-			for(int i = 0; i < _pCast._skillCoolDowns.Length; i++){ _pCast._skillCoolDowns[i] = 0; }
-	
 			if(_pCast._isCasting)
 			{ // if for whatever reason the player is attempting to attune while casting, cancel the drag
 				ErrorPromptTextManager.current.Init_ErrorPrompt("Cannot Attune while Casting");

@@ -60,8 +60,7 @@ public class AttributeListDataEntry : ListDataEntry
 
     public void Init_ApplyAttributePoint()
     {
-        PlayerStats pS = Player._mainPlayer.GetComponent<PlayerStats>();
-        if (!(pS._currentAttributePoints > 0)) { return; }
+        if (!(TabMenu._current._statsCell._phantomAtbPoints > 0)) { return; }
 
         _isApplyingAttributePoints = true;
         _heldAttributeValue++;
