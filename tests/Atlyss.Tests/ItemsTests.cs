@@ -138,6 +138,10 @@ public class ItemsTests : GameTest
         potions.OnPointerExit(Pointer(PointerEventData.InputButton.Left));
         Host.Run(0.5f);
         Drag(Entry("Slime Jelly"), null);
+        var top = Entry("Leather Top");                 // worn, so not dropped: it goes back to its slot
+        var topSlot = top._parentItemSlotUI;
+        Drag(top, null);
+        Assert.Same(topSlot, top._parentItemSlotUI);
         // Currency: the amount typed into the quantity prompt.
         Cell.PromptEnable_QuantityPrompt(true);
         Host.Get<InputField>(Cell, "_itemCell_quantityDropInputField").text = "20";
@@ -214,6 +218,20 @@ public class ItemsTests : GameTest
         Play.StartSolo(_slot);
         Host.Run(1f);
         Assert.Equal("Health Potion", QuickItemActionBarGUI._current._quickItemSlots[0]._setItemName);
+    }
+
+    [Fact]
+    public void EquipMenuFilters_ShowOnlyTheChosenKind()
+    {
+        StartGame();
+        OnGround("Traveler's Cape");
+        OnGround("Leather Cap");
+        PickUp(2f);
+        var equips = Object.FindObjectOfType<EquipMenuCell>();
+        equips._listDataEntries.AddRange(Cell._listDataEntries.Cast<ItemListDataEntry>().Where(e => e._scriptableItem._isEquipmentItem));   // its list: the gear held
+        string[] Shown(int filter) { equips.Set_EquipListFilter(filter); Host.Run(0.05f); return equips._listDataEntries.Where(e => e.gameObject.activeSelf).Select(e => ((ItemListDataEntry)e)._itemData._itemName).ToArray(); }
+        Assert.Equal(new[] { "Leather Cap" }, Shown(3));       // the helm filter
+        Assert.Equal(new[] { "Traveler's Cape" }, Shown(6));   // the cape filter
     }
 
     [Fact]

@@ -181,6 +181,22 @@ public class EquipMenuCell : TabMenuCell
                 }
                 break;
 
+            case EquipListFilter.Cape:
+                // Hide item entries that aren't capes.
+                if (_item._scriptableItem.GetType() == typeof(ScriptableWeapon)) _listData.gameObject.SetActive(false);
+                if (_item._scriptableItem.GetType() == typeof(ScriptableShield)) _listData.gameObject.SetActive(false);
+
+                if (_item._scriptableItem._isArmor)
+                {
+                    ScriptableArmor _scriptableArmor = (ScriptableArmor)_item._scriptableItem;
+
+                    if (_scriptableArmor.GetType() == typeof(ScriptableCape))
+                        _listData.gameObject.SetActive(true);
+                    else
+                        _listData.gameObject.SetActive(false);
+                }
+                break;
+
             case EquipListFilter.Ring:
                 // Hide item entries that aren't rings.
                 if (_item._scriptableItem.GetType() == typeof(ScriptableWeapon)) _listData.gameObject.SetActive(false);

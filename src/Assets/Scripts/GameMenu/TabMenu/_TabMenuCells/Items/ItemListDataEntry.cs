@@ -151,6 +151,8 @@ public class ItemListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerEx
             // Check for outside drop
             if (!isOutside && !isListEntry && !isQuickItemSlot)
             {
+                _parentItemSlotUI = _originItemSlotUI;
+                _parentItemSlotUI._filledSlotTab[(int)_itemTypeTab] = true;
                 TabMenu._current._selectedListID = _dataID;
                 TabMenu._current._itemCell.PromptCmd_DropItem(0, _dataID);
                 ToolTipManager._current._itemToolTip.Disable_ToolTip();
