@@ -84,6 +84,20 @@ public class MenusTests : GameTest
     }
 
     [Fact]
+    public void MenuElement_ScaleLerp_KeepsTheDepthScale()
+    {
+        var element = Host.Child<MenuElement>(Menu.transform, "ScaledElement");
+        Host.Set(element, "lerpType", 1);               // Scale
+        Host.Set(element, "rectValue", new[] { new UnityEngine.Vector2(1.5f, 1.5f), new UnityEngine.Vector2(0.5f, 0.5f) });
+        Host.Set(element, "lerpSpeed", 10f);
+        Host.Run(0.1f);
+        element.EnableElement(true);                    // grows from its closed scale to its open one
+        Host.Run(1f);
+        var scale = element.transform.localScale;
+        Assert.Equal((1.5f, 1.5f, 1f), ((float)Math.Round(scale.x, 3), (float)Math.Round(scale.y, 3), scale.z));
+    }
+
+    [Fact]
     public void HostSettings_SurviveARestart()
     {
         foreach (var (field, value) in new[] { ("_serverNameInput", "Nibbs' Den"), ("_serverPasswordInput", "secret"), ("_serverPortInput", "7780"),

@@ -29,9 +29,9 @@ public class MenuElement : MonoBehaviour {
                 break;
             case LerpType.Scale:
                 if (isEnabled) {
-                    menuRect.localScale = rectValue[0];
+                    menuRect.localScale = new Vector3(rectValue[0].x, rectValue[0].y, 1f);
                 } else {
-                    menuRect.localScale = rectValue[1];
+                    menuRect.localScale = new Vector3(rectValue[1].x, rectValue[1].y, 1f);
                 }
                 break;
             case LerpType.Fade:
@@ -54,9 +54,9 @@ public class MenuElement : MonoBehaviour {
                 break;
             case LerpType.Scale:
                 if (isEnabled) {
-                    menuRect.localScale = Vector2.Lerp(menuRect.localScale, rectValue[0], lerpSpeed * Time.deltaTime);
+                    menuRect.localScale = Vector3.Lerp(menuRect.localScale, new Vector3(rectValue[0].x, rectValue[0].y, 1f), lerpSpeed * Time.deltaTime);
                 } else {
-                    menuRect.localScale = Vector2.Lerp(menuRect.localScale, rectValue[1], lerpSpeed * Time.deltaTime);
+                    menuRect.localScale = Vector3.Lerp(menuRect.localScale, new Vector3(rectValue[1].x, rectValue[1].y, 1f), lerpSpeed * Time.deltaTime);
                 }
                 break;
             case LerpType.Fade:
