@@ -122,24 +122,52 @@ public class ConditionsTests : GameTest
         Assert.Equal((attack, speed), (Stats._statStruct._attack, move._movSpeed));
     }
 
-    [Fact]
-    public void Target_PickedWithTheCursor_Shown_ClearedWhenARecallScrollTakesThePlayerHome()
+    /// <summary>Picks the target under the cursor, as a skill needing a target asks.</summary>
+    void ClickTarget(Transform at)
     {
-        StartSolo();
-        PickUp("Recall Scroll");
+        _player.GetComponent<PlayerTargeting>().Init_TargetSelection(-1);
+        Input.mousePosition = CameraFunction._current._mainCamera.WorldToScreenPoint(at.position + Vector3.up);
+        Key(KeyCode.Mouse0);
+    }
+
+    /// <summary>To the field (what its portal sends), 6 m from its slime once the camera has caught up.</summary>
+    Creep ToTheFieldSlime()
+    {
         _player.Cmd_SceneTransport(Host.FieldScene, "startPoint");   // what the field's portal sends
         Assert.True(Host.RunUntil(() => _player.gameObject.scene.path == Host.FieldScene && _player._currentGameCondition == GameCondition.In_Game, 20f));
         Creep slime = null;
         Assert.True(Host.RunUntil(() => (slime = Object.FindObjectsOfType<Creep>().FirstOrDefault(c => c._currentCreepCondition == CreepCondition.Active)) != null, 10f));
         _player.transform.position = slime.transform.position + new Vector3(-6f, 0f, -6f);
         Host.Run(1.5f);                                 // the camera catches up
+        return slime;
+    }
+
+    [Fact]
+    public void TargetConditions_ShownForTheTargetPickedLast()
+    {
+        StartSolo();
+        var slime = ToTheFieldSlime().GetComponent<StatusEntity>();
+        Resources.Load<ScriptableCondition>("_condition/condition_regeneration").Apply_ConditionToEntity(slime);   // one condition each, from elsewhere
+        Resources.Load<ScriptableCondition>("_condition/condition_might").Apply_ConditionToEntity(Status);
+        ClickTarget(slime.transform);
+        var grid = TargetInfoDisplayManager._current._conditionDataEntries;
+        Assert.Same(slime._appliedConditions.Single(), grid.Single()._conditionData);
+        ClickTarget(_player.transform);                 // the player picks itself instead
+        Assert.Same(Status, TargetInfoDisplayManager._current._setStatusEntityTarget);
+        Assert.Same(Status._appliedConditions.Single(), grid.Single()._conditionData);
+    }
+
+    [Fact]
+    public void Target_PickedWithTheCursor_Shown_ClearedWhenARecallScrollTakesThePlayerHome()
+    {
+        StartSolo();
+        PickUp("Recall Scroll");
+        var slime = ToTheFieldSlime();
 
         var targeting = _player.GetComponent<PlayerTargeting>();
         var info = TargetInfoDisplayManager._current;
         var slimeStatus = slime.GetComponent<StatusEntity>();
-        targeting.Init_TargetSelection(-1);             // as a skill needing a target asks
-        Input.mousePosition = CameraFunction._current._mainCamera.WorldToScreenPoint(slime.transform.position + Vector3.up);
-        Key(KeyCode.Mouse0);
+        ClickTarget(slime.transform);
         Assert.Same(slimeStatus, targeting._syncSelectedEntity);
         Assert.True(slimeStatus._isTargeted);
         Assert.Equal(1f, Host.Get<CanvasGroup>(info, "_displayGroup").alpha);

@@ -73,7 +73,8 @@ public class TargetInfoDisplayManager : MonoBehaviour
             }
 
             // Add or remove appropriate Condition Icons in their display grid.
-            if (_conditionDataEntries.Count != _setStatusEntityTarget._appliedConditions.Count)
+            if (_conditionDataEntries.Count != _setStatusEntityTarget._appliedConditions.Count
+                || _conditionDataEntries.Exists(e => !_setStatusEntityTarget._appliedConditions.Contains(e._conditionData)))
             {
                 // Clears the current condition data display grid.
                 Clear_ConditionGrid();
@@ -88,7 +89,7 @@ public class TargetInfoDisplayManager : MonoBehaviour
 
             // Constantly loops through the condition data grid, 
             // destroying those whose duration has ended.
-            for (int i = 0; i < _conditionDataEntries.Count; i++)
+            for (int i = _conditionDataEntries.Count - 1; i >= 0; i--)
             {
                 // Destroys any condition data entries whose condition's duration has been exhausted.
                 if (_conditionDataEntries[i]._conditionData._currentDuration <= 0f)
