@@ -50,7 +50,7 @@ public class FloatingValue : MonoBehaviour
         _displayTimer = _displayTimerSet;
 
         _setNumberContainer.transform.localPosition = Vector3.one;
-        _currentSineRotationSpeed = _sineRotationSpeed;
+        _currentSineRotationSpeed = _sineRotationTimer;
 
         _lerpScaler.setScale = Vector3.one * 3.5f;
 

@@ -42,7 +42,7 @@ public class ItemToolTip : TooltipElement
 		_toolTipName.text 			= _scriptItem._itemName + "";
 		
 		// hide the text description box if it isn't needed, for ui spacing purposes.
-		if(string.IsNullOrEmpty(_scriptItem._itemDescription))
+		if(string.IsNullOrEmpty(_scriptItem._itemDescription) && _scriptItem.GetType() != typeof(ScriptableConsumableEdible))
 		{		
 			// hide flavor text description.
 			_toolTipDescription.gameObject.SetActive(false);
