@@ -75,11 +75,13 @@ public class NetTests : GameTest, IDisposable
         wrong.Kill(true); wrong.WaitForExit();
         _out.Clear();
 
-        // The right one: both processes see both players in the hub.
+        // The right one: both processes see both players in the hub, and the potion lying there reaches the joiner before its own player, without an exception.
+        GameManager._current.SpawnItemObject(new ItemStruct { _itemName = "Health Potion", _quantity = 1, _modifierIndex = -1 }, null, host.transform.position + Vector3.forward, 0, host.gameObject.scene);
         var joiner = Join(joinData, "sesame", joinSlot);
         Assert.True(Play.RunReal(() => UnityEngine.Object.FindObjectsOfType<Player>().Any(p => p._nickname == "Joiny" && p._currentGameCondition == GameCondition.In_Game), 60),
             string.Join("\n", _out.Concat(Log.TakeLast(30))));
         JoinerStatus(joiner, l => l.Contains("players: Hosty,Joiny*") && l.Contains("me: In_Game/Active"), 30);
+        Assert.DoesNotContain(_seen, l => l.Contains("[Exception]"));
 
         // Chat both ways.
         Say(host.GetComponent<ChatBehaviour>(), "hello from the host");

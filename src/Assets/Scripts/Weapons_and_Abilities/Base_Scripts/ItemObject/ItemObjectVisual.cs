@@ -90,7 +90,7 @@ public class ItemObjectVisual : NetworkBehaviour
     [ClientCallback]
     private void Handle_ItemObjAudio() 
     {
-        if(!NetworkClient.active) 
+        if(!NetworkClient.active || !Player._mainPlayer) 
         {
             return;
         }
@@ -258,6 +258,11 @@ public class ItemObjectVisual : NetworkBehaviour
         Transform[] _visualChildren = this._itemVisualObject.GetComponentsInChildren<Transform>();
 
         _Handle_NameTag();
+
+        if (!Player._mainPlayer) 
+        {
+            return;
+        }
 
         if (Player._mainPlayer.gameObject.scene != this.gameObject.scene) 
         {
