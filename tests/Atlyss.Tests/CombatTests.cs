@@ -70,6 +70,8 @@ public class CombatTests : GameTest
         var number = NumbersOver(c).Single();
         Assert.Equal(max - Health(c), number._value);
         Assert.True(Shows(number, FloatTextColor.Damage) || Shows(number, FloatTextColor.Critical));
+        var render = c.GetComponent<RenderModify>();   // the hit's red tint fades back, then the shader refresh ends
+        Assert.True(render._RefreshShader && Host.RunUntil(() => !render._RefreshShader, 2f));
 
         Kill(c);
         var logic = GameManager._current._statLogics;

@@ -57,7 +57,7 @@ public class RenderModify : MonoBehaviour
 
     public void Enable_RefreshScale() => _RefreshScale = true;
 
-    public void Enable_RefreshShader() => _RefreshShader = true;
+    public void Enable_RefreshShader() { _RefreshShader = true; CancelInvoke(nameof(Disable_RefreshShader)); }
 
     private void Disable_RefreshScale() => _RefreshScale = false;
 
@@ -98,7 +98,7 @@ public class RenderModify : MonoBehaviour
                 return;
             }
 
-            if (_skinnedObjRenders.Length == 0)
+            if (_skinnedObjRenders.Length == 0 && _objRenders.Length == 0 && _dynamicObjRenders.Count == 0)
             {
                 return;
             }
@@ -178,11 +178,6 @@ public class RenderModify : MonoBehaviour
                 _render.materials = materials;
             }
 
-            if (IsInvoking(nameof(Disable_RefreshShader)))
-            {
-                CancelInvoke(nameof(Disable_RefreshShader));
-            }
-
             if (!IsInvoking(nameof(Disable_RefreshShader)))
             {
                 Invoke(nameof(Disable_RefreshShader), 1.25f);
@@ -260,7 +255,7 @@ public class RenderModify : MonoBehaviour
             return;
         }
 
-        if (_skinnedObjRenders.Length == 0)
+        if (_skinnedObjRenders.Length == 0 && _objRenders.Length == 0 && _dynamicObjRenders.Count == 0)
         {
             return;
         }
@@ -324,7 +319,7 @@ public class RenderModify : MonoBehaviour
             return;
         }
 
-        if (_skinnedObjRenders.Length == 0)
+        if (_skinnedObjRenders.Length == 0 && _objRenders.Length == 0 && _dynamicObjRenders.Count == 0)
         {
             return;
         }
