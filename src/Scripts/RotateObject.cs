@@ -55,9 +55,9 @@ public class RotateObject : MonoBehaviour
             _rotZ = Mathf.Lerp(_rotZ, endRotZ, _lerpTime * Time.deltaTime);
         }
 
-        if (_ignoreX) _rotX = transform.rotation.x;
-        if (_ignoreY) _rotY = transform.rotation.y;
-        if (_ignoreZ) _rotZ = transform.rotation.z;
+        if (_ignoreX) _rotX = 0f;
+        if (_ignoreY) _rotY = 0f;
+        if (_ignoreZ) _rotZ = 0f;
 
         transform.Rotate(_rotX * 25.5f * Time.unscaledDeltaTime, _rotY * 25.5f * Time.unscaledDeltaTime, _rotZ * 25.5f * Time.unscaledDeltaTime, Space.Self);
     }

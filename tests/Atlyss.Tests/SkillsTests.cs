@@ -178,6 +178,20 @@ public class SkillsTests : GameTest
     }
 
     [Fact]
+    public void CastGlyph_LaidFaceDownWithItsXAndYIgnored_TurnsOnlyAboutItsOwnZ()
+    {
+        StartSolo();
+        var glyph = _player.GetComponentInChildren<PlayerCastEffect>(true).GetComponentInChildren<RotateObject>(true);
+        Host.Set(glyph, "_ignoreX", true);              // as the inspector sets them
+        Host.Set(glyph, "_ignoreY", true);
+        glyph.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+        glyph.Alter_RotationValues(new Vector3(3f, 3f, 20f));   // a glyph skill's turn speed (PlayerCastEffect) and stray x, y rates
+        Host.Run(1f);
+        Assert.True(Vector3.Angle(Vector3.down, glyph.transform.forward) < 0.5f, glyph.transform.forward.ToString());
+        Assert.NotEqual(Quaternion.Euler(90f, 0f, 0f), glyph.transform.localRotation);
+    }
+
+    [Fact]
     public void Loadout_AndRanks_SavedWithTheCharacter_FoundAfterRestart()
     {
         StartSolo();
