@@ -12,6 +12,10 @@ public class Billboard : MonoBehaviour
                 if (CameraFunction._current) m_Camera = CameraFunction._current._mainCamera;
 
         if (ignoreY) {
+            if (m_Camera == null) {
+                return;
+            }
+
             Vector3 forward = m_Camera.transform.forward;
                     forward.y = 0f;
 

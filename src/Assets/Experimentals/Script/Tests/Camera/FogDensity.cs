@@ -4,7 +4,8 @@ public class CameraFogDensity : MonoBehaviour {
     public float fogDensity;
 
     void OnPreRender() {
-    	previousFogDensity = fogDensity;
+    	previousFogDensity = RenderSettings.fogDensity;
+    	RenderSettings.fogDensity = fogDensity;
     }
 
     float previousFogDensity;

@@ -17,6 +17,8 @@ public class MoveTexOffset : MonoBehaviour
     }
     private void Update()
     {
+        tRend.material.SetTextureOffset("_MainTex", tRend.material.GetTextureOffset("_MainTex") + new Vector2(xSpeed, ySpeed) * Time.deltaTime);
+
         if (tRend.material.GetTextureOffset("_MainTex").x == _xThreshold) {
             tRend.material.SetTextureOffset("_MainTex", new Vector2(0, tRend.material.GetTextureOffset("_MainTex").y));
         }
