@@ -764,6 +764,11 @@ public class RaceModelEquipDisplay : MonoBehaviour
         
         for(int i = 0; i < _robeSkirtObjects.Length; i++)
         {
+            if(_robeSkirtObjects[i].gameObject.activeInHierarchy)
+            {
+                break;
+            }
+
             if(i >= _robeSkirtObjects.Length - 1)
             {
                 if(!_robeSkirtObjects[i].gameObject.activeInHierarchy)
@@ -842,7 +847,7 @@ public class RaceModelEquipDisplay : MonoBehaviour
             _hipWeaponRenderContainer.position = _hipWeaponPos_medium.position;
         }
 
-        if(_pRM._bottomWeight > 90.0f) // fat
+        if(_pRM._bottomWeight >= 90.0f) // fat
         {
             _hipWeaponRenderContainer.position = _hipWeaponPos_fat.position;
         }
