@@ -311,7 +311,7 @@ public class PlayerVisual: NetworkBehaviour
     {
         if(!_visualAnimator) { return; } 
         Iterate_AnimationCallback(_animName, _animLayer);
-        Local_CrossFadeAnim(_animName, _animFadeTime, _animLayer); 
+        _visualAnimator.CrossFade(_animName, _animFadeTime, _animLayer); 
     } 
     void Iterate_AnimationCallback(string _animName, int _animLayer)
     {
@@ -491,7 +491,7 @@ public class PlayerVisual: NetworkBehaviour
     { 
         _preventRotationLerp = true;  
         StopCoroutine(nameof(PreventRotationLerp_Reset)); 
-        StartCoroutine(PreventRotationLerp_Reset(_time)); 
+        StartCoroutine(nameof(PreventRotationLerp_Reset), _time); 
     } 
     IEnumerator PreventRotationLerp_Reset(float _time) 
     {
