@@ -38,7 +38,7 @@ public class ItemDropEntity : NetworkBehaviour
         while (_currentCoinRate > 0)
         {
             _currentCoinRate--;
-            int _medianRate = _currencyMedian += Random.Range(-_currencyRange, _currencyRange);
+            int _medianRate = _currencyMedian + Random.Range(-_currencyRange, _currencyRange);
             ItemStruct _itemStruct = new ItemStruct();
 
             if (_medianRate > 0)
@@ -100,7 +100,7 @@ public class ItemDropEntity : NetworkBehaviour
             else
             {
                 _itemStruct._maxQuantity = _itemDrops[i]._item._maxStackAmount;
-                _itemStruct._quantity = Random.Range(1, _itemDrops[i]._dropQuantity);
+                _itemStruct._quantity = Random.Range(1, _itemDrops[i]._dropQuantity + 1);
             }
 
             if(_netIDTag)
@@ -113,7 +113,7 @@ public class ItemDropEntity : NetworkBehaviour
             }            
         }
 
-        int _currencyRand = _currencyMedian += Random.Range(-_currencyRange, _currencyRange);
+        int _currencyRand = _currencyMedian + Random.Range(-_currencyRange, _currencyRange);
         if (_currencyRand > 0)
         {
             if (_netIDTag)

@@ -85,6 +85,42 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void Drops_CoinsKeepTheirMedian_JellyReachesItsDropQuantity_AnEmptyPoolListMakesAPool()
+    {
+        var slimeData = Resources.Load<ScriptableCreep>("_creep/creep_slime");
+        slimeData._itemDrops[0]._dropChance = 1f;   // its jelly (drop quantity 2) always drops
+        EnterField();
+        var drop = FieldSlime().GetComponent<ItemDropEntity>();
+        for (int i = 0; i < 30; i++) drop.Server_DropItem(P.netIdentity);   // as thirty deaths would
+        var chest = new GameObject("Chest");   // a chest: its trigger pours ten coin drops, 1 to 9999 coins each
+        var trigger = chest.AddComponent<InteractTrigger>();
+        var coins = chest.AddComponent<ItemDropEntity>();
+        coins._itemDrops = new ItemDrop[0];
+        coins._currencyMedian = 5000;
+        coins._currencyRange = 4999;
+        coins._currencyRate = 10;
+        trigger._onTriggerInvoked.AddListener(coins.Interactable_DropItems);
+        trigger.Init_InvokeTrigger();
+        Host.Run(3f);
+
+        Assert.Equal(slimeData._medianCurrencyDrop, drop._currencyMedian);
+        Assert.Equal(5000, coins._currencyMedian);
+        var items = Object.FindObjectsOfType<ItemObject>();
+        Assert.All(items.Where(o => o._currencyDropAmount > 0), o => Assert.InRange(o._currencyDropAmount, 1, 5000 + 4999));
+        var jelly = items.Where(o => o._itemStruct._itemName == "Slime Jelly").Select(o => o._itemStruct._quantity).ToArray();
+        Assert.Equal(30, jelly.Length);
+        Assert.All(jelly, q => Assert.InRange(q, 1, 2));
+        Assert.Contains(2, jelly);
+
+        // With no pool left (none set up, or all gone idle), a requested object gets a pool of its own.
+        var pools = Host.Get<System.Collections.Generic.List<ObjectPool>>(PoolManager._current, "objectPools");
+        pools.Clear();
+        var number = GameManager._current.Spawn_FloatingText(7, P.netIdentity, FloatTextColor.Damage, 1f, 1f);
+        Assert.True(number && number.gameObject.activeSelf);
+        Assert.Contains(pools, p => p._objectPool.Contains(number.gameObject));
+    }
+
+    [Fact]
     public void Bow_ShootsArrowsThatKillTheSlime()
     {
         EnterField(weapon: 1);

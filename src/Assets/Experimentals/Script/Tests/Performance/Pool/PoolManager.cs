@@ -63,11 +63,11 @@ public class PoolManager : MonoBehaviour {
     }
 
     public GameObject GenerateObject(GameObject _requestedObject, string _tag, float _time) {
-        for (int i = 0; i < objectPools.Count; i++) {
-            if (objectPools[i]._spawnedPrefab == _requestedObject || objectPools[i]._poolTag == _tag) {
+        for (int i = 0; i <= objectPools.Count; i++) {
+            if (i < objectPools.Count && (objectPools[i]._spawnedPrefab == _requestedObject || objectPools[i]._poolTag == _tag)) {
                 requestedObjectPool = objectPools[i];
                 break;
-            } else if (i == objectPools.Count-1) {
+            } else if (i == objectPools.Count) {
                 GameObject containerObj = Instantiate(_emptyContainerFab, transform.position, Quaternion.identity);
                     containerObj.transform.SetParent(containerParent);
                     containerObj.name = "_container" + _requestedObject.name;
@@ -76,6 +76,7 @@ public class PoolManager : MonoBehaviour {
                 ObjectPool newPool = new ObjectPool() { _poolTag = _requestedObject.name, _objectContainer = containerObj, _objectPool = new List<GameObject>(), _spawnedPrefab = _requestedObject, _objectCount = 3, _timer = 0f, _inactivityTimer = 85f };
                 objectPools.Add(newPool);
                 requestedObjectPool = newPool;
+                break;
             }
         }
 
