@@ -135,6 +135,29 @@ public class TravelTests : GameTest
     }
 
     [Fact]
+    public void FieldZone_DebugModeSetsUpItsOwnPartition_BackInTheHubTheHostCameraColliderMatchesTheGround()
+    {
+        P.Cmd_SceneTransport(Host.FieldZoneScene, "startPoint");   // as the world portal's entry does
+        FieldZoneInstance fzi = null;
+        Assert.True(Host.RunUntil(() => (fzi = Object.FindObjectOfType<FieldZoneInstance>()) && fzi._lastUsedPortal, 5f));
+        int drawn = System.Array.FindIndex(fzi._mapPartitions, p => p._fieldZonePortals.Contains(fzi._lastUsedPortal));
+        Host.Set(fzi, "_enableDebugMode", true);   // the inspector's debug mode, set to the partition not drawn
+        Host.Set(fzi, "_debugPartitionIndex", 1 - drawn);
+        Assert.True(Host.RunUntil(() => fzi._sessionBegin && P._currentGameCondition == GameCondition.In_Game, 20f));
+        Assert.Equal(1 - drawn, fzi._mapPartitionIndex);
+        Assert.All(fzi._mapPartitions[1 - drawn]._fieldZonePortals, p => Assert.False(p._hidePortal));   // its session is the one set up
+        Assert.All(fzi._mapPartitions[drawn]._fieldZonePortals, p => Assert.True(p._hidePortal));
+
+        P.Cmd_SceneTransport(Host.HubScene, "startPoint");
+        Assert.True(Host.RunUntil(() => P.gameObject.scene.path == Host.HubScene && P._currentGameCondition == GameCondition.In_Game, 10f));
+        var ground = GameManager._current._loadedHubScene._environmentGroup.GetComponentInChildren<BoxCollider>();
+        var clone = Object.FindObjectsOfType<BoxCollider>().Single(b => b.name.StartsWith("_hostCameraCollider_"));   // the host's camera collides with its copy
+        Assert.Equal(ground.size, clone.size);
+        Assert.Equal(ground.center, clone.center);
+        Assert.Equal(ground.transform.position, clone.transform.position);
+    }
+
+    [Fact]
     public void Dungeon_DoorRefusesWithoutTheKey_KeyOpensIt_PadTeleports_KeyGoneOnLeaving()
     {
         OpenZoneSelection().Single(e => e._zoneType == ZoneType.Dungeon).Select_Entry();

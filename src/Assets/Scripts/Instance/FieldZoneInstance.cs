@@ -105,13 +105,14 @@ public class FieldZoneInstance : NetworkBehaviour {
 
         _MapPartitionIndex = _partitionIndex;
         _GameSessionIndex = Random.Range(0, _mapPartitions[_mapPartitionIndex]._sessionContainers.Length);
-        MapPartition _partition = _mapPartitions[_mapPartitionIndex];
-        GameSessionContainer _session = _mapPartitions[_mapPartitionIndex]._sessionContainers[_gameSessionIndex];
 
         if (_enableDebugMode) {
             _MapPartitionIndex = _debugPartitionIndex;
             _GameSessionIndex = _debugSessionIndex;
         }
+
+        MapPartition _partition = _mapPartitions[_mapPartitionIndex];
+        GameSessionContainer _session = _mapPartitions[_mapPartitionIndex]._sessionContainers[_gameSessionIndex];
 
         if(_ranPartitions.Count >= _mapPartitions.Length) {
             MapPartition _recentPartition = _ranPartitions[_ranPartitions.Count - 1];
@@ -122,7 +123,7 @@ public class FieldZoneInstance : NetworkBehaviour {
         if(_ranSessionContainers.Count >= (_mapPartitions[_mapPartitionIndex]._sessionContainers.Length)) {
             _ranSessionContainers.Clear(); }
 
-        if(_ranSessionContainers.Contains(_session)) {
+        if(_ranSessionContainers.Contains(_session) && !_enableDebugMode) {
             Server_InitMapPartition(_partitionIndex, _spawnPoint); }
         else {
 

@@ -526,6 +526,7 @@ public class MapInstance : NetworkBehaviour
         {
             if (_environmentHostColliders.Count > 0)
             {
+                Destroy_HostCameraColliders();
                 _environmentHostColliders.Clear();
             }
         }
@@ -549,7 +550,8 @@ public class MapInstance : NetworkBehaviour
                 {
                     _hostCollObject = new GameObject(string.Format("_hostCameraCollider_{0}", i));
                     BoxCollider _cloneBoxColl = _hostCollObject.AddComponent<BoxCollider>();
-                    _cloneBoxColl = _boxCollider;
+                    _cloneBoxColl.center = _boxCollider.center;
+                    _cloneBoxColl.size = _boxCollider.size;
                 }
             }
             if (_envObjListColl[i].gameObject.TryGetComponent<MeshCollider>(out MeshCollider _meshCollider))
@@ -557,7 +559,7 @@ public class MapInstance : NetworkBehaviour
                 if (_meshCollider.isTrigger == false)
                 {
                     _hostCollObject = Instantiate(_envObjListColl[i].gameObject);
-                    _hostCollObject.GetComponent<MeshRenderer>().enabled = false;
+                    if (_hostCollObject.TryGetComponent(out MeshRenderer _meshRenderer)) _meshRenderer.enabled = false;
                     MeshCollider _cloneMeshColl = _hostCollObject.AddComponent<MeshCollider>();
                     _cloneMeshColl = _meshCollider;
                 }
@@ -568,7 +570,8 @@ public class MapInstance : NetworkBehaviour
                 {
                     _hostCollObject = new GameObject(string.Format("_hostCameraCollider_{0}", i));
                     SphereCollider _cloneSphereColl = _hostCollObject.AddComponent<SphereCollider>();
-                    _cloneSphereColl = _sphereCollider;
+                    _cloneSphereColl.center = _sphereCollider.center;
+                    _cloneSphereColl.radius = _sphereCollider.radius;
                 }
             }
             if (_hostCollObject != null)
