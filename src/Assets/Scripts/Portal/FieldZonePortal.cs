@@ -37,7 +37,7 @@ public class FieldZonePortal : Portal {
 
 
         if (_hidePortal || !_isPortalOpen || _hostHidePortal) { _portalEffect.Stop(); }
-        if (!_hidePortal && !_portalEffect.isEmitting && _isPortalOpen) {
+        if (!_hidePortal && !_hostHidePortal && !_portalEffect.isEmitting && _isPortalOpen) {
             _portalEffect.Play(); }
 
         for(int o = 0; o < _objectsToHide.Length; o++) {
@@ -57,9 +57,9 @@ public class FieldZonePortal : Portal {
 
         for (int i = 0; i < _peersOnPortal.Count; i++) { 
             if(_peersOnPortal[i] == null) { 
-                _peersOnPortal.RemoveAt(i); continue; }
+                _peersOnPortal.RemoveAt(i--); continue; }
             if(_peersOnPortal[i].gameObject.scene != gameObject.scene) {
-                _peersOnPortal.RemoveAt(i); }
+                _peersOnPortal.RemoveAt(i--); }
         }
     }
 
