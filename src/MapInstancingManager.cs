@@ -176,10 +176,10 @@ public class MapInstancingManager : MonoBehaviour
         HostConsole._current.New_LogMessage($"Sending {_conn.identity.GetComponent<Player>()._nickname} to scene {_message.sceneName}.");
         _conn.Send(_message);
         
-        while (!_conn.isReady) { yield return null; }
+        while (!_conn.isReady && _conn.identity != null) { yield return null; }
 
         yield return new WaitForSeconds(1.25f);
-        if (_conn == null)
+        if (_conn.identity == null)
         {
             print("no connection found, cancelled peer transport.");
             yield break;

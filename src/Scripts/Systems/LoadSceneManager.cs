@@ -100,6 +100,8 @@ public class LoadSceneManager : MonoBehaviour {
   void AllowCursorMove() => _loadInteractionBuffer = true;
 
   public void Disable_LoadScreen() {
+    CancelInvoke();
+    _fadeIn = false;
     _loadSwirlEffect.Stop();
     _loadCursorEffect.Stop();
     _loadIcoEffect.Stop();

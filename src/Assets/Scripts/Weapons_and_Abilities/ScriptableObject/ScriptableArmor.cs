@@ -2,8 +2,9 @@ using UnityEngine;
 
 public class ScriptableArmor : ScriptableEquipment
 {
-    private void OnValidate() 
+    protected override void OnValidate() 
     {
+        base.OnValidate();
         this._isArmor = true;
     }
 

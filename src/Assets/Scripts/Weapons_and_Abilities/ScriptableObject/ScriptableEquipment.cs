@@ -11,8 +11,9 @@ public class EquipModifierSlot
 
 public abstract class ScriptableEquipment : ScriptableItem
 {
-    private void OnValidate() 
+    protected override void OnValidate() 
     {
+        base.OnValidate();
         if (this._equipmentLevel <= 0) 
         {
             this._equipmentLevel = 1;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public abstract class ScriptableItem : ScriptableObject
 {
-    private void OnValidate() 
+    protected virtual void OnValidate() 
     {
         if (this._vendorValue < 0)  
         {

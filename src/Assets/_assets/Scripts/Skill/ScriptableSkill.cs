@@ -182,6 +182,7 @@ public class ScriptableSkill : ScriptableObject
                                 _isEquipped = _inventory._syncInventory[i]._isEquipped,
                                 _isAltWeapon = _inventory._syncInventory[i]._isAltWeapon,
                                 _maxQuantity = _inventory._syncInventory[i]._maxQuantity,
+                                _modifierIndex = _inventory._syncInventory[i]._modifierIndex,
                                 _quantity = _inventory._syncInventory[i]._quantity - _rank._requiredItemQuantity
                             };
                             _inventory._syncInventory[i] = _item;
