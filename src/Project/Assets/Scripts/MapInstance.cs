@@ -296,13 +296,13 @@ public class MapInstance : NetworkBehaviour
         {
             if (_peersInInstance[i] == null)
             {
-                _peersInInstance.RemoveAt(i);
+                _peersInInstance.RemoveAt(i--);
                 continue;
             }
 
             if (_peersInInstance[i].gameObject.scene != _loadedScene)
             {
-                _peersInInstance.RemoveAt(i);
+                _peersInInstance.RemoveAt(i--);
                 continue;
             }
             _peersInInstance[i].GetComponent<Player>()._playerMapInstance = this;
