@@ -148,6 +148,7 @@ public class CombatTests : GameTest
         var combat = P.GetComponent<PlayerCombat>();
         var anim = P.GetComponentInChildren<PlayerModelAnimManager>();
         c._creepBehavior.enabled = false;   // the slime doesn't swing back: only the player's attacks here
+        P.GetComponent<PlayerStats>()._statStruct._criticalRate = 0f;   // no crits: it lives through the first two hits for the third
         StandBefore(c);
         Tap(Keys.attack);   // the sword out, a swing
         Host.Run(0.6f);
