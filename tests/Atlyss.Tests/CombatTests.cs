@@ -400,6 +400,7 @@ public class CombatTests : GameTest
         c._creepBehavior.enabled = false;   // the slime doesn't swing back: only the player's hits here
         var stats = P.GetComponent<PlayerStats>();
         stats._statStruct._criticalRate = 0f;
+        stats._statStruct._attack = 100;   // whatever its strength, a plain hit tops the 1–3 minimum
         c._statStruct._defense = 0;
         int Hit()
         {
@@ -426,7 +427,7 @@ public class CombatTests : GameTest
         Host.Run(0.5f);
         int crit = Hit();
         Assert.Equal(0, crit % 2);
-        Assert.True(crit > open, $"{crit} vs {open}");   // twice a roll of the same range (7–11 here) tops any plain hit
+        Assert.True(crit > open, $"{crit} vs {open}");   // twice a roll of the same range tops any plain hit
         Assert.Contains(NumbersOver(c), f => Shows(f, FloatTextColor.Critical));
 
         // Evasion: a sure dodge takes nothing and shows a miss.
