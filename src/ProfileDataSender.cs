@@ -198,7 +198,7 @@ public class ProfileDataSender : MonoBehaviour
         ScriptablePlayerBaseClass _baseClass = GameManager._current.LocateClass(_message._statsProfile._classID);
         
         string _currentClassName = string.Empty;
-        if ((bool)_baseClass)
+        if (_baseClass)
         {
             _currentClassName = _baseClass._className;
         }
