@@ -82,7 +82,7 @@ public class MainMenuManager : MonoBehaviour
     // Initalize state for parent objects.
     public void Set_MenuCondition(int _index)
     {
-        this._mainMenuCondition = (MainMenuCondition)((byte)_index);
+        this._mainMenuCondition = (MainMenuCondition)_index;
 
         this._mainMenuCamera.enabled = (this._mainMenuCondition == MainMenuCondition.MainMenu);
         this._mainMenuParentObject.SetActive(this._mainMenuCondition == MainMenuCondition.MainMenu);
@@ -221,7 +221,7 @@ public class MainMenuManager : MonoBehaviour
     // Sets the server connection type to join.
     public void Set_HostMode(int _value)
     {
-        this._networkInitCondition = (NetworkInitCondition)((byte)_value);
+        this._networkInitCondition = (NetworkInitCondition)_value;
     }
 
     // Initializes singleplayer enviroment.
