@@ -874,7 +874,7 @@ public class CharacterCreationManager : MonoBehaviour
         ClearCharacterNameInputField();
         #endregion
         #region Return to Intermediary Menu
-        MainMenuManager._current.Set_MenuCondition(1); // Return to Intermediary Selection.
+        MainMenuManager._current.Set_MenuCondition((int)MainMenuCondition.CharacterSelect); // Return to Intermediary Selection.
         #endregion
     }
 }

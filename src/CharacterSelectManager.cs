@@ -501,7 +501,7 @@ public class CharacterSelectManager : MonoBehaviour
 
         yield return new WaitForSeconds(1.6f);
 
-        this._mainMenuManager.Set_MenuCondition(5);
+        this._mainMenuManager.Set_MenuCondition((int)MainMenuCondition.In_Game);
 
         AtlyssNetworkManager._current._profileDataSender.Client_SendCharacterFileData();
 

@@ -70,7 +70,7 @@ public class MainMenuManager : MonoBehaviour
 
     public void Reset_MainMenuConditions()
     {
-        this.Set_MenuCondition(0);
+        this.Set_MenuCondition((int)MainMenuCondition.MainMenu);
     }
 
     // Quit the game.
@@ -276,7 +276,7 @@ public class MainMenuManager : MonoBehaviour
 
         AtlyssNetworkManager._current.StartServer();
 
-        this.Set_MenuCondition(3);
+        this.Set_MenuCondition((int)MainMenuCondition.ServerMenu);
     }
 
     // Initializes client to connect to specified IP address.
@@ -349,7 +349,7 @@ public class MainMenuManager : MonoBehaviour
         {
             HostConsole._current.Init_NetworkStatusMessage("Connection to server failed. (" + _setAddress + ")");
 
-            this.Set_MenuCondition(0);
+            this.Set_MenuCondition((int)MainMenuCondition.MainMenu);
         }
     }
 }
