@@ -204,13 +204,13 @@ public class InputControlManager : MonoBehaviour
             axisType = inputProfile.axisType;
             altAxis_Sensitivity = inputProfile.altAxisSensitivity;
             isLockDirectionToggled = inputProfile.isLockDirectionToggled;
-            KeyCode K(string s) => System.Enum.TryParse(s, out KeyCode k) ? k : KeyCode.None;
-            forward = K(inputProfile.forwardInput); backward = K(inputProfile.backwardInput); left = K(inputProfile.leftInput); right = K(inputProfile.rightInput);
-            jump = K(inputProfile.jumpInput); dash = K(inputProfile.dashInput); lockDirection = K(inputProfile.lockDirection); interact = K(inputProfile.interactInput); attack = K(inputProfile.attackInput);
-            actionBar_0 = K(inputProfile.actionBarInput_0); actionBar_1 = K(inputProfile.actionBarInput_1); actionBar_2 = K(inputProfile.actionBarInput_2);
-            actionBar_3 = K(inputProfile.actionBarInput_3); actionBar_4 = K(inputProfile.actionBarInput_4); actionBar_5 = K(inputProfile.actionBarInput_5);
-            gamepad_InitActionbar = K(inputProfile.gamepad_actionBarInitializeInput); healthPotion = K(inputProfile.healthPotionInput); manaPotion = K(inputProfile.manaPotionInput);
-            statMenu = K(inputProfile.statMenuInput); disconnect = K(inputProfile.disconnectInput); enterChat = K(inputProfile.enterChatInput); hideChatbox = K(inputProfile.hideChatInput); scaleChatbox = K(inputProfile.scaleChatInput);
+            KeyCode ToKeyCode(string s) => System.Enum.TryParse(s, out KeyCode k) ? k : KeyCode.None;
+            forward = ToKeyCode(inputProfile.forwardInput); backward = ToKeyCode(inputProfile.backwardInput); left = ToKeyCode(inputProfile.leftInput); right = ToKeyCode(inputProfile.rightInput);
+            jump = ToKeyCode(inputProfile.jumpInput); dash = ToKeyCode(inputProfile.dashInput); lockDirection = ToKeyCode(inputProfile.lockDirection); interact = ToKeyCode(inputProfile.interactInput); attack = ToKeyCode(inputProfile.attackInput);
+            actionBar_0 = ToKeyCode(inputProfile.actionBarInput_0); actionBar_1 = ToKeyCode(inputProfile.actionBarInput_1); actionBar_2 = ToKeyCode(inputProfile.actionBarInput_2);
+            actionBar_3 = ToKeyCode(inputProfile.actionBarInput_3); actionBar_4 = ToKeyCode(inputProfile.actionBarInput_4); actionBar_5 = ToKeyCode(inputProfile.actionBarInput_5);
+            gamepad_InitActionbar = ToKeyCode(inputProfile.gamepad_actionBarInitializeInput); healthPotion = ToKeyCode(inputProfile.healthPotionInput); manaPotion = ToKeyCode(inputProfile.manaPotionInput);
+            statMenu = ToKeyCode(inputProfile.statMenuInput); disconnect = ToKeyCode(inputProfile.disconnectInput); enterChat = ToKeyCode(inputProfile.enterChatInput); hideChatbox = ToKeyCode(inputProfile.hideChatInput); scaleChatbox = ToKeyCode(inputProfile.scaleChatInput);
         }
     }
 
