@@ -400,9 +400,9 @@ public partial class PlayerStats : NetworkBehaviour
                 _equipStatStruct._defense += (int)(_equipModifier._modifierStatStruct._defense * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage));
                 _equipStatStruct._magicDefense += (int)(_equipModifier._modifierStatStruct._magicDefense * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage));
 
-                _equipStatStruct._criticalRate += (float)(_equipModifier._modifierStatStruct._criticalRate * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage));
-                _equipStatStruct._magicCriticalRate += (float)(_equipModifier._modifierStatStruct._magicCriticalRate * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage));
-                _equipStatStruct._evasion += (float)(_equipModifier._modifierStatStruct._evasion * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage));
+                _equipStatStruct._criticalRate += _equipModifier._modifierStatStruct._criticalRate * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage);
+                _equipStatStruct._magicCriticalRate += _equipModifier._modifierStatStruct._magicCriticalRate * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage);
+                _equipStatStruct._evasion += _equipModifier._modifierStatStruct._evasion * (_scriptEquip._equipmentLevel * _equipModifier._modifierPercentage);
             }
         }
         
