@@ -456,8 +456,7 @@ public class PlayerInteract : NetworkBehaviour
             }
 
             _pSound._aSrcItemPickup.Play();
-            ItemStruct _Istruct = _itemObj._itemStruct;
-            _pInventory.Cmd_GetItem(_Istruct, 0, false);
+            _pInventory.Cmd_GetItem(_itemObj._itemStruct, 0, false);
         }
     }
 

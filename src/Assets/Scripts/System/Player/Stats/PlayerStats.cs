@@ -304,8 +304,7 @@ public partial class PlayerStats : NetworkBehaviour
             _attribute.Apply_AttributeCalculation(this, _playerAttributes[i]._attributeValue, _newStatStruct);
         }
 
-        int _experienceAmount = (int)GameManager._current._statLogics._experienceCurve.Evaluate (_currentLevel);
-        _newStatStruct._experience = _experienceAmount;
+        _newStatStruct._experience = (int)GameManager._current._statLogics._experienceCurve.Evaluate (_currentLevel);
 
         Apply_RaceBaseStatStruct(_newStatStruct);
         _baseStatStruct = _newStatStruct;
@@ -463,8 +462,7 @@ public partial class PlayerStats : NetworkBehaviour
 
         if (_levelDiff > 5)
         {
-            int _amount = (int)Mathf.Clamp (_exp, 0, (0.35f * _statStruct._experience)); //Clamp to 35% experience limit
-            a._expGain = _amount;
+            a._expGain = (int)Mathf.Clamp (_exp, 0, (0.35f * _statStruct._experience)); //Clamp to 35% experience limit
         }
         else
         {
