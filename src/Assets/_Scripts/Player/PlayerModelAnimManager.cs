@@ -52,12 +52,12 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     private void Detect_GroundMaterialType()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
@@ -67,11 +67,11 @@ public class PlayerModelAnimManager : MonoBehaviour
         RaycastHit hitInfo;
         physicsScene.SphereCast(origin, 0.3f, Vector3.down, out hitInfo, float.PositiveInfinity, LayerMask.GetMask("Ground", "Water"));
         _pSound._aSrcFootstep.pitch = _raceModel._scriptablePlayerRace._footstepPitch + Random.Range(-0.0946982f, 0.0945692f);
-        if (!(bool)hitInfo.collider)
+        if (!hitInfo.collider)
         {
             return;
         }
-        if ((bool)hitInfo.collider.gameObject.GetComponent<GroundType>())
+        if (hitInfo.collider.gameObject.GetComponent<GroundType>())
         {
             GroundType component = hitInfo.collider.gameObject.GetComponent<GroundType>();
             _walkGroundMaterial = component.groundMaterial;
@@ -216,7 +216,7 @@ public class PlayerModelAnimManager : MonoBehaviour
             _player.GetComponent<StatusEntity>().Change_Stamina(network_currentStamina);
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
@@ -230,7 +230,7 @@ public class PlayerModelAnimManager : MonoBehaviour
     public void PlayKnockbackCloudEffect()
     {
         Player mainPlayer = Player._mainPlayer;
-        if (!((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene))
+        if (!(mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene))
         {
             _pVisual._knockbackCloudEffect.Play();
         }
@@ -238,7 +238,7 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlaySound(int _index)
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
@@ -247,7 +247,7 @@ public class PlayerModelAnimManager : MonoBehaviour
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
@@ -256,7 +256,7 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlayWeaponSwingSound()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
@@ -265,12 +265,12 @@ public class PlayerModelAnimManager : MonoBehaviour
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
         ScriptableWeaponType currentScriptableWeaponType = _pCombat._currentScriptableWeaponType;
-        if ((bool)currentScriptableWeaponType._swingSfx)
+        if (currentScriptableWeaponType._swingSfx)
         {
             _pSound._aSrcGeneral.PlayOneShot(currentScriptableWeaponType._swingSfx, 0.45f);
         }
@@ -282,7 +282,7 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlayWeaponTakeOutSound()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
@@ -291,12 +291,12 @@ public class PlayerModelAnimManager : MonoBehaviour
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
         ScriptableWeaponType currentScriptableWeaponType = _pCombat._currentScriptableWeaponType;
-        if ((bool)currentScriptableWeaponType._unsheatheSfx)
+        if (currentScriptableWeaponType._unsheatheSfx)
         {
             _pSound._aSrcGeneral.PlayOneShot(currentScriptableWeaponType._unsheatheSfx, 0.45f);
         }
@@ -308,12 +308,12 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlayFootstep()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
