@@ -318,7 +318,7 @@ public class PlayerModelAnimManager : MonoBehaviour
             return;
         }
         PlayerMove componentInParent = GetComponentInParent<PlayerMove>();
-        if (componentInParent._movementLockType != 0)
+        if (componentInParent._movementLockType != MovementLockType.None)
         {
             return;
         }
