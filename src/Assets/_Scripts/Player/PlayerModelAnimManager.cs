@@ -88,9 +88,9 @@ public class PlayerModelAnimManager : MonoBehaviour
         {
             return;
         }
-        PlayerMove component = _player.GetComponent<PlayerMove>();
-        component._attackForceDampen = _pCombat._equippedWeapon.weaponType._attackMoveForceDampen;
-        component._attackForce = _pCombat._equippedWeapon.weaponType._attackMoveForce;
+        PlayerMove pMove = _player.GetComponent<PlayerMove>();
+        pMove._attackForceDampen = _pCombat._equippedWeapon.weaponType._attackMoveForceDampen;
+        pMove._attackForce = _pCombat._equippedWeapon.weaponType._attackMoveForce;
     }
 
     public void Init_ChargeAttackMoveForce()
@@ -99,9 +99,9 @@ public class PlayerModelAnimManager : MonoBehaviour
         {
             return;
         }
-        PlayerMove component = _player.GetComponent<PlayerMove>();
-        component._attackForceDampen = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForceDampen;
-        component._attackForce = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForce;
+        PlayerMove pMove = _player.GetComponent<PlayerMove>();
+        pMove._attackForceDampen = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForceDampen;
+        pMove._attackForce = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForce;
     }
 
     public void Init_RangedWeaponAttack(int _swingState)
@@ -211,9 +211,9 @@ public class PlayerModelAnimManager : MonoBehaviour
     {
         if (_player.isServer)
         {
-            StatusEntity component = _player.GetComponent<StatusEntity>();
-            int network_currentStamina = component._currentStamina = component._currentStamina - GameManager._current._statLogics._dashStaminaCost;
-            _player.GetComponent<StatusEntity>().Change_Stamina(network_currentStamina);
+            StatusEntity statusEntity = _player.GetComponent<StatusEntity>();
+            int newStamina = statusEntity._currentStamina = statusEntity._currentStamina - GameManager._current._statLogics._dashStaminaCost;
+            _player.GetComponent<StatusEntity>().Change_Stamina(newStamina);
         }
         Player mainPlayer = Player._mainPlayer;
         if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
@@ -317,12 +317,12 @@ public class PlayerModelAnimManager : MonoBehaviour
         {
             return;
         }
-        PlayerMove componentInParent = GetComponentInParent<PlayerMove>();
-        if (componentInParent._movementLockType != MovementLockType.None)
+        PlayerMove pMove = GetComponentInParent<PlayerMove>();
+        if (pMove._movementLockType != MovementLockType.None)
         {
             return;
         }
-        if (!componentInParent.RayGroundCheck())
+        if (!pMove.RayGroundCheck())
         {
             return;
         }
