@@ -90,8 +90,7 @@ public class PlayerVisual: NetworkBehaviour
         if(_raceModelObject) { yield break; }  
         ScriptablePlayerRace _findRace = GameManager._current.LocateRace(_playerAppearanceStruct._setRaceTag);  
         if (!_findRace) { yield break; } 
-        var _rModel = Instantiate(_findRace._raceModel);
-        _raceModelObject = _rModel;  
+        _raceModelObject = Instantiate(_findRace._raceModel);  
         _raceModelObject.transform.SetParent(_raceModelContainer); 
         _raceModelRenderMod = _raceModelObject.GetComponentInChildren<RenderModify>(); 
         _visualAnimator = _raceModelObject.GetComponentInChildren<Animator>();

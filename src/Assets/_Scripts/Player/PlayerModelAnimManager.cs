@@ -73,8 +73,7 @@ public class PlayerModelAnimManager : MonoBehaviour
         }
         if (hitInfo.collider.gameObject.GetComponent<GroundType>())
         {
-            GroundType component = hitInfo.collider.gameObject.GetComponent<GroundType>();
-            _walkGroundMaterial = component.groundMaterial;
+            _walkGroundMaterial = hitInfo.collider.gameObject.GetComponent<GroundType>().groundMaterial;
         }
         else
         {
@@ -165,8 +164,7 @@ public class PlayerModelAnimManager : MonoBehaviour
     {
         if (!_isRandomRotated)
         {
-            int num = Random.Range(1, 3);
-            if (num == 2)
+            if (Random.Range(1, 3) == 2)
             {
                 _value *= -1f;
             }
