@@ -52,12 +52,12 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     private void Detect_GroundMaterialType()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
@@ -67,14 +67,13 @@ public class PlayerModelAnimManager : MonoBehaviour
         RaycastHit hitInfo;
         physicsScene.SphereCast(origin, 0.3f, Vector3.down, out hitInfo, float.PositiveInfinity, LayerMask.GetMask("Ground", "Water"));
         _pSound._aSrcFootstep.pitch = _raceModel._scriptablePlayerRace._footstepPitch + Random.Range(-0.0946982f, 0.0945692f);
-        if (!(bool)hitInfo.collider)
+        if (!hitInfo.collider)
         {
             return;
         }
-        if ((bool)hitInfo.collider.gameObject.GetComponent<GroundType>())
+        if (hitInfo.collider.gameObject.GetComponent<GroundType>())
         {
-            GroundType component = hitInfo.collider.gameObject.GetComponent<GroundType>();
-            _walkGroundMaterial = component.groundMaterial;
+            _walkGroundMaterial = hitInfo.collider.gameObject.GetComponent<GroundType>().groundMaterial;
         }
         else
         {
@@ -88,9 +87,9 @@ public class PlayerModelAnimManager : MonoBehaviour
         {
             return;
         }
-        PlayerMove component = _player.GetComponent<PlayerMove>();
-        component._attackForceDampen = _pCombat._equippedWeapon.weaponType._attackMoveForceDampen;
-        component._attackForce = _pCombat._equippedWeapon.weaponType._attackMoveForce;
+        PlayerMove pMove = _player.GetComponent<PlayerMove>();
+        pMove._attackForceDampen = _pCombat._equippedWeapon.weaponType._attackMoveForceDampen;
+        pMove._attackForce = _pCombat._equippedWeapon.weaponType._attackMoveForce;
     }
 
     public void Init_ChargeAttackMoveForce()
@@ -99,9 +98,9 @@ public class PlayerModelAnimManager : MonoBehaviour
         {
             return;
         }
-        PlayerMove component = _player.GetComponent<PlayerMove>();
-        component._attackForceDampen = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForceDampen;
-        component._attackForce = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForce;
+        PlayerMove pMove = _player.GetComponent<PlayerMove>();
+        pMove._attackForceDampen = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForceDampen;
+        pMove._attackForce = _pCombat._equippedWeapon.weaponType._chargeAttackMoveForce;
     }
 
     public void Init_RangedWeaponAttack(int _swingState)
@@ -165,8 +164,7 @@ public class PlayerModelAnimManager : MonoBehaviour
     {
         if (!_isRandomRotated)
         {
-            int num = Random.Range(1, 3);
-            if (num == 2)
+            if (Random.Range(1, 3) == 2)
             {
                 _value *= -1f;
             }
@@ -211,12 +209,12 @@ public class PlayerModelAnimManager : MonoBehaviour
     {
         if (_player.isServer)
         {
-            StatusEntity component = _player.GetComponent<StatusEntity>();
-            int network_currentStamina = component._currentStamina = component._currentStamina - GameManager._current._statLogics._dashStaminaCost;
-            _player.GetComponent<StatusEntity>().Change_Stamina(network_currentStamina);
+            StatusEntity statusEntity = _player.GetComponent<StatusEntity>();
+            int newStamina = statusEntity._currentStamina = statusEntity._currentStamina - GameManager._current._statLogics._dashStaminaCost;
+            _player.GetComponent<StatusEntity>().Change_Stamina(newStamina);
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
@@ -230,7 +228,7 @@ public class PlayerModelAnimManager : MonoBehaviour
     public void PlayKnockbackCloudEffect()
     {
         Player mainPlayer = Player._mainPlayer;
-        if (!((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene))
+        if (!(mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene))
         {
             _pVisual._knockbackCloudEffect.Play();
         }
@@ -238,7 +236,7 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlaySound(int _index)
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
@@ -247,7 +245,7 @@ public class PlayerModelAnimManager : MonoBehaviour
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
@@ -256,7 +254,7 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlayWeaponSwingSound()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
@@ -265,12 +263,12 @@ public class PlayerModelAnimManager : MonoBehaviour
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
         ScriptableWeaponType currentScriptableWeaponType = _pCombat._currentScriptableWeaponType;
-        if ((bool)currentScriptableWeaponType._swingSfx)
+        if (currentScriptableWeaponType._swingSfx)
         {
             _pSound._aSrcGeneral.PlayOneShot(currentScriptableWeaponType._swingSfx, 0.45f);
         }
@@ -282,7 +280,7 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlayWeaponTakeOutSound()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
@@ -291,12 +289,12 @@ public class PlayerModelAnimManager : MonoBehaviour
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
         ScriptableWeaponType currentScriptableWeaponType = _pCombat._currentScriptableWeaponType;
-        if ((bool)currentScriptableWeaponType._unsheatheSfx)
+        if (currentScriptableWeaponType._unsheatheSfx)
         {
             _pSound._aSrcGeneral.PlayOneShot(currentScriptableWeaponType._unsheatheSfx, 0.45f);
         }
@@ -308,21 +306,21 @@ public class PlayerModelAnimManager : MonoBehaviour
 
     public void PlayFootstep()
     {
-        if ((bool)!_player || _player._bufferingStatus)
+        if (!_player || _player._bufferingStatus)
         {
             return;
         }
         Player mainPlayer = Player._mainPlayer;
-        if ((bool)mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
+        if (mainPlayer && mainPlayer.gameObject.scene != base.gameObject.scene)
         {
             return;
         }
-        PlayerMove componentInParent = GetComponentInParent<PlayerMove>();
-        if (componentInParent._movementLockType != 0)
+        PlayerMove pMove = GetComponentInParent<PlayerMove>();
+        if (pMove._movementLockType != MovementLockType.None)
         {
             return;
         }
-        if (!componentInParent.RayGroundCheck())
+        if (!pMove.RayGroundCheck())
         {
             return;
         }
