@@ -435,9 +435,9 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 				else
 				{
 					//set healthbar y-position
-					Transform _hmm = _healthBarObject.transform;
-					_hmm.localPosition = new Vector3(_hmm.localPosition.x, _gCV._healthBarYPosition, _hmm.localPosition.z);
-					_hmm.localScale = _gCV._healthBarSize;
+					Transform _healthBarTransform = _healthBarObject.transform;
+					_healthBarTransform.localPosition = new Vector3(_healthBarTransform.localPosition.x, _gCV._healthBarYPosition, _healthBarTransform.localPosition.z);
+					_healthBarTransform.localScale = _gCV._healthBarSize;
 				}
 			}
 		}
