@@ -63,7 +63,7 @@ public class CombatCreep : CreepBehavior
                         CancelInvoke("Init_FreezeTransforms");
 
                     Invoke("Init_FreezeTransforms", _distanceAttackTimeBeforeFreeze);
-                    _baseCreep.Server_CrossFadeAnim("Distance_Attack", 0f, 1);
+                    _baseCreep.Server_CrossFadeAnim("Distance_Attack", 0f, CreepAnimLayer.Override);
                     _currentAttackRateBuffer = _distanceAttackRate;
                 }
                 else
@@ -80,10 +80,10 @@ public class CombatCreep : CreepBehavior
 
             // ~~~~ visual anims
             if (_randomizeSwingState)
-                _baseCreep.Server_CrossFadeAnim($"Attack0{Random.Range(1, _maxAttackSwings + 1)}", 0.1f, 1);
+                _baseCreep.Server_CrossFadeAnim($"Attack0{Random.Range(1, _maxAttackSwings + 1)}", 0.1f, CreepAnimLayer.Override);
             else
             {
-                _baseCreep.Server_CrossFadeAnim($"Attack0{_currentSwingState + 1}", 0.1f, 1);
+                _baseCreep.Server_CrossFadeAnim($"Attack0{_currentSwingState + 1}", 0.1f, CreepAnimLayer.Override);
                 _currentSwingState++;
 
                 if (_currentSwingState >= _maxAttackSwings)
@@ -133,7 +133,7 @@ public class CombatCreep : CreepBehavior
             CancelInvoke("Init_FreezeTransforms");
 
         // visual stuffs
-        _baseCreep.Server_CrossFadeAnim("Empty", 0f, 1);
+        _baseCreep.Server_CrossFadeAnim("Empty", 0f, CreepAnimLayer.Override);
 
         _currentAttackRateBuffer = 0.65f;
         _distanceAttackChanceBuffer = 0.65f;

@@ -48,7 +48,7 @@ public abstract class CreepBehavior : MonoBehaviour
 
         if (_knockbackBuffer <= 0 && _isKnockedBack == true)
         {
-            _baseCreep.Rpc_CrossFadeAnim("Empty", 0.085f, 2);
+            _baseCreep.Rpc_CrossFadeAnim("Empty", 0.085f, CreepAnimLayer.Action);
 
             _knockbackBuffer = 0;
             _isKnockedBack = false;

@@ -42,7 +42,7 @@ public class JumperCreep : CreepBehavior
         if (_knockbackBuffer > 0)
             return;
 
-        _baseCreep.Server_CrossFadeAnim("JumpAttack", 0.1f, 1);
+        _baseCreep.Server_CrossFadeAnim("JumpAttack", 0.1f, CreepAnimLayer.Override);
         Vector3 _appliedForce = transform.forward * _jumpAtTargetForwardForce;
         _appliedForce.y = _jumpAtTargetForce;
         _baseCreep._creepRB.velocity = _appliedForce;
@@ -84,7 +84,7 @@ public class JumperCreep : CreepBehavior
         _isJumpAttacking = false;
         _currentCooldownRate = 1.0f;
         _baseCreep._pathFindCtrl.Disable_Pathfinding(0.95f);
-        _baseCreep.Server_CrossFadeAnim("Empty", 0f, 1);
+        _baseCreep.Server_CrossFadeAnim("Empty", 0f, CreepAnimLayer.Override);
     }
 
     public override void Behavior_OnFixedUpdate()
@@ -144,7 +144,7 @@ public class JumperCreep : CreepBehavior
         _baseCreep._creepSubCollider.enabled = false;
 
         // ~~~~ anim
-        _baseCreep.Server_CrossFadeAnim("InitJumpAttack", 0.12f, 1);
+        _baseCreep.Server_CrossFadeAnim("InitJumpAttack", 0.12f, CreepAnimLayer.Override);
     }
 
     private IEnumerator Init_ResetBehavior(float _timer)

@@ -565,7 +565,7 @@ public class Creep : NetworkBehaviour
 
         _rendModify._defaultColor = Color.white;
         _creepAnim.CrossFade("Idle", 0f);
-        _creepAnim.CrossFade("Empty", 0f, 2);
+        _creepAnim.CrossFade("Empty", 0f, CreepAnimLayer.Action);
         _rendModify._RefreshScale = false;
 
         _creepObject.SetActive(true);
