@@ -76,10 +76,10 @@ public class WanderBehavior : NetworkBehaviour
         Vector3 desiredPos = origin + UnityEngine.Random.insideUnitSphere * dist;
         desiredPos.y = transform.position.y;
         desiredPos += Vector3.up * 35.85f;
-        RaycastHit go;
-        if (currentScene.Raycast(desiredPos, Vector3.down, out go, Mathf.Infinity, layermask))
+        RaycastHit hit;
+        if (currentScene.Raycast(desiredPos, Vector3.down, out hit, Mathf.Infinity, layermask))
         {
-            return go.point;
+            return hit.point;
         }
         else
         {
