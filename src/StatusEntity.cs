@@ -521,7 +521,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 		}
 		else
 		{
-			if ((float)_currentStamina >= (float)maxStamina)
+			if (_currentStamina >= maxStamina)
 			{
 				_stamWheelGroup.alpha = Mathf.Lerp(_stamWheelGroup.alpha, 0, 8.5f * Time.deltaTime);
 				this._stamFillAmount = 1;
@@ -533,7 +533,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 			}
 		}
 
-		_stamFillAmount += ((float)_currentStamina / (float)maxStamina - _stamFillAmount) * 0.2f;
+		_stamFillAmount += ((float)_currentStamina / maxStamina - _stamFillAmount) * 0.2f;
 
 		if (float.IsNaN(_stamFillAmount))
 		{
@@ -541,7 +541,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 		}
 		_stamWheelFill.fillAmount = _stamFillAmount;
 
-		_stamGhostFillAmount += ((float)_currentStamina / (float)maxStamina - _stamGhostFillAmount) * 0.045f;
+		_stamGhostFillAmount += ((float)_currentStamina / maxStamina - _stamGhostFillAmount) * 0.045f;
 		if (float.IsNaN(_stamGhostFillAmount))
 		{
 			_stamGhostFillAmount = 0;
