@@ -118,8 +118,7 @@ public class Creep : NetworkBehaviour
             return;
         }
 
-        string _resultantDisplayName = _scriptCreep._creepName;
-        _creepDisplayName = _resultantDisplayName;              // Apply creep display name as nameTag over player
+        _creepDisplayName = _scriptCreep._creepName;            // Apply creep display name as nameTag over player
 
         Server_ApplyPathFindStats();                            // update nav behavior (boids, wander, etc)
         Spawn_CreepObject();                                    // Instantiate creep object (under Creep base object)

@@ -74,8 +74,6 @@ public class PathfindController : NetworkBehaviour
     void Update() => Handle_CalculatePathing();
     void FixedUpdate()
     {
-        PhysicsScene physicsScene = gameObject.scene.GetPhysicsScene();
-
         Handle_FollowPathing();
         Handle_Gravity();
     }

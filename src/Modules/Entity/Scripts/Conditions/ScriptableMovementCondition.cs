@@ -32,7 +32,6 @@ public class ScriptableMovementCondition : ScriptableCondition
 
             //Find Player Stuff.
             PlayerMove p_moveCtrl = _targetEntity.GetComponent<PlayerMove>();
-            PlayerVisual p_visual = _targetEntity.GetComponent<PlayerVisual>();
 
             //Apply Movement Adjustment.
             float moveSpeedAdjustment = GameManager._current._statLogics._baseMoveSpeed * _movSpeedPercentChange;
@@ -71,7 +70,6 @@ public class ScriptableMovementCondition : ScriptableCondition
 
             //Find Player Stuff.
             PlayerMove p_moveCtrl = _targetEntity.GetComponent<PlayerMove>();
-            PlayerVisual p_visual = _targetEntity.GetComponent<PlayerVisual>();
 
             //Remove Movement Adjustment.
             float moveSpeedAdjustment = GameManager._current._statLogics._baseMoveSpeed * _movSpeedPercentChange;
