@@ -435,9 +435,9 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 				else
 				{
 					//set healthbar y-position
-					Transform _hmm = _healthBarObject.transform;
-					_hmm.localPosition = new Vector3(_hmm.localPosition.x, _gCV._healthBarYPosition, _hmm.localPosition.z);
-					_hmm.localScale = _gCV._healthBarSize;
+					Transform _healthBarTransform = _healthBarObject.transform;
+					_healthBarTransform.localPosition = new Vector3(_healthBarTransform.localPosition.x, _gCV._healthBarYPosition, _healthBarTransform.localPosition.z);
+					_healthBarTransform.localScale = _gCV._healthBarSize;
 				}
 			}
 		}
@@ -521,7 +521,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 		}
 		else
 		{
-			if ((float)_currentStamina >= (float)maxStamina)
+			if (_currentStamina >= maxStamina)
 			{
 				_stamWheelGroup.alpha = Mathf.Lerp(_stamWheelGroup.alpha, 0, 8.5f * Time.deltaTime);
 				this._stamFillAmount = 1;
@@ -533,7 +533,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 			}
 		}
 
-		_stamFillAmount += ((float)_currentStamina / (float)maxStamina - _stamFillAmount) * 0.2f;
+		_stamFillAmount += ((float)_currentStamina / maxStamina - _stamFillAmount) * 0.2f;
 
 		if (float.IsNaN(_stamFillAmount))
 		{
@@ -541,7 +541,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 		}
 		_stamWheelFill.fillAmount = _stamFillAmount;
 
-		_stamGhostFillAmount += ((float)_currentStamina / (float)maxStamina - _stamGhostFillAmount) * 0.045f;
+		_stamGhostFillAmount += ((float)_currentStamina / maxStamina - _stamGhostFillAmount) * 0.045f;
 		if (float.IsNaN(_stamGhostFillAmount))
 		{
 			_stamGhostFillAmount = 0;
