@@ -28,7 +28,7 @@ public class CameraCollision : MonoBehaviour {
     void Update() {
         if (!Player._mainPlayer) { return; }
         
-        ez();
+        Handle_ScrollZoom();
 
         if (maxDistance > 60) { maxDistance = 60; }
         if (maxDistance <= -2) { maxDistance = -2; }
@@ -44,7 +44,7 @@ public class CameraCollision : MonoBehaviour {
     }
 
 
-    void ez() {
+    void Handle_ScrollZoom() {
         if (Player._mainPlayer._inUI) { return; }
         if (Player._mainPlayer._inChat) { return; }
         if (Player._mainPlayer._bufferingStatus) { return; }
