@@ -419,7 +419,7 @@ public class StatsMenuCell : TabMenuCell
 
     public void Create_StatListData(AttributeStruct _attributeStruct)
     {
-        GameObject _dataObject = (GameObject)Instantiate(_listDataObject_prefab);
+        GameObject _dataObject = Instantiate(_listDataObject_prefab);
         _dataObject.transform.SetParent(_cell_ScrollViewContent);
         _dataObject.transform.localScale = Vector3.one;
         _dataObject.transform.position = Vector3.zero;

@@ -246,7 +246,7 @@ public class TabMenu : MonoBehaviour
         ScriptableItem _scriptableItem = _pInventory._scriptableItems[_id];
 
         TabMenuCell _itemMenuCell = _itemCell;
-        GameObject _itemListDataObject = (GameObject)Instantiate(_itemMenuCell._listDataObject_prefab);
+        GameObject _itemListDataObject = Instantiate(_itemMenuCell._listDataObject_prefab);
         ItemListDataEntry _entry = _itemListDataObject.GetComponent<ItemListDataEntry>();
         _entry._dataID = _id;
         _entry._itemData = _pInventory._heldItems[_id];
