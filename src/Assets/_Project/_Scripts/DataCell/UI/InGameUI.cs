@@ -104,8 +104,7 @@ public class InGameUI : MonoBehaviour {
     }
 
     public void Init_SettingsMenu() {
-        SettingsManager _settingsManager = SettingsManager._current;
-        _settingsManager.Open_SettingsMenu();
+        SettingsManager._current.Open_SettingsMenu();
     }
 
     [HeaderAttribute("Escape Menu Tab")]
