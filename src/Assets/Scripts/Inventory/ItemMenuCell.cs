@@ -367,9 +367,9 @@ public class ItemMenuCell : TabMenuCell
 		if(_mainPlayer._currentPlayerAction != PlayerAction.Idle){ return; }
 		if(_mainPlayer._bufferingStatus){ return; }
 
-		PlayerInventory _pm = _mainPlayer.GetComponent<PlayerInventory>();
+		PlayerInventory _pInv = _mainPlayer.GetComponent<PlayerInventory>();
 
-		if(!_pm._heldItems[_selectedID]._isEquipped)
+		if(!_pInv._heldItems[_selectedID]._isEquipped)
 		{ // if item is not equipped, equip it; if isEquipped, unequip it
 			_pEquipment.Cmd_EquipItem(_selectedID);
 		} else 
