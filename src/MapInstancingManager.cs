@@ -161,9 +161,9 @@ public class MapInstancingManager : MonoBehaviour
         // Position Player player.
         _newInstance.SendPeer_ToSpawnPoint(_player.gameObject, _spawnTag);
 
-        bool _raceChange = (_player._playerZoneType == ZoneType.Dungeon);
+        bool _wasInDungeon = (_player._playerZoneType == ZoneType.Dungeon);
         _player._playerZoneType = _newInstance._zoneType;
-        if(_newInstance._zoneType != ZoneType.Dungeon && _raceChange){
+        if(_newInstance._zoneType != ZoneType.Dungeon && _wasInDungeon){
             _player.GetComponent<PlayerDungeoneering>().Clear_AllDungeonData();
         }
 
