@@ -62,7 +62,6 @@ public class ItemDropEntity : NetworkBehaviour
     public void Server_DropItem(NetworkIdentity _netIDTag)
     {
         if (!GameManager._current) { return; }
-        GameManager _gameMngr = GameManager._current;
         Vector3 _spawnLocation = new Vector3(transform.position.x, transform.position.y + 1.85f, transform.position.z);
 
         ItemStruct _itemStruct = new ItemStruct();
