@@ -115,7 +115,6 @@ public class EquipMenuCell : TabMenuCell
 
                 if (_item._scriptableItem.GetType() == typeof(ScriptableWeapon))
                 {
-                    ScriptableWeapon _scriptableWeapon = (ScriptableWeapon)_item._scriptableItem;
                     _listData.gameObject.SetActive(true);
                 }
                 break;
@@ -127,7 +126,6 @@ public class EquipMenuCell : TabMenuCell
 
                 if (_item._scriptableItem.GetType() == typeof(ScriptableShield))
                 {
-                    ScriptableShield _scriptableShield = (ScriptableShield)_item._scriptableItem;
                     _listData.gameObject.SetActive(true);
                 }
                 break;

@@ -139,9 +139,6 @@ public class InGameUI : MonoBehaviour {
         _pvpFlagIcon.enabled = (_mainPlayer._currentVersusCondition == VersusCondition.Pvp) ? true : false;
         _displayUI = (LoadSceneManager._current._isLoadingScreen) ? false : true;
 
-        GameManager _gm = GameManager._current;
-        StatStruct _pStatStruct = _pStats._statStruct;
-
         Handle_StatusFillBars();
         // Trigger player currency update on zone load / if value changes          
         if (Player._mainPlayer._bufferingStatus) {
